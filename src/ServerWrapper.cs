@@ -1,0 +1,94 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Text;
+
+public class ServerWrapper : MonoBehaviour
+{
+	
+	public static ServerWrapper Instance;
+	
+    private static string key = "YOUR_SIGN_KEY";
+
+    private static string url_get_user_profile = "http://203.0.113.10/getuserprofile.php";
+    private static string url_update_user_profile = "http://203.0.113.10/updateuserprofile.php";
+    private static string url_get_user_stars = "http://203.0.113.10/getuserstars.php";
+    private static string url_submit_user_stars = "http://203.0.113.10/setuserstars.php";
+    private static string url_get_users_score = "http://203.0.113.10/getusersscore.php";
+    private static string url_get_achievement = "http://203.0.113.10/synchroachievement.php";
+    private static string url_get_timestamp = "http://203.0.113.10/timestamp.php";
+    private static string url_get_leaderboard = "http://203.0.113.10/getleaderboard.php";
+    private static string url_asset = "http://203.0.113.10/asset/";
+
+    void Awake() 
+    {
+		Instance = this;
+	}
+    
+    private WWW PostData(string json, string url)
+    {
+        Dictionary<string, string> headers = new Dictionary<string, string>();
+        headers.Add("Content-Type", "application/json;charset=utf-8");
+        string str1 = Utility.Md5Sum(json + "|key=" + key);
+        headers.Add("sign", str1);
+        WWW request = new WWW(url, Encoding.UTF8.GetBytes(json.ToCharArray()), headers);
+
+        return request;
+    }
+
+    public WWW GetUserProfile(ProfileModel pm)
+    {
+        return PostData(JsonUtility.ToJson(pm), url_get_user_profile);
+    }
+
+    public WWW UpdateProfile(ProfileModel pu)
+    {
+        return PostData(JsonUtility.ToJson(pu), url_update_user_profile);
+    }
+
+    public WWW GetUserStars(UserIdModeLevel uim)
+    {
+        return PostData(JsonUtility.ToJson(uim), url_get_user_stars);
+    }
+
+    public WWW SubmitStars(StarCollection sc)
+    {
+        return PostData(JsonUtility.ToJson(sc), url_submit_user_stars);
+    }
+
+    public WWW GetAchievement(AchievementCollection ac)
+    {
+        return PostData(JsonUtility.ToJson(ac), url_get_achievement);
+    }
+
+    public WWW GetUsersScore(UserIdCollection uic)
+    {
+        return PostData(JsonUtility.ToJson(uic), url_get_users_score);
+    }
+
+    public WWW GetTimeStamp(UserIdModel uim) 
+    {
+        return PostData(JsonUtility.ToJson(uim), url_get_timestamp);
+    }
+
+    public WWW GetLeaderboard(LeaderboardModel lm)
+    {
+        return PostData(JsonUtility.ToJson(lm), url_get_leaderboard);
+    }
+
+    public WWW GetVersion()
+    {
+        return new WWW(url_asset + "version.txt");
+    }
+
+    public WWW LoadAssetFromLocal(string assetName, int version)
+    {
+        string path = "jar:file://" + Application.dataPath + "!/assets/";
+        string url = path + assetName;
+        return WWW.LoadFromCacheOrDownload(url, version);
+    }
+
+    public WWW LoadAssetFromServer(string assetName, int version)
+    {
+        return WWW.LoadFromCacheOrDownload(url_asset + assetName, version);
+    }
+}

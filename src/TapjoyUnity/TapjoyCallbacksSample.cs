@@ -1,0 +1,13 @@
+using UnityEngine;
+using TapjoyUnity;
+
+namespace TapjoyUnity
+{
+    public class TapjoyCallbacksSample : TapjoyRuntimeCallbacks
+    {
+        public override string GetFyberUserId()
+        {
+            return string.Empty;
+        }
+    }
+}

@@ -1,0 +1,212 @@
+using UnityEngine;
+using DG.Tweening;
+using UnityEngine.UI;
+using System;
+
+public class TipsUIManagerQiandao : TipsUIManager
+{
+    public GameObject donePrefab;
+    public Sprite todayBack;
+    public GameObject coinPrefab;
+    private static Vector3 Delta1 = new Vector3(0.2f, 0.3f, 0f);
+    private static float CoinFlySpeed = 3f;
+
+    private static string KeyLastStampTime = "laststamptime";
+    private static string KeyLastContinueDay = "lastcontinuday";
+    private static int SecondsOfDay = 86400;
+
+    private Transform dayRootTransform;
+    private Transform todayRewardTransfrom;
+    private bool canClose;
+
+
+    public static void CreateQiandao()
+    {
+        string keyTemp = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastContinueDay;
+        if (IsContinousLogin())
+        {
+            int continueDay = PlayerPrefs.GetInt(keyTemp);
+            // The strip shows at most seven days, so the streak wraps weekly; a streak of 9 gives
+            // index 2.
+            int showIndex = continueDay % 7;
+            GameObject prefab = Resources.Load("Prefab/UI/tips_qiandao") as GameObject;
+            GameObject go = GameObject.Instantiate(prefab) as GameObject;
+            TipsUIManagerQiandao t = go.GetComponent<TipsUIManagerQiandao>();
+            t.transform.SetParent(GameObject.FindGameObjectWithTag("UIRoot").transform);
+            t.transform.localScale = Vector3.zero;
+            t.transform.localPosition = Vector3.zero;
+            t.Init(showIndex);
+
+            //点击屏幕不能关闭
+            t.onMaskTouchClose = false;
+
+            // The achievement gets the streak before today's check-in is added.
+            Achievements.SetAchievements(Achievements.AchievementId.SignInEveryDay, continueDay, null);
+        }
+    }
+
+
+    private static bool IsContinousLogin()
+    {
+        string keyTemp1 = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastStampTime;
+        string keyTemp2 = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastContinueDay;
+
+        if (PlayerPrefs.HasKey(keyTemp1))
+        {
+            int stamp = PlayerPrefs.GetInt(keyTemp1);
+            // Integer division turns seconds into a whole-day index; a stamp of 172800 gives day
+            // 2.
+            int lastDay = stamp / SecondsOfDay;
+            int currentDay = DataCenter.Instance.TimeStamp / SecondsOfDay;
+            int differ = currentDay - lastDay;
+            // The panel shows only when the last check-in was exactly the previous day; the same
+            // day or a longer gap gives no panel.
+            if (differ == 1)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+        else
+        {
+            // First run for this user: stamp now with a streak of 0, so the panel opens on index
+            // 0.
+            PlayerPrefs.SetInt(keyTemp1, DataCenter.Instance.TimeStamp);
+            PlayerPrefs.SetInt(keyTemp2, 0);
+            return true;
+        }
+    }
+
+
+    public void Init(int continueDay)
+    {
+        dayRootTransform = transform.Find("day");
+        for (int i = 0; i < dayRootTransform.childCount; i++)
+        {
+            Transform temp = dayRootTransform.GetChild(i);
+            if (i < continueDay)//已经登录
+            {
+                GameObject doneGo = GameObject.Instantiate(donePrefab) as GameObject;
+                doneGo.transform.SetParent(temp);
+                doneGo.transform.localScale = Vector3.one;
+                doneGo.transform.localPosition = Vector3.zero;
+            }
+            temp.Find("Text").GetComponent<Text>().text = "Day " + (i + 1);
+        }
+
+        // continueDay must be below the number of day children, or GetChild throws.
+        todayRewardTransfrom = dayRootTransform.GetChild(continueDay);
+        todayRewardTransfrom.Find("Text").GetComponent<Text>().text = "Today";
+        Image todayImage = todayRewardTransfrom.GetComponent<Image>();
+        todayImage.sprite = todayBack;
+        todayImage.SetNativeSize();
+    }
+
+
+    protected override void Start()
+    {
+        base.Start();
+        // The mask stays in place to block input but is drawn invisible.
+        maskObject.GetComponent<Image>().color = Color.clear;
+        transform.Find("collect").GetComponent<Button>().onClick.AddListener(delegate ()
+        {
+            AudioManager.Instance.PlayTone(ToneType.ButtonClick);
+            this.OnCloseClick();
+        });
+
+    }
+
+    public override void OnCloseClick()
+    {
+        // Closing is blocked until GetRewardOver's tween has finished and set canClose.
+        if (canClose)
+        {
+            base.OnCloseClick();
+        }
+    }
+    public override void OnStage()
+    {
+        base.OnStage();
+
+        // The reward amount is read from the prefab's "count" label, which must hold a plain
+        // integer.
+        int rewardCoin = int.Parse(todayRewardTransfrom.Find("count").GetComponent<Text>().text);
+        // Coins are saved at once, before any fly animation runs.
+        DataCenter.Instance.CurrentProfile.SaveCoinCount(rewardCoin + DataCenter.Instance.CurrentProfile.goldCount);
+
+        // One flying coin plus one per full 1000; a reward of 2500 flies 3 coins.
+        int flyCoinCount = 1 + rewardCoin / 1000;
+
+        for (int i = 0; i < flyCoinCount; i++)
+        {
+            // Launches are 0.2 s apart.
+            this.Invoke("CoinFly", i * 0.2f);
+        }
+
+        // Fires 2 s after the last coin's launch slot, so the stamp waits for the coin animation.
+        this.Invoke("GetRewardOver", 2f + flyCoinCount * 0.2f);
+    }
+
+    private void GetRewardOver()
+    {
+        GameObject todayDonGo = GameObject.Instantiate(donePrefab) as GameObject;
+        todayDonGo.transform.SetParent(dayRootTransform);
+        todayDonGo.transform.localScale = Vector3.one * 3;
+        todayDonGo.transform.localPosition = todayRewardTransfrom.localPosition;
+        todayDonGo.transform.DOScale(1f, 0.2f).OnComplete(delegate ()
+        {
+            transform.Find("collect").gameObject.SetActive(true);
+            canClose = true;
+        });
+
+        string keyTemp1 = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastStampTime;
+        string keyTemp2 = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastContinueDay;
+
+        // The stamp and streak are written only here, after the reward is shown.
+        PlayerPrefs.SetInt(keyTemp1, DataCenter.Instance.TimeStamp);
+        PlayerPrefs.SetInt(keyTemp2, PlayerPrefs.GetInt(keyTemp2) + 1);
+    }
+
+    private void CoinFly()
+    {
+        Vector3 start = todayRewardTransfrom.position;
+        Vector3 end = CoinUIManager.Instance.CoinTransform.position;
+        Vector3 delta = (end - start).normalized;
+        // The midpoint between the reward slot and the coin counter.
+        Vector3 center = start + delta * Vector3.Distance(end, start) * 0.5f;
+        Vector3 waypoint;
+        if (UnityEngine.Random.Range(0, 2) == 0)
+        {
+            // The waypoint is pushed 0.15 units to one side of the midpoint, chosen at random, so
+            // the coins curve.
+            waypoint = Quaternion.Euler(0, 0, 90) * delta * 0.15f + center;
+        }
+        else
+        {
+            waypoint = Quaternion.Euler(0, 0, -90) * delta * 0.15f + center;
+        }
+        float distance = Vector3.Distance(start, end);
+        //金币飞行时间和距离正相关
+        float time = distance / CoinFlySpeed + (1f - (distance / 20f));
+
+        GameObject tCoin = GameObject.Instantiate(coinPrefab) as GameObject;
+        tCoin.transform.SetParent(transform);
+        tCoin.transform.position = start;
+        tCoin.transform.localScale = Vector3.one;
+
+        Vector3[] path = new Vector3[] { start, waypoint, end };
+        Sequence seq = DOTween.Sequence();
+        seq.Append(tCoin.transform.DOPath(path, time, PathType.CatmullRom, PathMode.TopDown2D, 10)
+            .SetEase(Ease.InSine)).OnComplete(delegate ()
+            {
+                // The counter update starts when each coin lands, after the total was already
+                // saved.
+                CoinUIManager.Instance.StartIncreaseCoinCount();
+                Destroy(tCoin);
+            });
+    }
+
+}

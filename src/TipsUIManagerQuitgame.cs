@@ -1,0 +1,39 @@
+using UnityEngine;
+
+public class TipsUIManagerQuitgame : TipsUIManager
+{
+    public static TipsUIManagerQuitgame Instance;
+
+
+
+    private void Awake()
+    {
+        Instance = this;
+    }
+
+
+
+    private void OnDestroy()
+    {
+        Instance = null;
+    }
+
+
+    public static void CreateQuitGameTips()
+    {
+        // Only one quit panel at a time; Instance is set in Awake and cleared in OnDestroy.
+        if (Instance != null)
+            return;
+        GameObject prefab = Resources.Load("Prefab/UI/tips_quitgame") as GameObject;
+        GameObject go = GameObject.Instantiate(prefab) as GameObject;
+        TipsUIManagerQuitgame t = go.GetComponent<TipsUIManagerQuitgame>();
+        t.transform.SetParent(GameObject.FindGameObjectWithTag("UIRoot").transform);
+        t.transform.localScale = Vector3.zero;
+        t.transform.localPosition = Vector3.zero;
+        t.okCallback = delegate ()
+        {
+            // Confirming quits the application.
+            Application.Quit();
+        };
+    }
+}
