@@ -29,7 +29,7 @@ public class Chip : MonoBehaviour
 	public bool explosible = false;
 	protected bool reshufflable = true;
 	protected ChipStatus status = ChipStatus.Normal;
-	public ChipCategory category = ChipCategory.ChipNormal;
+	public ChipCategory category = ChipCategory.ChipBasic;
 	protected bool isSwapChip = false;
 	protected bool IsSelected = false;
 	public Vector2Int CoordinateInShowMatrix;
@@ -206,7 +206,7 @@ public class Chip : MonoBehaviour
 	public virtual void LightningHit()
 	{
 	}
-	public virtual void MarkExplode(Chip pTarget)
+	public virtual void MarkExplode(Chip pTarget = null)
 	{
 	}
 	public virtual void Match()

@@ -1,4 +1,3 @@
-using Error;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Error;
 using System.Collections.Generic;
 using System.Data.SqlTypes;
 using UnityEngine;
@@ -210,7 +209,7 @@ public class ChipBomb : Chip
     /// With a target, a lightning bomb strikes pieces equal to a normal target, or joins a second
     /// lightning bomb; otherwise a bomb that is not already exploding starts its own chain.
     /// </summary>
-    public override void MarkExplode(Chip pTargetChip)
+    public override void MarkExplode(Chip pTargetChip = null)
     {
 
         Cell[,] cellMatrix = DataCenter.Instance.CurrentLevel.cellMatrix;
@@ -219,7 +218,7 @@ public class ChipBomb : Chip
         {
             
             explodeChipList = new List<Chip>();
-            if (pTargetChip.Category == ChipCategory.Normal)
+            if (pTargetChip.Category == ChipCategory.ChipBasic)
             {   
                 
                 lightningEffectList = new List<LightningBoltScript>();
@@ -353,7 +352,7 @@ public class ChipBomb : Chip
 
                         if (chip != null && chip.Status == ChipStatus.Normal)
                         {
-                            if (chip.category == ChipCategory.Normal || chip.category == ChipCategory.ChipBomb)
+                            if (chip.category == ChipCategory.ChipBasic || chip.category == ChipCategory.ChipBomb)
                             {
                                 explodeChipList.Add(chip);
                                 chip.Status = ChipStatus.Explode;
@@ -455,7 +454,7 @@ public class ChipBomb : Chip
                             }
                             else if (chip.Status == ChipStatus.Normal)
                             {
-                                if (chip.category == ChipCategory.Normal || chip.category == ChipCategory.ChipBomb)
+                                if (chip.category == ChipCategory.ChipBasic || chip.category == ChipCategory.ChipBomb)
                                 {
                                     explodeChipList.Add(chip);
                                     chip.Status = ChipStatus.Explode;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Brinofen;
 using DG.Tweening;
 /// <summary>
 /// Reuse pool for removed chips, with one queue per chip type index. Only indices 0..6 and 32..36

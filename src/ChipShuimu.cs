@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Brinofen;
 using DG.Tweening;
 
 /// <summary>
@@ -120,7 +119,7 @@ public class ChipShuimu : ChipBasic
                             tJellyfishCell.reBornCounter = DataCenter.Instance.CurrentLevel.jellyfishRebornMovesCount;
                         }
                         else if (GameRoot.Instance.ChipsMatrixForShow[tJellyfishCell.i, tJellyfishCell.j] != null
-                            && GameRoot.Instance.ChipsMatrixForShow[tJellyfishCell.i, tJellyfishCell.j].Category == ChipCategory.Normal)
+                            && GameRoot.Instance.ChipsMatrixForShow[tJellyfishCell.i, tJellyfishCell.j].Category == ChipCategory.ChipBasic)
                         {
                             ChipShuimu tChipShuimu = GameRoot.Instance.CreateChip(ChipType.Shuimu, tJellyfishCell.i, tJellyfishCell.j, GameRoot.Instance.transform) as ChipShuimu;
                             tChipShuimu.Init(GameRoot.Instance.ChipsMatrixForShow[tJellyfishCell.i, tJellyfishCell.j].type, tJellyfishCell);
@@ -190,7 +189,7 @@ public class ChipShuimu : ChipBasic
                     tJellyfishCell.chipShuimu = tChipShuimu;
                     tChipShuimu.StandStill();
                 }
-                else if (tChipMatrix[tJellyfishCell.i, tJellyfishCell.j].Category == ChipCategory.Normal)
+                else if (tChipMatrix[tJellyfishCell.i, tJellyfishCell.j].Category == ChipCategory.ChipBasic)
                 {
                     ChipShuimu tChipShuimu = GameRoot.Instance.CreateChip(ChipType.Shuimu, tJellyfishCell.i, tJellyfishCell.j, GameRoot.Instance.transform) as ChipShuimu;
                     tChipShuimu.Init(tChipMatrix[tJellyfishCell.i, tJellyfishCell.j].type, tJellyfishCell);
@@ -256,7 +255,7 @@ public class ChipShuimu : ChipBasic
         {
             // It will not swap with another normal jellyfish. The touch switch stays on until the
             // swap tween completes.
-            if (tChip.Category != ChipCategory.Normal || (tChip as ChipBasic).JellyfishCell == null)
+            if (tChip.Category != ChipCategory.ChipBasic || (tChip as ChipBasic).JellyfishCell == null)
             {
                 ShuimuSwimTouchSwitch = true;
                 Swap();

@@ -42,7 +42,7 @@ public class FishHome : MonoBehaviour {
     /// </summary>
     private void ScanFishList() {
         foreach (SimpleAi ai in fishList) {
-            if (ai.ActionType != ActionType.Idle) {
+            if (ai.ActionType != SimpleAi.FishActionType.Idle) {
                 continue;
             }
             ai.DoIdleSwim();

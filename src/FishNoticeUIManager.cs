@@ -868,7 +868,7 @@ public class FishNoticeUIManager : MonoBehaviour
     /// Loads the notice prefab, places it under the object tagged "UIRoot", and starts the given
     /// step with the caller's callbacks.
     /// </summary>
-    public static void CreateLevelSceneGuid(FishNoticeType type, Action controlButtonClick,Action targetButtonClick)
+    public static void CreateLevelSceneGuid(FishNoticeType type, Action controlButtonClick,Action targetButtonClick = null)
     {
         GameObject prefab = Resources.Load("Prefab/UI/fishnotice") as GameObject;
         GameObject go = GameObject.Instantiate(prefab);

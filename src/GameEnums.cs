@@ -199,6 +199,11 @@ public enum MoveDirection
     None = -100,
 }
 
+public static class Paints
+{
+    public const int None = 0;
+}
+
 public enum ShopObjectType
 {
     DiamondPack = 0,

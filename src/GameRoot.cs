@@ -793,14 +793,14 @@ public class GameRoot : MonoBehaviour
                     block.Init(cellMatrix[i, j].paints,i,j);
                     gemBlockMatrix[i, j] = block;
                 }
-                if (cellMatrix[i, j].ground != GroundType.NoGround)
+                if (cellMatrix[i, j].ground != GroundType.GROUND_ABSENCE)
                 {
                     Chip ground = GroundRoot.Instance.GenerateGround(cellMatrix[i, j].ground, i, j, gameObject);
                     ground.CoordinateInShowMatrix.Set(i, j);
                     chipsMatrixForShow[i, j] = ground;
                     ground.StandStill();
                 }
-                else if (cellMatrix[i, j].box != BoxType.NONE)
+                else if (cellMatrix[i, j].box != BoxType.BOX_ABSENCE)
                 {
                     ChipType type = ChipType.Random;
                     switch (cellMatrix[i, j].box)
@@ -876,7 +876,7 @@ public class GameRoot : MonoBehaviour
                         int pingziLevel = (cellMatrix[i,j].nestedTrash == Utility.DATANULL ? 0 : cellMatrix[i,j].nestedTrash);
                         ((ChipTrash)chip).Init(pingziLevel);
                     }
-                    if(cellMatrix[i,j].box != BoxType.NONE)
+                    if(cellMatrix[i,j].box != BoxType.BOX_ABSENCE)
                     {
                         chip.AddBox(boxPrefab,cellMatrix[i,j].nestedBoxes == Utility.DATANULL ? 0 : cellMatrix[i,j].nestedBoxes);
                     }
@@ -1100,7 +1100,7 @@ public class GameRoot : MonoBehaviour
         {
             for (int j = 0; j < Utility.MapHeight; j++)
             {
-                if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.Chip)
+                if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
 
                 tmpCrossPoint.Reset();
@@ -1156,7 +1156,7 @@ public class GameRoot : MonoBehaviour
         {
             for (int i = 0; i < Utility.MapWidth; i++)
             {
-                if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.Chip)
+                if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
                 Chip pChip = chipsMatrixForShow[i, j];
                 tmpCrossPoint.Reset();
@@ -1241,7 +1241,7 @@ public class GameRoot : MonoBehaviour
         Chip pChipCentre = chipsMatrixForShow[pi, pj];
         int counter = 0;
         List<Chip> sameChipList = new List<Chip>();
-        if (pChipCentre == null || pChipCentre.Category != ChipCategory.Chip)
+        if (pChipCentre == null || pChipCentre.Category != ChipCategory.ChipBasic)
             return sameChipList;
 
         for (int i = pi - 2; i <= pi + 2; i++)
@@ -2288,7 +2288,7 @@ public class GameRoot : MonoBehaviour
                         }
                     }
 
-                    if (cellMatrix[i, j].locks > 0 || cellMatrix[i, j].box != BoxType.NONE || cellMatrix[i, j].coral != CoralType.None || cellMatrix[i, j].whirlPoolDirection != WhirlPoolDirection.None)
+                    if (cellMatrix[i, j].locks > 0 || cellMatrix[i, j].box != BoxType.BOX_ABSENCE || cellMatrix[i, j].coral != CoralType.None || cellMatrix[i, j].whirlPoolDirection != WhirlPoolDirection.None)
                     {
                         chipFallenFlagMatrix[i, j] = ChipFallenFlag.Stable;
                     }
@@ -2475,7 +2475,7 @@ public class GameRoot : MonoBehaviour
             for (int j = 0; j < Utility.MapHeight; j++)
             {
                 Chip pChip = chipsMatrixForShow[i, j];
-                if (pChip != null && pChip.Category == ChipCategory.Chip && pChip.Swapable())
+                if (pChip != null && pChip.Category == ChipCategory.ChipBasic && pChip.Swapable())
                 {
                     if (dic.ContainsKey(pChip.type))
                     {
@@ -2535,7 +2535,7 @@ public class GameRoot : MonoBehaviour
             for (int j = 0; j < Utility.MapHeight; j++)
             {
                 Chip pChip = chipsMatrixForShow[i, j];
-                if (pChip != null && pChip.Category == ChipCategory.Chip && pChip.Swapable() && pChip.Reshufflable)
+                if (pChip != null && pChip.Category == ChipCategory.ChipBasic && pChip.Swapable() && pChip.Reshufflable)
                 {
                     shuffleChipArray[shuffleMaxSize] = pChip;
                     shufflePointArray[shuffleMaxSize].Set(i, j);
@@ -2755,7 +2755,7 @@ public class GameRoot : MonoBehaviour
             for (int j = 0; j < Utility.MapHeight; j++)
             {
                 Chip pChip = chipsMatrixForShow[i, j];
-                if (pChip != null && pChip.Category == ChipCategory.Chip && pChip.Swapable() && pChip.Reshufflable)
+                if (pChip != null && pChip.Category == ChipCategory.ChipBasic && pChip.Swapable() && pChip.Reshufflable)
                 {
                     rs.Add(pChip.CoordinateInShowMatrix.x * Utility.MapHeight + pChip.CoordinateInShowMatrix.y,
                         i * Utility.MapHeight + j);
@@ -2857,7 +2857,7 @@ public class GameRoot : MonoBehaviour
         {
             for (int j2 = 0; j2 < Utility.MapHeight; j2++)
             {
-                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.Chip)
+                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.ChipBasic)
                     continue;
 
                 jChip = chipsMatrixForShow[i, j2];
@@ -2888,7 +2888,7 @@ public class GameRoot : MonoBehaviour
         {
             for (int i = 0; i < Utility.MapWidth; i++)
             {
-                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.Chip)
+                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.ChipBasic)
                     continue;
                 jChip = chipsMatrixForShow[i, j2];
                 int counter = 0;
@@ -2918,7 +2918,7 @@ public class GameRoot : MonoBehaviour
         {
             for (int j2 = 0; j2 < Utility.MapHeight; j2++)
             {
-                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.Chip)
+                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.ChipBasic)
                     continue;
                 jChip = chipsMatrixForShow[i, j2];
                 if (j2 + 2 < Utility.MapHeight && chipsMatrixForShow[i, j2 + 2] != null &&
@@ -2936,7 +2936,7 @@ public class GameRoot : MonoBehaviour
         {
             for (int i = 0; i < Utility.MapWidth; i++)
             {
-                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.Chip)
+                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.ChipBasic)
                     continue;
                 jChip = chipsMatrixForShow[i, j2];
                 if (i + 2 < Utility.MapWidth && chipsMatrixForShow[i + 2, j2] != null &&
@@ -3027,7 +3027,7 @@ public class GameRoot : MonoBehaviour
                     Chip pChip = GameRoot.Instance.ChipsMatrixForShow[i, j];
                     if (pChip != null)
                     {
-                        if (pChip.Category == ChipCategory.Chip
+                        if (pChip.Category == ChipCategory.ChipBasic
                             && pChip.Status == Chip.ChipStatus.Normal && pChip.Moveable()  && pChip.Ices <= 0 && pChip.Reshufflable)
                             replaceAbleList.Add(i * Utility.MapHeight + j);
 
@@ -3124,7 +3124,7 @@ public class GameRoot : MonoBehaviour
                     Chip pChip = GameRoot.Instance.ChipsMatrixForShow[i, j];
                     if (pChip != null)
                     {
-                        if (pChip.Category == ChipCategory.Chip
+                        if (pChip.Category == ChipCategory.ChipBasic
                             && pChip.Status == Chip.ChipStatus.Normal && pChip.Moveable() && pChip.Ices <= 0 && pChip.Reshufflable)
                             replaceAbleList.Add(i * Utility.MapHeight + j);
                     }
@@ -3219,7 +3219,7 @@ public class GameRoot : MonoBehaviour
             for (int j = 0; j < Utility.MapHeight; j++)
             {
                 Chip pChip = chipsMatrixForShow[i, j];
-                if (pChip != null && pChip.category == ChipCategory.Chip && (pChip as ChipBasic).JellyfishCell != null)
+                if (pChip != null && pChip.category == ChipCategory.ChipBasic && (pChip as ChipBasic).JellyfishCell != null)
                 {
                     GameObject wang = GameObject.Instantiate(WangPrefab);
                     wang.transform.SetParent(pChip.transform);

@@ -58,7 +58,7 @@ public class HaizaoRoot : MonoBehaviour {
                         if (i - 1 >= 0 && cellMatrix[i - 1, j] != null && cellMatrix[i - 1, j].existence) {   //左侧有细胞
                             // && binds tighter than ||. The neighbour must be empty, or a basic
                             // chip with no jellyfish that can be swapped.
-                            if (ChipL == null || ChipL.category == ChipCategory.Basic && ((ChipBasic)ChipL).JellyfishCell == null && ChipL.Swapable()) {
+                            if (ChipL == null || ChipL.category == ChipCategory.ChipBasic && ((ChipBasic)ChipL).JellyfishCell == null && ChipL.Swapable()) {
                                 // Packs cell and direction as up 0, left 1, right 2, down 3; these
                                 // are cast back to MoveDirection below. With MapHeight 9, cell
                                 // (2,3) going left gives (2*9+3)*10+1 = 211.
@@ -66,17 +66,17 @@ public class HaizaoRoot : MonoBehaviour {
                             }
                         }
                         if (j + 1 < Utility.MapHeight && cellMatrix[i, j + 1] != null && cellMatrix[i, j + 1].existence) {   //上侧有细胞
-                            if (ChipU == null || ChipU.category == ChipCategory.Basic && ((ChipBasic)ChipU).JellyfishCell == null && ChipU.Swapable()) {
+                            if (ChipU == null || ChipU.category == ChipCategory.ChipBasic && ((ChipBasic)ChipU).JellyfishCell == null && ChipU.Swapable()) {
                                 ExpandArray[ExpandArraySize++] = (i * Utility.MapHeight + j) * 10;
                             }
                         }
                         if (i + 1 < Utility.MapWidth && cellMatrix[i + 1, j] != null && cellMatrix[i + 1, j].existence) {   //右侧有细胞
-                            if (ChipR == null || ChipR.category == ChipCategory.Basic && ((ChipBasic)ChipR).JellyfishCell == null && ChipR.Swapable()) {
+                            if (ChipR == null || ChipR.category == ChipCategory.ChipBasic && ((ChipBasic)ChipR).JellyfishCell == null && ChipR.Swapable()) {
                                 ExpandArray[ExpandArraySize++] = (i * Utility.MapHeight + j) * 10 + 2;
                             }
                         }
                         if (j - 1 >= 0 && cellMatrix[i, j - 1] != null && cellMatrix[i, j - 1].existence) {   //下侧有细胞
-                            if (ChipD == null || ChipD.category == ChipCategory.Basic && ((ChipBasic)ChipD).JellyfishCell == null && ChipD.Swapable()) {
+                            if (ChipD == null || ChipD.category == ChipCategory.ChipBasic && ((ChipBasic)ChipD).JellyfishCell == null && ChipD.Swapable()) {
                                 ExpandArray[ExpandArraySize++] = (i * Utility.MapHeight + j) * 10 + 3;
                             }
                         }

@@ -347,7 +347,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 
 	public void DoCollectItem(CollectItemType type)
 	{
-		if (type != CollectItemType.shell) {
+		if (type != CollectItemType.Stone) {
 			AudioManager.Instance.PlayTone(ToneType.target_collect);
 		}
 		
@@ -363,7 +363,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 	
 	public bool IsShuimuCollectEnough()
 	{
-		CollectItem ci = collectItemArray[(int)CollectItemType.turtle];
+		CollectItem ci = collectItemArray[(int)CollectItemType.Shuimu];
 		if (ci != null) {
 			return ci.currentCollectCount >= ci.totalCollectCount;
 		}
@@ -372,9 +372,9 @@ public class LevelInfoWrapper : MonoBehaviour {
 	
 	public bool HasChargeFlying()
 	{
-		CollectItem diamondItem = collectItemArray[(int)CollectItemType.diamond];
-		CollectItem shuimuItem = collectItemArray[(int)CollectItemType.turtle];
-		CollectItem haixingItem = collectItemArray[(int)CollectItemType.starfish];
+		CollectItem diamondItem = collectItemArray[(int)CollectItemType.Diamond];
+		CollectItem shuimuItem = collectItemArray[(int)CollectItemType.Shuimu];
+		CollectItem haixingItem = collectItemArray[(int)CollectItemType.Haixing];
 		
 		return (diamondItem == null? false : diamondItem.ChargeFlying) || 
 				(shuimuItem == null? false: shuimuItem.ChargeFlying) || 
@@ -493,7 +493,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		string[] productArray = new string[6];
 		int index = 0;
 		foreach (ShopObjectInfo soi in basicPackDict.Values) {
-			if (soi.type == ShopObjectType.BASIC_PACK) {
+			if (soi.type == ShopObjectType.DiamondPack) {
 				productArray[index++] = Application.bundleIdentifier + "." + soi.name;
 			}
 		}

@@ -108,7 +108,7 @@ public class LightningManager : MonoBehaviour
                         Chip chip = GameRoot.Instance.ChipsMatrixForShow[j, i];
                         if (chip != null)
                         {
-                            if (chip.Category == Chip.ChipCategory.Normal && chip.Status == Chip.ChipStatus.Normal && chip.Moveable() && chip.Ices <= 0 && chip.Reshufflable)
+                            if (chip.Category == ChipCategory.ChipBasic && chip.Status == Chip.ChipStatus.Normal && chip.Moveable() && chip.Ices <= 0 && chip.Reshufflable)
                             {
                                 // Each coordinate pair is packed as j * MapHeight + i and unpacked
                                 // below by division and remainder.

@@ -210,7 +210,7 @@ public class MainGameUIManager : MonoBehaviour {
 						fireworkGameobject.transform.rotation = Quaternion.identity;
 
 						if (chip != null ) {
-							if (chip.category == ChipCategory.ChipNormal
+							if (chip.category == ChipCategory.ChipBasic
 							    || chip.category == ChipCategory.ChipBomb) {
 
 								// Normal and bomb chips are marked exploding and removed 0.3 s

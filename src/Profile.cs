@@ -152,7 +152,7 @@ public class Profile
 
     public void SaveCurrentHeart()
     {
-        using (IDbCommand cmnd = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "current_heart" }, new int[] { (int)currentHeart }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "current_heart" }, new int[] { (int)currentHeart }, "userid", (string)userid))
         {
         }
     }
@@ -164,7 +164,7 @@ public class Profile
     public void SaveRewardToCoin(int rewardCount)
     {
         currentRewardCoinCount = rewardCount;
-        using (IDbCommand cmnd = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "gold" }, new long[] { goldCount + rewardCount }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "gold" }, new long[] { goldCount + rewardCount }, "userid", (string)userid))
         {
 
         }
@@ -174,7 +174,7 @@ public class Profile
     {
         // Negative counts are clamped to zero before both the field and the database are updated.
         diamondCount = count >= 0 ? count : 0;
-        using (IDbCommand cmnd = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "diamond" }, new long[] { diamondCount }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "diamond" }, new long[] { diamondCount }, "userid", (string)userid))
         {
         }
     }
@@ -182,7 +182,7 @@ public class Profile
     public void SaveCoinCount(long count)
     {
         goldCount = count >= 0 ? count : 0;
-        using (IDbCommand cmnd = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "gold" }, new long[] { goldCount }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "gold" }, new long[] { goldCount }, "userid", (string)userid))
         {
         }
     }
@@ -190,42 +190,42 @@ public class Profile
     public void UpdateLevelNumber(int levelNumber)
     {
         currentLevelNumber = levelNumber;
-        using (IDbCommand cmnd = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "level" }, new int[] { levelNumber }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "level" }, new int[] { levelNumber }, "userid", (string)userid))
         {
         }
     }
 
     public void SaveMaxHeart()
     {
-        using (IDbCommand cmnd = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "max_heart" }, new int[] { maxHeart }, "userid", userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "max_heart" }, new int[] { maxHeart }, "userid", userid))
         {
         }
     }
 
     public void SaveFish()
     {
-        using (IDbCommand cmnd = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "fish" }, new int[] { (int)fish }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "fish" }, new int[] { (int)fish }, "userid", (string)userid))
         {
         }
     }
 
     public void SaveStars()
     {
-        using (IDbCommand cmnd = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "stars" }, new int[] { (int)stars }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "stars" }, new int[] { (int)stars }, "userid", (string)userid))
         {
         }
     }
 
     public void SaveXp()
     {
-        using (IDbCommand cmnd = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "xp" }, new int[] { (int)xp }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "xp" }, new int[] { (int)xp }, "userid", (string)userid))
         {
         }
     }
 
     public void SaveAchievements()
     {
-        using (IDbCommand cmnd = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "achievements" }, new int[] { (int)achievements }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "achievements" }, new int[] { (int)achievements }, "userid", (string)userid))
         {
         }
     }
@@ -337,7 +337,7 @@ public class Profile
         // high; in the second case the insert may collide with the existing row.
         if (effect <= 0)
         {
-            using (IDbCommand cmnd = DataCenter.Instance.ProfileDbAccess.InsertIntoSpecific("profile", new string[] { 
+            using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.InsertIntoSpecific("profile", new string[] { 
             "userid", "max_heart","current_heart","gold","diamond",
             "level","xp","stars","achievements",
             "name","picurl",   "fish" }, new string[] { 

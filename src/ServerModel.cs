@@ -31,6 +31,7 @@ public class ProfileModel
     public enum StatusType
     {
         Error,
+        None = 0,
         UpdateServer,
         UpdateClient
     }

@@ -70,7 +70,7 @@ public class Stars {
 
     public void InsertToDatabase()
     {
-        using (IDbCommand cmnd = DataCenter.Instance.ProfileDbAccess.InsertIntoSpecific("stars", new string[] { "userid", "level", "star", "xp" }, new string[] { DataCenter.Instance.CurrentProfile.userid, level + "", star + "", xp + "" }))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.InsertIntoSpecific("stars", new string[] { "userid", "level", "star", "xp" }, new string[] { DataCenter.Instance.CurrentProfile.userid, level + "", star + "", xp + "" }))
         {
 
         }

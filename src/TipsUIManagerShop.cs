@@ -503,7 +503,7 @@ public class TipsUIManagerShop : TipsUIManager
 	/// </summary>
 	public void OnPurchaseButtonClick(Transform button)
 	{
-		if(actionType != TipsActionType.NONE){
+		if(actionType != ActionType.None){
 			return;
 		}
 

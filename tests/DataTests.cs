@@ -1,0 +1,90 @@
+// The player data jobs on the shipped databases, through DataCenter and the game's data classes,
+// and a game script run by the frame loop.
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class DataTests : GameTest
+{
+    private static DataCenter Guest()
+    {
+        DataCenter dc = Spawn<DataCenter>();
+        dc.InitUserData("1");
+        return dc;
+    }
+
+    [Fact]
+    public void GuestProfileIsReadFromTheShippedDatabase()
+    {
+        DataCenter dc = Guest();
+        Assert.True(File.Exists(Path.Combine(DataDir, "profile.db")));
+        Assert.True(File.Exists(Path.Combine(DataDir, "buildin.db")));
+        Assert.Equal("1", dc.CurrentProfile.userid);
+        Assert.True(dc.CurrentProfile.maxHeart > 0);
+    }
+
+    [Fact]
+    public void CoinsAndDiamondsAreSavedAndReadBack()
+    {
+        Guest().CurrentProfile.SaveCoinCount(1234);
+        DataCenter.Instance.CurrentProfile.SaveDiamondCount(-5);
+        Profile again = Profile.CreateUserProfile("1");
+        Assert.Equal(1234, again.goldCount);
+        Assert.Equal(0, again.diamondCount);
+    }
+
+    [Fact]
+    public void LevelStarsAreStoredAndImproved()
+    {
+        Guest();
+        new Stars(3, 1, 10, "1").InsertToDatabase();
+        Stars stored = Stars.ReadStarsDictionary("1", 3)[3];
+        stored.star = 3;
+        stored.UpdateToDatabase();
+        Dictionary<int, Stars> read = Stars.ReadStarsDictionary("1", 1);
+        Assert.Equal(3, read[3].star);
+        Assert.Equal(10, read[3].xp);
+    }
+
+    [Fact]
+    public void ClaimingAnAchievementRaisesItsGrade()
+    {
+        Guest();
+        Achievements.AddAchievements(Achievements.AchievementId.BigWinner, 5);
+        Achievements.UpgradeAchievements(Achievements.AchievementId.BigWinner);
+        Achievements achievements = new Achievements();
+        Achievements.AchievementOfUser mine = achievements.UserAchievements[(int)Achievements.AchievementId.BigWinner];
+        Assert.Equal(5, mine.score);
+        Assert.Equal((Achievements.AchievementGrade)1, mine.grade);
+        Assert.NotEqual(0, achievements.AchievementCellArray[0].limit);
+    }
+
+    [Fact]
+    public void PowerUpCountIsSaved()
+    {
+        Guest();
+        List<UserDaoju> items = DaojuManager.ReadUserDaojuCount(DaojuManager.ReadDaojuInfoList().Count);
+        items[2].count = 4;
+        items[2].SaveToDatabase();
+        items[2].count = 6;
+        items[2].SaveToDatabase();
+        Assert.Equal(6, DaojuManager.ReadUserDaojuCount(items.Count)[2].count);
+    }
+
+    [Fact]
+    public void FadeInRunsThroughTheFrameLoopAndRemovesItself()
+    {
+        GameObject cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        bool done = false;
+        FadeScreenManager.CreateFadeIn(() => done = true);
+        Run(0.5f);
+        Assert.False(done);
+        Run(0.6f);
+        Assert.True(done);
+        Assert.Null(cam.GetComponent<FadeScreenManager>());
+        Assert.Empty(PlayerLoop.Errors);
+    }
+}
