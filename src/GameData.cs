@@ -415,9 +415,9 @@ public class ConnectionArea
         {
             return false;
         }
-        if (direction == MoveDirection.Down)
+        if (direction == MoveDirection.Up)
         {
-            if (pConnectArea.direction == MoveDirection.Down)
+            if (pConnectArea.direction == MoveDirection.Up)
             {
                 return false;
             }

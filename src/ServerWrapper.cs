@@ -9,15 +9,18 @@ public class ServerWrapper : MonoBehaviour
 	
     private static string key = "YOUR_SIGN_KEY";
 
-    private static string url_get_user_profile = "http://203.0.113.10/getuserprofile.php";
-    private static string url_update_user_profile = "http://203.0.113.10/updateuserprofile.php";
-    private static string url_get_user_stars = "http://203.0.113.10/getuserstars.php";
-    private static string url_submit_user_stars = "http://203.0.113.10/setuserstars.php";
-    private static string url_get_users_score = "http://203.0.113.10/getusersscore.php";
-    private static string url_get_achievement = "http://203.0.113.10/synchroachievement.php";
-    private static string url_get_timestamp = "http://203.0.113.10/timestamp.php";
-    private static string url_get_leaderboard = "http://203.0.113.10/getleaderboard.php";
-    private static string url_asset = "http://203.0.113.10/asset/";
+    // The server's base: GAME_SERVER_URL when set (runs and tests point it at the stand-in), else the fixed address.
+    private static string server = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://203.0.113.10";
+
+    private static string url_get_user_profile = server + "/getuserprofile.php";
+    private static string url_update_user_profile = server + "/updateuserprofile.php";
+    private static string url_get_user_stars = server + "/getuserstars.php";
+    private static string url_submit_user_stars = server + "/setuserstars.php";
+    private static string url_get_users_score = server + "/getusersscore.php";
+    private static string url_get_achievement = server + "/synchroachievement.php";
+    private static string url_get_timestamp = server + "/timestamp.php";
+    private static string url_get_leaderboard = server + "/getleaderboard.php";
+    private static string url_asset = server + "/asset/";
 
     void Awake() 
     {

@@ -218,7 +218,7 @@ public class StartGameLoadingUIManager : MonoBehaviour {
                     pmSend.stars = 0;
                     pmSend.achievements = 0;
                     pmSend.xp = 0;
-                    pmSend.achievements = 0;
+                    pmSend.currentLevelNumber = 1;
 
                     Profile.UpdateOrInsertUserProfile(pmSend);
                 }

@@ -1,7 +1,9 @@
 // Stand-in for Unity's Animator: Play(state) starts the state's clip; a clip's length and its animation
 // events (method names, called like SendMessage on the object's scripts) come from the view that holds the
 // Animator (see Views.cs). A state that no view describes ends at once with no event. The entry state is
-// played each time the Animator is enabled. SetInteger is stored. Nothing is drawn.
+// played each time the Animator is enabled. As in Unity, Play(state) without a time leaves a state that the
+// Animator is already in (playing or ended) going on, and any other is started from its beginning.
+// SetInteger is stored. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,6 +56,7 @@ namespace UnityEngine
     {
         private RuntimeAnimatorController controller;
         [NonSerialized] private string current;
+        [NonSerialized] private string state;
         [NonSerialized] private float clipTime;
         [NonSerialized] private int nextEvent;
         [NonSerialized] private Dictionary<string, int> integers = new Dictionary<string, int>();
@@ -66,7 +69,7 @@ namespace UnityEngine
             set
             {
                 controller = value;
-                current = null;
+                current = state = null;
                 if (go != null && go.activeInHierarchy && enabled && controller != null && controller.entry != null) Play(controller.entry);
             }
         }
@@ -74,10 +77,16 @@ namespace UnityEngine
         /// <summary>The state now playing, or null once it has ended (for the player and tests).</summary>
         public string CurrentState { get { return current; } }
 
-        public void Play(string stateName) { Play(stateName, -1, 0f); }
+        public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
+            if (float.IsNegativeInfinity(normalizedTime))
+            {
+                if (stateName == state) return;
+                normalizedTime = 0f;
+            }
+            state = stateName;
             if (controller == null || !controller.states.TryGetValue(stateName, out RuntimeAnimatorController.Clip clip))
             {
                 current = null;
@@ -94,6 +103,8 @@ namespace UnityEngine
             if (integers == null) integers = new Dictionary<string, int>();
             integers[name] = value;
         }
+
+        internal override void OnEngineDisable() { state = current = null; }
 
         internal override void OnEngineEnable()
         {

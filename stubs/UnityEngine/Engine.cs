@@ -91,7 +91,7 @@ namespace UnityEngine
     public struct LayerMask
     {
         private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
-            "Heart", "Setting", "StageFriend", "StageItem" };
+            "Heart", "Setting", "StageFriend", "StageItem", "LevelEntry", "Artwork", "Box", "Fish" };
 
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
     }
@@ -131,5 +131,8 @@ namespace UnityEngine
 
         public byte[] bytes { get { return data; } }
         public string text { get { return Encoding.UTF8.GetString(data); } }
+
+        // As Unity's: the text.
+        public override string ToString() { return text; }
     }
 }

@@ -154,6 +154,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             components.Add(c);
+            Serialization.FillDefaults(c);
             PlayerLoop.ComponentAdded(c);
             return c;
         }

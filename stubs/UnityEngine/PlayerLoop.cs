@@ -318,7 +318,6 @@ namespace UnityEngine
                 if (i.repeat < 0) invokes.Remove(i);
                 else i.due += Math.Max(i.repeat, 0.0001f);
                 if (i.owner.destroyed) { invokes.Remove(i); continue; }
-                if (!i.owner.go.activeInHierarchy && !i.owner.enabled) continue;
                 Send(i.owner, i.method);
             }
         }
