@@ -5,12 +5,14 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public sealed class GamePlayer
+public sealed partial class GamePlayer
 {
     public const float FrameTime = 1f / 30f;
 
@@ -24,15 +26,39 @@ public sealed class GamePlayer
     /// <summary>Loads the first scene, as the Unity player does at launch.</summary>
     public void Start(string scene = "StartGame")
     {
+        // The game's scripts are loaded before the first scene, as the Unity player loads them.
+        RuntimeHelpers.RunModuleConstructor(typeof(DataCenter).Module.ModuleHandle);
         PlayerLoop.Reset();
         SceneManager.LoadScene(scene);
-        PlayerLoop.Frame(FrameTime);
+        Step();
     }
 
     public void Wait(float seconds)
     {
         int frames = Math.Max(1, (int)Math.Ceiling(seconds / FrameTime - 0.001));
-        for (int i = 0; i < frames && !PlayerLoop.QuitRequested; i++) PlayerLoop.Frame(FrameTime);
+        for (int i = 0; i < frames && !PlayerLoop.QuitRequested; i++) Step();
+    }
+
+    // The scene on screen since the last frame, its Texts as it came, and the scenes that came and went
+    // since the last show (a loading scene may last a frame or two): "name: path: text" as last drawn.
+    private string scene = "";
+    private List<KeyValuePair<string, Text>> sceneTexts = new List<KeyValuePair<string, Text>>();
+    private readonly List<string> passed = new List<string>();
+    private bool shownSinceChange = true;
+
+    /// <summary>One frame. A device's frame takes real time, which the game's requests in the background answer in.</summary>
+    private void Step()
+    {
+        PlayerLoop.Frame(FrameTime);
+        Thread.Sleep(2);
+        string now = SceneManager.GetActiveScene().name;
+        if (now == scene) return;
+        if (!shownSinceChange)
+            foreach (KeyValuePair<string, Text> t in sceneTexts) passed.Add(scene + ": " + t.Key + ": " + t.Value.text);
+        scene = now;
+        shownSinceChange = false;
+        sceneTexts = new List<KeyValuePair<string, Text>>();
+        foreach (GameObject root in PlayerLoop.Roots()) CollectTexts(root.transform, RootName(root), sceneTexts);
     }
 
     /// <summary>Carries out one command line; false once the game should stop.</summary>
@@ -43,7 +69,10 @@ public sealed class GamePlayer
         switch (words[0])
         {
             case "tap":
-                Tap(string.Join(" ", words.Skip(1)));
+                if (!TapCell(words)) Tap(string.Join(" ", words.Skip(1)));
+                break;
+            case "swipe":
+                Swipe(words);
                 break;
             case "key":
                 if (words.Length > 1 && words[1] == "escape") Input.SimulateKeyPress(KeyCode.Escape);
@@ -61,7 +90,9 @@ public sealed class GamePlayer
                 output.WriteLine("unknown command: " + line);
                 break;
         }
-        return !PlayerLoop.QuitRequested;
+        if (!PlayerLoop.QuitRequested) return true;
+        output.WriteLine("the game quit");
+        return false;
     }
 
     /// <summary>A finger on the active object at a scene path: a Button's click, a Toggle's switch, else touch down and up on it.</summary>
@@ -88,38 +119,93 @@ public sealed class GamePlayer
         Settle();
     }
 
-    private static void Settle()
+    private void Settle()
     {
-        do PlayerLoop.Frame(FrameTime); while (Input.UnprocessedEvents > 0 && !PlayerLoop.QuitRequested);
+        do Step(); while (Input.UnprocessedEvents > 0 && !PlayerLoop.QuitRequested);
     }
 
-    /// <summary>The active object at a path that starts with a root's name.</summary>
+    /// <summary>The active object at a path that starts with a root's name; "name[k]" is the k-th (from 0)
+    /// of the objects of that name side by side, as show writes them.</summary>
     public static GameObject Find(string path)
     {
         string[] parts = path.Split('/');
         foreach (GameObject root in PlayerLoop.Roots())
         {
-            if (root.name != parts[0] || !root.activeInHierarchy) continue;
-            Transform t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
+            if (RootName(root) != parts[0] && root.name != parts[0] || !root.activeInHierarchy) continue;
+            Transform t = root.transform;
+            for (int i = 1; i < parts.Length && t != null; i++)
+                t = t.Cast<Transform>().FirstOrDefault(c => ChildName(c) == parts[i] || c.name == parts[i]);
             if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
         }
         return null;
     }
 
-    /// <summary>The scene name and every active Text as "path: text".</summary>
+    private static string Indexed(string name, IEnumerable<GameObject> sameLevel, GameObject me)
+    {
+        GameObject[] same = sameLevel.Where(g => g.name == name).ToArray();
+        return same.Length < 2 ? name : name + "[" + Array.IndexOf(same, me) + "]";
+    }
+
+    private static string RootName(GameObject root)
+    {
+        return Indexed(root.name, PlayerLoop.Roots(), root);
+    }
+
+    private static string ChildName(Transform t)
+    {
+        return Indexed(t.name, t.parent.Cast<Transform>().Select(c => c.gameObject), t.gameObject);
+    }
+
+    /// <summary>The scene name; every active Text as "path: text" and Button as "path: [button]"; "fade" while
+    /// the screen fades; on the level map each entry; then the scenes passed since the last show.</summary>
     public string Show()
     {
         StringWriter w = new StringWriter();
         w.WriteLine("scene: " + SceneManager.GetActiveScene().name);
-        foreach (GameObject root in PlayerLoop.Roots()) ShowTexts(root.transform, root.name, w);
+        foreach (GameObject root in PlayerLoop.Roots()) ShowObjects(root.transform, RootName(root), w);
+        Camera cam = Camera.main;
+        if (cam != null && cam.GetComponent<FadeScreenManager>() != null) w.WriteLine("fade");
+        ShowMap(w);
+        ShowBoard(w);
+        foreach (string line in passed) w.WriteLine("passed " + line);
+        passed.Clear();
+        shownSinceChange = true;
         return w.ToString();
     }
 
-    private static void ShowTexts(Transform t, string path, TextWriter w)
+    private static void ShowObjects(Transform t, string path, TextWriter w)
     {
         if (!t.gameObject.activeInHierarchy) return;
         Text text = t.GetComponent<Text>();
         if (text != null && text.enabled) w.WriteLine(path + ": " + text.text);
-        foreach (Transform child in t) ShowTexts(child, path + "/" + child.name, w);
+        Button button = t.GetComponent<Button>();
+        if (button != null && button.enabled) w.WriteLine(path + ": [button]");
+        foreach (Transform child in t) ShowObjects(child, path + "/" + ChildName(child), w);
+    }
+
+    private static void CollectTexts(Transform t, string path, List<KeyValuePair<string, Text>> texts)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        Text text = t.GetComponent<Text>();
+        if (text != null && text.enabled) texts.Add(new KeyValuePair<string, Text>(path, text));
+        foreach (Transform child in t) CollectTexts(child, path + "/" + ChildName(child), texts);
+    }
+
+    /// <summary>The level map's entries, one a line: "map: level N: portal" (the level to play next),
+    /// "open, K stars" or "locked".</summary>
+    private static void ShowMap(TextWriter w)
+    {
+        MapRootManager map = MapRootManager.Instance;
+        Transform levels = map == null ? null : map.transform.Cast<Transform>().Select(c => c.Find("LayerNear/level")).FirstOrDefault(l => l != null);
+        if (levels == null) return;
+        Transform[] entries = levels.Cast<Transform>().Where(e => e.gameObject != map.CurrentActiveLevelPortal).ToArray();
+        for (int i = 0; i < entries.Length; i++)
+        {
+            Transform entry = entries[i];
+            SpriteRenderer sr = entry.GetComponent<SpriteRenderer>();
+            int stars = entry.Cast<Transform>().SelectMany(c => c.Cast<Transform>()).Count(s => s.name.StartsWith("star") && s.gameObject.activeSelf);
+            string state = !entry.gameObject.activeSelf ? "portal" : sr != null && sr.sprite != null && sr.sprite == map.levelUnlock ? "open, " + stars + " stars" : "locked";
+            w.WriteLine("map: level " + (map.StartLevel + i) + ": " + state);
+        }
     }
 }

@@ -34,7 +34,11 @@ namespace UnityEngine
         /// <summary>Clears the world: every object, coroutine, invoke and tween; time starts again.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in sceneObjects.ToArray()) go.destroyed = true;
+            foreach (GameObject go in sceneObjects.ToArray())
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             sceneObjects.Clear();
             behaviours.Clear();
             started.Clear();

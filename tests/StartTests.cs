@@ -1,0 +1,172 @@
+// The start, as a player runs it through GamePlayer: the start screen's sign-in (guest and through the
+// sign-in stand-in), the fade and loading scene between scenes, the stage map, a stage's level map from its
+// downloaded bundle, the network-error notice, and the back key's quit dialog. The server stand-in runs in
+// this process (see ServerTests); the server-down job runs the player as its own program.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using Facebook.Unity;
+using UnityEngine;
+using Xunit;
+
+public class StartTests : GameTest
+{
+    private readonly GamePlayer player = new GamePlayer(TextWriter.Null);
+
+    public override void Dispose()
+    {
+        FB.LogOut();
+        Environment.SetEnvironmentVariable("FB_USER_ID", null);
+        Environment.SetEnvironmentVariable("FB_GRAPH", null);
+        base.Dispose();
+    }
+
+    // Runs the player's frames until the object at the path is there (the requests answer in real time),
+    // then what show prints.
+    private string ShowWhen(string path, float seconds = 20)
+    {
+        for (float t = 0; t < seconds && GamePlayer.Find(path) == null; t += 0.1f) player.Wait(0.1f);
+        Assert.NotNull(GamePlayer.Find(path));
+        return player.Show();
+    }
+
+    // Launches the game and signs in with the given button, up to the stage map with both stages loaded.
+    private string StartWith(string button)
+    {
+        player.Start();
+        ShowWhen("Canvas/startgame/login/" + button);
+        player.Run("tap Canvas/startgame/login/" + button);
+        return ShowWhen("Canvas/stageselector/list/stageitem(Clone)[1]/status");
+    }
+
+    [Fact]
+    public void GuestStartReachesTheStageMap()
+    {
+        string shown = StartWith("guest");
+        Assert.StartsWith("scene: StageScene", shown);
+        Assert.Contains("stageitem(Clone)[0]/status: game progress", shown);
+        Assert.Contains("stageitem(Clone)[1]/status: unlock after level-1", shown);
+        Assert.Contains("Canvas/stageselector/info/star: 0/3", shown);
+        Assert.Contains("Canvas/stageselector/friends/nologin/facebook: [button]", shown);
+        Assert.Equal("1", DataCenter.Instance.CurrentProfile.userid);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
+    public void FacebookStartSyncsWithTheServerAndListsTheFriends()
+    {
+        string graph = Path.Combine(DataDir, "graph.json");
+        File.WriteAllText(graph, "{\"me/friends\":{\"data\":[{\"id\":\"2\",\"name\":\"Bob\",\"picture\":{\"data\":{\"url\":\"\"}}}]}}");
+        Environment.SetEnvironmentVariable("FB_GRAPH", graph);
+        Environment.SetEnvironmentVariable("FB_USER_ID", "100");
+        Post("getuserprofile.php", "{\"userid\":\"2\",\"name\":\"Bob\",\"maxHeart\":4,\"currentLevelNumber\":2}");
+
+        string shown = StartWith("facebook");
+        Assert.Contains("stageitem(Clone)[0]/status: game progress", shown);
+        Assert.Contains("Canvas/stageselector/friends/list/stagefrienditem(Clone)[0]/rank: 2", shown);
+        Assert.Contains("Canvas/stageselector/friends/list/stagefrienditem(Clone)[1]/rank: 1", shown);
+        Profile me = Profile.CreateUserProfile("100");
+        Assert.Equal(1, me.currentLevelNumber);
+        Assert.Equal(2000, me.goldCount);
+        Assert.Contains("\"userid\":\"100\"", Post("getusersscore.php", "{\"data\":[\"100\"]}"));
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    private static string Post(string call, string json)
+    {
+        using (HttpClient client = new HttpClient())
+        {
+            StringContent body = new StringContent(json, Encoding.UTF8, "application/json");
+            return client.PostAsync(Environment.GetEnvironmentVariable("GAME_SERVER_URL") + "/" + call, body).Result.Content.ReadAsStringAsync().Result;
+        }
+    }
+
+    [Fact]
+    public void SceneChangeFadesOutThenShowsALoadingTip()
+    {
+        player.Start();
+        ShowWhen("Canvas/startgame/login/guest");
+        player.Run("tap Canvas/startgame/login/guest");
+        for (int i = 0; i < 200 && Camera.main.GetComponent<FadeScreenManager>() == null; i++) player.Wait(0.1f);
+        Assert.Matches("^scene: StartGame\n(.*\n)*fade\n", player.Show());
+        string arrived = ShowWhen("Canvas/stageselector");
+        Assert.StartsWith("scene: StageScene", arrived);
+        Assert.Matches("passed SwitchScene: Canvas/switchscene/tip: [A-Z]", arrived);
+    }
+
+    [Fact]
+    public void ChoosingAStageLoadsItsBundleAndShowsItsLevelMap()
+    {
+        StartWith("guest");
+        // Level 1 won with 2 stars, and its gift of power-ups taken.
+        DataCenter.Instance.CurrentProfile.UpdateLevelNumber(2);
+        new Stars(1, 2, 50, "1").InsertToDatabase();
+        new UserDaoju { type = DaojuTypeNew.Add5Moves, userid = "1", isGetFree = true }.SaveToDatabase();
+        player.Run("tap Canvas/stageselector/list/stageitem(Clone)[0]/bg");
+
+        string shown = ShowWhen("MapRoot/maproot(Clone)/LayerNear/number/levelnumber(Clone)");
+        Assert.StartsWith("scene: LevelScene", shown);
+        Assert.Contains("map: level 1: open, 2 stars", shown);
+        Assert.Contains("Canvas/levelscene/heart/number: 3", shown);
+        Assert.Contains("Canvas/levelscene/coin/number: 2000", shown);
+        Assert.Contains("Canvas/levelscene/diamond/number: 20", shown);
+        Assert.True(File.Exists(Path.Combine(DataDir, "stage_0.db")));
+        Assert.Equal(1, PlayerPrefs.GetInt("StagesVersion/stage_0"));
+        // The level map opens dialogs of its own at start (the daily sign-in or the fish guide, and the
+        // preloaded ones) whose views other jobs write; until they are all there, those are the only faults.
+        Assert.All(PlayerLoop.Errors, e => Assert.Contains("at LevelSceneUIManager.", e.StackTrace));
+    }
+
+    [Fact]
+    public void ServerDownShowsTheNetworkErrorWhoseButtonGoesBackToTheStart()
+    {
+        TcpListener closed = new TcpListener(System.Net.IPAddress.Loopback, 0);
+        closed.Start();
+        int port = ((System.Net.IPEndPoint)closed.LocalEndpoint).Port;
+        closed.Stop();
+        ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        info.Environment["GAME_SERVER_URL"] = "http://127.0.0.1:" + port;
+        using (Process run = Process.Start(info))
+        {
+            run.StandardInput.Write("wait 2\nshow\ntap Canvas/tips_networkerror(Clone)/ok\nwait 2\nshow\nquit\n");
+            run.StandardInput.Close();
+            run.StandardError.ReadToEndAsync();
+            string[] shows = run.StandardOutput.ReadToEnd().Split("scene: ");
+            run.WaitForExit();
+            Assert.Equal(3, shows.Length);
+            Assert.Contains("Canvas/tips_networkerror(Clone)/message: Network error.", shows[1]);
+            Assert.StartsWith("StartGame", shows[2]);
+            Assert.Contains("passed SwitchScene", shows[2]);
+            Assert.Contains("Canvas/tips_networkerror(Clone)/ok: [button]", shows[2]);
+            Assert.DoesNotContain("Exception", shows[2]);
+        }
+    }
+
+    [Fact]
+    public void BackKeyOpensTheQuitDialogWhoseButtonsCloseItOrQuit()
+    {
+        StartWith("guest");
+        player.Run("key escape");
+        player.Wait(0.5f);
+        Assert.Contains("Canvas/tips_quitgame(Clone)/ok: [button]", player.Show());
+        player.Run("tap Canvas/tips_quitgame(Clone)/close");
+        player.Wait(0.5f);
+        Assert.DoesNotContain("tips_quitgame", player.Show());
+        Assert.False(PlayerLoop.QuitRequested);
+
+        player.Run("key escape");
+        player.Wait(0.5f);
+        player.Run("tap Canvas/tips_quitgame(Clone)/ok");
+        Assert.False(player.Run("wait 0.5"));
+        Assert.True(PlayerLoop.QuitRequested);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+}
