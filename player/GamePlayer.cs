@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -46,11 +45,10 @@ public sealed partial class GamePlayer
     private readonly List<string> passed = new List<string>();
     private bool shownSinceChange = true;
 
-    /// <summary>One frame. A device's frame takes real time, which the game's requests in the background answer in.</summary>
+    /// <summary>One frame, noting the scenes that come and go.</summary>
     private void Step()
     {
         PlayerLoop.Frame(FrameTime);
-        Thread.Sleep(2);
         string now = SceneManager.GetActiveScene().name;
         if (now == scene) return;
         if (!shownSinceChange)

@@ -59,6 +59,7 @@ namespace UnityEngine
         /// <summary>Runs one frame of deltaTime seconds.</summary>
         public static void Frame(float deltaTime)
         {
+            WWW.AwaitInFlight();
             Time.Advance(deltaTime);
             foreach (Behaviour b in behaviours.ToArray()) if (Runs(b)) StartOnce(b);
             foreach (Behaviour b in behaviours.ToArray()) if (Runs(b)) { StartOnce(b); Send(b, "Update"); }

@@ -17,6 +17,7 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        private static readonly List<Task> inFlight = new List<Task>();
 
         private readonly string url;
         private readonly CancellationTokenSource cancel = new CancellationTokenSource();
@@ -39,7 +40,7 @@ namespace UnityEngine
         {
             this.url = url;
             CancellationToken token = cancel.Token;
-            Task.Run(async () =>
+            Task task = Task.Run(async () =>
             {
                 try
                 {
@@ -56,6 +57,20 @@ namespace UnityEngine
                     done = true;
                 }
             });
+            lock (inFlight) inFlight.Add(task);
+        }
+
+        // Called by the frame loop before each frame: the requests in flight are given the frame's time to
+        // finish (up to the client's timeout), so that a run with fixed frames sees them answer repeatably.
+        internal static void AwaitInFlight()
+        {
+            Task[] pending;
+            lock (inFlight)
+            {
+                pending = inFlight.ToArray();
+                inFlight.Clear();
+            }
+            if (pending.Length > 0) Task.WaitAll(pending, client.Timeout + TimeSpan.FromSeconds(1));
         }
 
         public override bool keepWaiting { get { return !done; } }
