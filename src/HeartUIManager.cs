@@ -103,6 +103,7 @@ public class HeartUIManager : MonoBehaviour
             // When the countdown reaches 0, one heart is added and the period restarts. The chain
             // continues only while hearts remain below maxHeart.
             currentProfile.CurrentHeart++;
+            currentProfile.SaveCurrentHeart();
             currentProfile.SaveHeartTime(0);
             currentProfile.currentHeartTime = Utility.HeartTime;
 

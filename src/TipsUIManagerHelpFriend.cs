@@ -73,7 +73,7 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 			// Recipients are counted in batches of 50, rounded up; for example, 120 friends gives
 			// 3.
 			int toCount = (int)Mathf.Ceil(lstToSend.Count / 50f);
-			FacebookManager.Instance.SendAppRequest(lstToSend,toCount,currentRequestType,
+			FacebookManager.Instance.SendAppRequest(new List<string>(lstToSend),toCount,currentRequestType,
 				(IAppRequestResult result) => 
 				{
 					if(result.Error == null || result.Error == string.Empty)

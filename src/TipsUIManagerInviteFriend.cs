@@ -53,7 +53,7 @@ public class TipsUIManagerInviteFriend : TipsUIManager
 			int toCount = (int)Mathf.Ceil(lstToSend.Count / 50f);
 			// The per-request result is ignored; only overall success closes the dialog and
 			// credits the achievement.
-			FacebookManager.Instance.SendAppRequest(lstToSend,toCount,FacebookManager.RequestType.Invite,
+			FacebookManager.Instance.SendAppRequest(new List<string>(lstToSend),toCount,FacebookManager.RequestType.Invite,
 				(IAppRequestResult result) => 
 				{
 				},(bool obj) => 

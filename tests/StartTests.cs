@@ -48,8 +48,8 @@ public class StartTests : GameTest
         string shown = StartWith("guest");
         Assert.StartsWith("scene: StageScene", shown);
         Assert.Contains("stageitem(Clone)[0]/status: game progress", shown);
-        Assert.Contains("stageitem(Clone)[1]/status: unlock after level-1", shown);
-        Assert.Contains("Canvas/stageselector/info/star: 0/3", shown);
+        Assert.Contains("stageitem(Clone)[1]/status: unlock after level-9", shown);
+        Assert.Contains("Canvas/stageselector/info/star: 0/27", shown);
         Assert.Contains("Canvas/stageselector/friends/nologin/facebook: [button]", shown);
         Assert.Equal("1", DataCenter.Instance.CurrentProfile.userid);
         Assert.Empty(PlayerLoop.Errors);

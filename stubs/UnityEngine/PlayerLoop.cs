@@ -31,9 +31,11 @@ namespace UnityEngine
         /// <summary>True once Application.Quit was called.</summary>
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>Clears the world: every object, coroutine, invoke and tween; time starts again.</summary>
+        /// <summary>Clears the world: every object (with OnDisable and OnDestroy, as when the player closes),
+        /// coroutine, invoke and tween; time starts again.</summary>
         public static void Reset()
         {
+            foreach (GameObject root in Roots()) DestroyNow(root);
             foreach (GameObject go in sceneObjects.ToArray())
             {
                 go.destroyed = true;
