@@ -498,7 +498,7 @@ public class TipsUIManagerShop : TipsUIManager
 	}
  	
 	/// <summary>
-	/// Ignored while the dialog is already running an action (actionType is not NONE), so a second
+	/// Ignored while the dialog is already running an action (actionType is not None), so a second
 	/// tap does nothing.
 	/// </summary>
 	public void OnPurchaseButtonClick(Transform button)

@@ -38,3 +38,44 @@ public abstract class GameTest : IDisposable
         try { Directory.Delete(DataDir, true); } catch (IOException) { }
     }
 }
+
+/// <summary>A test that plays through the player, as a person at the device would; signed out after.</summary>
+public abstract class PlayerTest : GameTest
+{
+    protected readonly GamePlayer Player = new GamePlayer(TextWriter.Null);
+
+    /// <summary>Runs the player's frames until what show prints holds the text, then what it prints.</summary>
+    protected string ShowWhen(string text, float seconds = 20)
+    {
+        string shown = Player.Show();
+        for (float t = 0; t < seconds && !shown.Contains(text); t += 0.1f)
+        {
+            Player.Wait(0.1f);
+            shown = Player.Show();
+        }
+        Assert.Contains(text, shown);
+        return shown;
+    }
+
+    /// <summary>Runs the player's frames until the active object at the path is there, then what show prints.</summary>
+    protected string ShowWhenFound(string path, float seconds = 20)
+    {
+        for (float t = 0; t < seconds && GamePlayer.Find(path) == null; t += 0.1f) Player.Wait(0.1f);
+        Assert.NotNull(GamePlayer.Find(path));
+        return Player.Show();
+    }
+
+    protected string Tap(string path, float wait = 0.5f)
+    {
+        Player.Run("tap " + path);
+        Player.Wait(wait);
+        return Player.Show();
+    }
+
+    public override void Dispose()
+    {
+        Facebook.Unity.FB.LogOut();
+        foreach (string name in new[] { "FB_USER_ID", "FB_USER_NAME", "FB_GRAPH" }) Environment.SetEnvironmentVariable(name, null);
+        base.Dispose();
+    }
+}

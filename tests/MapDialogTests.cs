@@ -9,45 +9,23 @@ using Facebook.Unity;
 using UnityEngine;
 using Xunit;
 
-public class MapDialogTests : GameTest
+public class MapDialogTests : PlayerTest
 {
-    private readonly GamePlayer player = new GamePlayer(TextWriter.Null);
     private const string Panel = "Canvas/levelscene/setting/setting_panel/";
     private const string Dialog = "Canvas/tips_setting(Clone)/";
     private const string Guide = "Canvas/fishnotice(Clone)/";
     private const string Card = "Canvas/tips_profile(Clone)/";
     private const string Artwork = "MapRoot/maproot(Clone)/LayerNear/number/artwork/";
 
-    public override void Dispose()
-    {
-        FB.LogOut();
-        Environment.SetEnvironmentVariable("FB_USER_ID", null);
-        Environment.SetEnvironmentVariable("FB_USER_NAME", null);
-        base.Dispose();
-    }
-
-    // Runs the player's frames until what show prints holds the text (the requests answer in real time).
-    private string ShowWhen(string text, float seconds = 20)
-    {
-        string shown = player.Show();
-        for (float t = 0; t < seconds && !shown.Contains(text); t += 0.1f)
-        {
-            player.Wait(0.1f);
-            shown = player.Show();
-        }
-        Assert.Contains(text, shown);
-        return shown;
-    }
-
     // Signs in with the start screen's button, lets the profile be set up, then opens the stage's level map.
     private string ToMap(string button = "guest", int stage = 0, Action<Profile> before = null)
     {
-        player.Start();
+        Player.Start();
         ShowWhen("Canvas/startgame/login/" + button + ": [button]");
-        player.Run("tap Canvas/startgame/login/" + button);
+        Player.Run("tap Canvas/startgame/login/" + button);
         ShowWhen("stageitem(Clone)[1]/status: ");
         before?.Invoke(DataCenter.Instance.CurrentProfile);
-        player.Run("tap Canvas/stageselector/list/stageitem(Clone)[" + stage + "]/bg");
+        Player.Run("tap Canvas/stageselector/list/stageitem(Clone)[" + stage + "]/bg");
         return ShowWhen("map: level ");
     }
 
@@ -62,10 +40,10 @@ public class MapDialogTests : GameTest
         ToMap();
         AudioSource bubble = Bubble();
         Assert.True(bubble.enabled);
-        player.Run("tap Canvas/levelscene/setting/button");
-        player.Run("tap " + Panel + "button1");
-        player.Run("tap " + Panel + "button2");
-        string shown = player.Show();
+        Player.Run("tap Canvas/levelscene/setting/button");
+        Player.Run("tap " + Panel + "button1");
+        Player.Run("tap " + Panel + "button2");
+        string shown = Player.Show();
         Assert.Contains(Panel + "button1/mute: music off", shown);
         Assert.Contains(Panel + "button2/mute: sound off", shown);
         Assert.Equal(0, PlayerPrefs.GetInt("music"));
@@ -73,10 +51,10 @@ public class MapDialogTests : GameTest
         Assert.False(AudioManager.Instance.MusicStatus || AudioManager.Instance.SoundStatus);
         Assert.False(bubble.enabled);
 
-        player.Run("tap " + Panel + "button5");
+        Player.Run("tap " + Panel + "button5");
         Assert.Contains(Dialog + "update/on: auto download on", ShowWhen(Dialog + "facebook/Text: login"));
-        player.Run("tap " + Dialog + "update");
-        Assert.Contains(Dialog + "update/off: auto download off", player.Show());
+        Player.Run("tap " + Dialog + "update");
+        Assert.Contains(Dialog + "update/off: auto download off", Player.Show());
         Assert.Equal(0, PlayerPrefs.GetInt(LevelInfoWrapper.AutoDownloadStageKey));
 
         TextWriter console = Console.Out;
@@ -84,15 +62,15 @@ public class MapDialogTests : GameTest
         Console.SetOut(printed);
         try
         {
-            player.Run("tap " + Dialog + "rate");
-            player.Run("tap " + Dialog + "mail");
+            Player.Run("tap " + Dialog + "rate");
+            Player.Run("tap " + Dialog + "mail");
         }
         finally { Console.SetOut(console); }
         Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.match3", printed.ToString());
         Assert.Contains("OpenURL: mailto:feedback@studio.example?subject=", printed.ToString());
-        player.Run("tap " + Dialog + "close");
-        player.Wait(0.5f);
-        Assert.DoesNotContain("tips_setting", player.Show());
+        Player.Run("tap " + Dialog + "close");
+        Player.Wait(0.5f);
+        Assert.DoesNotContain("tips_setting", Player.Show());
         Assert.Empty(PlayerLoop.Errors);
     }
 
@@ -103,19 +81,19 @@ public class MapDialogTests : GameTest
         Environment.SetEnvironmentVariable("FB_USER_NAME", "Ann");
         ToMap();
         Assert.Equal("1", DataCenter.Instance.CurrentProfile.userid);
-        player.Run("tap Canvas/levelscene/setting/button");
-        player.Run("tap " + Panel + "button5");
+        Player.Run("tap Canvas/levelscene/setting/button");
+        Player.Run("tap " + Panel + "button5");
         ShowWhen(Dialog + "facebook/info: login facebook");
-        player.Run("tap " + Dialog + "facebook");
+        Player.Run("tap " + Dialog + "facebook");
         Assert.Contains("Canvas/stageselector/friends/leaderboard: [button]", ShowWhen("stageitem(Clone)[1]/status: "));
         Assert.Equal("600", DataCenter.Instance.CurrentProfile.userid);
 
-        player.Run("tap Canvas/stageselector/list/stageitem(Clone)[0]/bg");
+        Player.Run("tap Canvas/stageselector/list/stageitem(Clone)[0]/bg");
         ShowWhen("map: level ");
-        player.Run("tap Canvas/levelscene/setting/button");
-        player.Run("tap " + Panel + "button5");
+        Player.Run("tap Canvas/levelscene/setting/button");
+        Player.Run("tap " + Panel + "button5");
         ShowWhen(Dialog + "facebook/info: logout facebook");
-        player.Run("tap " + Dialog + "facebook");
+        Player.Run("tap " + Dialog + "facebook");
         Assert.StartsWith("scene: StartGame", ShowWhen("Canvas/startgame/login/guest: [button]"));
         Assert.False(FB.IsLoggedIn);
         Assert.False(PlayerPrefs.HasKey(StartGameLoadingUIManager.GuestLoginId));
@@ -125,10 +103,10 @@ public class MapDialogTests : GameTest
     // From the level map, the play button, the fish's swim to the portal and the start dialog's play.
     private void PlayLevel()
     {
-        player.Run("tap Canvas/levelscene/play");
+        Player.Run("tap Canvas/levelscene/play");
         ShowWhen("Canvas/tips_startgame(Clone)/move/title: ");
-        player.Wait(0.5f);
-        player.Run("tap Canvas/tips_startgame(Clone)/play");
+        Player.Wait(0.5f);
+        Player.Run("tap Canvas/tips_startgame(Clone)/play");
         ShowWhen("board: level ");
     }
 
@@ -137,17 +115,17 @@ public class MapDialogTests : GameTest
     {
         ToMap("guest", 0, p => { p.fish = 1; p.SaveFish(); });
         PlayLevel();
-        player.Run("tap Canvas/setting/button");
-        player.Run("tap Canvas/setting/setting_panel/button6");
+        Player.Run("tap Canvas/setting/button");
+        Player.Run("tap Canvas/setting/setting_panel/button6");
         Assert.Contains("Canvas/levelscene/heart/number: 3", ShowWhen("map: level "));
 
         PlayLevel();
         // Level 1's lesson: the swap that makes the first match.
         ShowWhen(Guide + "root/dialog/Text: Match 3 same-color creatures");
-        player.Run("swipe 5 5 down");
-        player.Wait(2);
-        player.Run("tap Canvas/setting/button");
-        player.Run("tap Canvas/setting/setting_panel/button6");
+        Player.Run("swipe 5 5 down");
+        Player.Wait(2);
+        Player.Run("tap Canvas/setting/button");
+        Player.Run("tap Canvas/setting/setting_panel/button6");
         Assert.StartsWith("scene: GameMain", ShowWhen("Canvas/tips_endorcontinue(Clone)/"));
         Assert.Empty(PlayerLoop.Errors);
     }
@@ -173,24 +151,24 @@ public class MapDialogTests : GameTest
     {
         ToMap();
         ShowWhen(Guide + "root/dialog/Text: Welcome to the underwater world!");
-        player.Run("tap " + Guide + "root/control");
+        Player.Run("tap " + Guide + "root/control");
         string chooser = ShowWhen("Canvas/tips_choosefish(Clone)/scrollrect/list/fishchooseitem(Clone)[5]: [button]");
         Assert.DoesNotContain("fishchooseitem(Clone)[6]", chooser);
-        player.Run("tap Canvas/tips_choosefish(Clone)/scrollrect/list/fishchooseitem(Clone)[2]");
+        Player.Run("tap Canvas/tips_choosefish(Clone)/scrollrect/list/fishchooseitem(Clone)[2]");
         ShowWhen("Canvas/tips_choosefish_confirm(Clone)/name: Louis");
-        player.Run("tap Canvas/tips_choosefish_confirm(Clone)/ok");
+        Player.Run("tap Canvas/tips_choosefish_confirm(Clone)/ok");
         string portal = ShowWhen(Guide + "root/dialog/Text: Help your fish open the shell");
         Assert.DoesNotContain("tips_choosefish", portal);
         Assert.Equal(3, Profile.CreateUserProfile("1").fish);
         // The fish swims from its spot beside the portal to it.
         GameObject fish = GamePlayer.Find("fish(Clone)");
         Vector3 start = fish.transform.position;
-        player.Wait(1);
+        Player.Wait(1);
         Assert.NotEqual(start, fish.transform.position);
 
-        player.Run("tap " + Guide + "root/control");
+        Player.Run("tap " + Guide + "root/control");
         ShowWhen(Guide + "root/dialog/Text: Click the button to start this level!");
-        player.Run("tap " + Guide + "target");
+        Player.Run("tap " + Guide + "target");
         ShowWhen("scene: GameMain");
         Assert.Empty(PlayerLoop.Errors);
     }
@@ -204,10 +182,10 @@ public class MapDialogTests : GameTest
         Assert.DoesNotContain("fishnotice", shown);
         GameObject fish = GamePlayer.Find("fish(Clone)");
         Assert.NotNull(fish);
-        player.Wait(3);
+        Player.Wait(3);
         Assert.Equal(fish.transform.localPosition, GamePlayer.Find("fishheadpic(Clone)").transform.localPosition);
 
-        player.Run("tap fishheadpic(Clone)/pic");
+        Player.Run("tap fishheadpic(Clone)/pic");
         string card = ShowWhen(Card + "login/Text: Ann");
         Assert.DoesNotContain(Card + "login: [button]", card);
         Assert.Empty(PlayerLoop.Errors);
@@ -222,7 +200,7 @@ public class MapDialogTests : GameTest
             p.xp = 120; p.SaveXp();
             p.achievements = 2; p.SaveAchievements();
         });
-        player.Run("tap Canvas/levelscene/profile");
+        Player.Run("tap Canvas/levelscene/profile");
         string card = ShowWhen(Card + "level: 1");
         Assert.Contains(Card + "stars: 7", card);
         Assert.Contains(Card + "xp: 120", card);
@@ -231,9 +209,9 @@ public class MapDialogTests : GameTest
         // The stage's artwork unlocked at level 1 takes the place of the default goal.
         Assert.DoesNotContain("nextgoal/default", card);
         Assert.NotNull(GamePlayer.Find(Card + "nextgoal/root(Clone)/artwork"));
-        player.Run("tap " + Card + "close");
-        player.Wait(0.5f);
-        Assert.DoesNotContain("tips_profile", player.Show());
+        Player.Run("tap " + Card + "close");
+        Player.Wait(0.5f);
+        Assert.DoesNotContain("tips_profile", Player.Show());
         Assert.Empty(PlayerLoop.Errors);
     }
 
@@ -241,16 +219,16 @@ public class MapDialogTests : GameTest
     public void TappedArtworkShowsItsDetailsOnceThenClosesItself()
     {
         ToMap();
-        player.Run("tap " + Artwork + "0/root/artwork");
-        player.Run("tap " + Artwork + "0/root/artwork");
-        string shown = player.Show();
+        Player.Run("tap " + Artwork + "0/root/artwork");
+        Player.Run("tap " + Artwork + "0/root/artwork");
+        string shown = Player.Show();
         Assert.Contains(Artwork + "tips_artworkdetails(Clone)/dialog/description: The reef wakes up", shown);
         Assert.Contains(Artwork + "tips_artworkdetails(Clone)/dialog/xp: 50", shown);
         Assert.Contains(Artwork + "tips_artworkdetails(Clone)/dialog/coin: 100", shown);
-        player.Wait(5.5f);
-        Assert.Contains("tips_artworkdetails", player.Show());
-        player.Wait(0.5f);
-        Assert.DoesNotContain("tips_artworkdetails", player.Show());
+        Player.Wait(5.5f);
+        Assert.Contains("tips_artworkdetails", Player.Show());
+        Player.Wait(0.5f);
+        Assert.DoesNotContain("tips_artworkdetails", Player.Show());
         Assert.Empty(PlayerLoop.Errors);
     }
 
@@ -258,9 +236,9 @@ public class MapDialogTests : GameTest
     public void PassedArtworkOpensNoDetailsAndIsNoLongerTheNextGoal()
     {
         ToMap("guest", 0, p => p.UpdateLevelNumber(2));
-        player.Run("tap " + Artwork + "0/root/artwork");
-        Assert.DoesNotContain("tips_artworkdetails", player.Show());
-        player.Run("tap Canvas/levelscene/profile");
+        Player.Run("tap " + Artwork + "0/root/artwork");
+        Assert.DoesNotContain("tips_artworkdetails", Player.Show());
+        Player.Run("tap Canvas/levelscene/profile");
         Assert.Contains(Card + "nextgoal/default: no artwork to unlock here", ShowWhen(Card + "level: 2"));
         Assert.Empty(PlayerLoop.Errors);
     }

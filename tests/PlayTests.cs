@@ -8,33 +8,17 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class PlayTests : GameTest
+public class PlayTests : PlayerTest
 {
-    private readonly GamePlayer player = new GamePlayer(TextWriter.Null);
-
-    public override void Dispose()
-    {
-        Facebook.Unity.FB.LogOut();
-        Environment.SetEnvironmentVariable("FB_USER_ID", null);
-        base.Dispose();
-    }
-
-    // Runs the player's frames until the object at the path is there, then what show prints.
-    private string ShowWhen(string path, float seconds = 20)
-    {
-        for (float t = 0; t < seconds && GamePlayer.Find(path) == null; t += 0.1f) player.Wait(0.1f);
-        Assert.NotNull(GamePlayer.Find(path));
-        return player.Show();
-    }
 
     // Signs in (as the guest, or with Facebook), having chosen a fish and reached the level, with power-ups; the
     // stage is cached with the board as that level. Taps the level map's play button: the start dialog opens.
     private string ToStartDialog(int level, BoardTests.Board board, string login = "guest", DaojuTypeNew power = DaojuTypeNew.Lightning)
     {
-        player.Start();
-        ShowWhen("Canvas/startgame/login/" + login);
-        player.Run("tap Canvas/startgame/login/" + login);
-        ShowWhen("Canvas/stageselector/list/stageitem(Clone)[1]/status");
+        Player.Start();
+        ShowWhenFound("Canvas/startgame/login/" + login);
+        Player.Run("tap Canvas/startgame/login/" + login);
+        ShowWhenFound("Canvas/stageselector/list/stageitem(Clone)[1]/status");
         Profile me = DataCenter.Instance.CurrentProfile;
         me.fish = 1;
         me.SaveFish();
@@ -42,21 +26,21 @@ public class PlayTests : GameTest
         new UserDaoju { type = power, userid = me.userid, count = 1 }.SaveToDatabase();
         BoardTests.WriteStage(Path.Combine(DataDir, "stage_0.db"), level, board);
         PlayerPrefs.SetInt("StagesVersion/stage_0", 1);
-        player.Run("tap Canvas/stageselector/list/stageitem(Clone)[0]/bg");
-        ShowWhen("Canvas/levelscene/play");
-        player.Run("tap Canvas/levelscene/play");
-        ShowWhen("Canvas/tips_startgame(Clone)/play");
-        player.Wait(0.1f);
-        return player.Show();
+        Player.Run("tap Canvas/stageselector/list/stageitem(Clone)[0]/bg");
+        ShowWhenFound("Canvas/levelscene/play");
+        Player.Run("tap Canvas/levelscene/play");
+        ShowWhenFound("Canvas/tips_startgame(Clone)/play");
+        Player.Wait(0.1f);
+        return Player.Show();
     }
 
     // Play in the start dialog: the game scene, once its board takes input.
     private string Play()
     {
-        player.Run("tap Canvas/tips_startgame(Clone)/play");
-        ShowWhen("Canvas/maingame(Clone)/RightPanel/firework");
-        player.Wait(1);
-        return player.Show();
+        Player.Run("tap Canvas/tips_startgame(Clone)/play");
+        ShowWhenFound("Canvas/maingame(Clone)/RightPanel/firework");
+        Player.Wait(1);
+        return Player.Show();
     }
 
     private static readonly BoardTests.Board OneShell = new BoardTests.Board { Rows = new[] { ". . . . .", "0p1 5 0 . .", ". 0 . . ." }, Shells = 1, Moves = 10 };
@@ -69,7 +53,7 @@ public class PlayTests : GameTest
         Assert.Contains("Canvas/tips_startgame(Clone)/move/moves: 10", dialog);
         Assert.Contains("Canvas/tips_startgame(Clone)/collection/collectpanel(Clone)/collectitem(Clone)/count: 1", dialog);
         Assert.Contains("Canvas/tips_startgame(Clone)/daoju/daojuitem(Clone)[2]/count/Text: 1", dialog);
-        player.Run("tap Canvas/tips_startgame(Clone)/daoju/daojuitem(Clone)[2]");
+        Player.Run("tap Canvas/tips_startgame(Clone)/daoju/daojuitem(Clone)[2]");
 
         string game = Play();
         Assert.StartsWith("scene: GameMain", game);
@@ -86,13 +70,13 @@ public class PlayTests : GameTest
     {
         ToStartDialog(7, new BoardTests.Board { Rows = new[] { ". . . . . .", "0 5 0 . . .", ". 0 . 0 5 0", ". . . . 0 ." }, Shells = 1 });
         Play();
-        player.Run("swipe 1 1 up");
-        player.Wait(1);
-        Assert.Contains("board: level 7, moves 19", player.Show());
-        player.Run("tap 4 0");
-        player.Run("tap 4 1");
-        player.Wait(1);
-        string shown = player.Show();
+        Player.Run("swipe 1 1 up");
+        Player.Wait(1);
+        Assert.Contains("board: level 7, moves 19", Player.Show());
+        Player.Run("tap 4 0");
+        Player.Run("tap 4 1");
+        Player.Wait(1);
+        string shown = Player.Show();
         Assert.Contains("board: level 7, moves 18", shown);
         Assert.Contains("Canvas/maingame(Clone)/LeftPanel/move/moves: 18", shown);
         Assert.DoesNotContain(GameRoot.Instance.ChipsMatrixForShow.Cast<Chip>(), c => c != null && c.type == ChipType.Haigui);
@@ -106,12 +90,12 @@ public class PlayTests : GameTest
         Environment.SetEnvironmentVariable("FB_USER_ID", me);
         ToStartDialog(7, OneShell, "facebook");
         Play();
-        player.Run("swipe 1 0 up");
-        ShowWhen("Canvas/endgamesuccess(Clone)/continue");
-        player.Wait(5.6f);
+        Player.Run("swipe 1 0 up");
+        ShowWhenFound("Canvas/endgamesuccess(Clone)/continue");
+        Player.Wait(5.6f);
         Assert.Equal("StarShow3", GamePlayer.Find("Canvas/endgamesuccess(Clone)/star").GetComponent<Animator>().CurrentState);
-        player.Wait(2);
-        string shown = player.Show();
+        Player.Wait(2);
+        string shown = Player.Show();
         Assert.Contains("Canvas/endgamesuccess(Clone)/levelreward/jinbi/text: 100", shown);
         Assert.Contains("Canvas/endgamesuccess(Clone)/levelreward/xp/text: 50", shown);
         Assert.Contains("Canvas/endgamesuccess(Clone)/movereward/jinbi/text: 9", shown);
@@ -121,12 +105,12 @@ public class PlayTests : GameTest
         Assert.Equal(3, Stars.ReadStarsDictionary(me, 0)[7].star);
         Assert.Equal(8, Profile.CreateUserProfile(me).currentLevelNumber);
 
-        player.Run("tap Canvas/endgamesuccess(Clone)/continue");
-        shown = ShowWhen("MapRoot/maproot(Clone)/LayerNear/number/levelnumber(Clone)[6]");
+        Player.Run("tap Canvas/endgamesuccess(Clone)/continue");
+        shown = ShowWhenFound("MapRoot/maproot(Clone)/LayerNear/number/levelnumber(Clone)[6]");
         Assert.Contains("map: level 7: open, 3 stars", shown);
         Assert.Contains("map: level 8: portal", shown);
         Assert.Contains("Canvas/levelscene/play/number: 8", shown);
-        player.Wait(2);
+        Player.Wait(2);
         Assert.Contains("\"currentLevelNumber\":8", Post("getusersscore.php", "{\"data\":[\"" + me + "\"]}"));
         Assert.Empty(PlayerLoop.Errors);
     }
@@ -143,18 +127,18 @@ public class PlayTests : GameTest
             : new BoardTests.Board { Rows = OneShell.Rows, Shells = 2, Moves = screen == "endgamefail_nomove" ? 1 : 0, Time = screen == "endgamefail_notime" ? 3 : 0 };
         ToStartDialog(7, board);
         Play();
-        if (screen != "endgamefail_notime") player.Run("swipe 1 0 up");
+        if (screen != "endgamefail_notime") Player.Run("swipe 1 0 up");
         if (screen == "endgamefail_jellyfish")
         {
-            player.Wait(1.5f);
-            player.Run("swipe 5 0 up");
+            Player.Wait(1.5f);
+            Player.Run("swipe 5 0 up");
         }
-        ShowWhen("Canvas/" + screen + "(Clone)/continue", 6);
-        player.Wait(0.1f);
-        Assert.Contains("Canvas/" + screen + "(Clone)/continue/cost: x15", player.Show());
-        player.Run("tap Canvas/" + screen + "(Clone)/" + button);
-        player.Wait(3);
-        string shown = player.Show();
+        ShowWhenFound("Canvas/" + screen + "(Clone)/continue", 6);
+        Player.Wait(0.1f);
+        Assert.Contains("Canvas/" + screen + "(Clone)/continue/cost: x15", Player.Show());
+        Player.Run("tap Canvas/" + screen + "(Clone)/" + button);
+        Player.Wait(3);
+        string shown = Player.Show();
         Profile me = DataCenter.Instance.CurrentProfile;
         if (button == "continue")
         {
@@ -165,9 +149,9 @@ public class PlayTests : GameTest
         else
         {
             Assert.Contains("Canvas/tips_endgame(Clone)/heart/text: 2", shown);
-            player.Run("tap Canvas/tips_endgame(Clone)/retry");
-            ShowWhen("Canvas/tips_startgame(Clone)/play");
-            player.Wait(0.1f);
+            Player.Run("tap Canvas/tips_endgame(Clone)/retry");
+            ShowWhenFound("Canvas/tips_startgame(Clone)/play");
+            Player.Wait(0.1f);
             Assert.Contains("board: level 7, moves 1", Play());
             Assert.Equal(2, me.CurrentHeart);
         }
@@ -178,11 +162,11 @@ public class PlayTests : GameTest
     public void TheHammerPassesTheLevelFromTheMap()
     {
         ToStartDialog(8, OneShell, power: DaojuTypeNew.Hammer);
-        player.Run("tap Canvas/tips_startgame(Clone)/daoju/daojuitem(Clone)[5]");
-        ShowWhen("Canvas/tips_hammerconfirm(Clone)/ok");
-        player.Run("tap Canvas/tips_hammerconfirm(Clone)/ok");
-        player.Wait(4);
-        string shown = player.Show();
+        Player.Run("tap Canvas/tips_startgame(Clone)/daoju/daojuitem(Clone)[5]");
+        ShowWhenFound("Canvas/tips_hammerconfirm(Clone)/ok");
+        Player.Run("tap Canvas/tips_hammerconfirm(Clone)/ok");
+        Player.Wait(4);
+        string shown = Player.Show();
         Assert.Contains("map: level 8: open, 0 stars", shown);
         Assert.Contains("map: level 9: portal", shown);
         Assert.Equal(9, DataCenter.Instance.CurrentProfile.currentLevelNumber);

@@ -8,30 +8,8 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public abstract class LevelMapTest : GameTest
+public abstract class LevelMapTest : PlayerTest
 {
-    protected readonly GamePlayer Player = new GamePlayer(TextWriter.Null);
-
-    /// <summary>Runs the player's frames until show prints the text (the requests answer in real time).</summary>
-    protected string ShowWhen(string text, float seconds = 20)
-    {
-        string shown = Player.Show();
-        for (float t = 0; t < seconds && !shown.Contains(text); t += 0.1f)
-        {
-            Player.Wait(0.1f);
-            shown = Player.Show();
-        }
-        Assert.Contains(text, shown);
-        return shown;
-    }
-
-    protected string Tap(string path, float wait = 0.5f)
-    {
-        Player.Run("tap " + path);
-        Player.Wait(wait);
-        return Player.Show();
-    }
-
     protected static Profile Me
     {
         get { return DataCenter.Instance.CurrentProfile; }

@@ -14,9 +14,8 @@ using Facebook.Unity;
 using UnityEngine;
 using Xunit;
 
-public class SocialTests : GameTest
+public class SocialTests : PlayerTest
 {
-    private readonly GamePlayer player = new GamePlayer(TextWriter.Null);
     private readonly string graph;
     private readonly string me = System.Random.Shared.NextInt64(100000000000000, 999999999999999).ToString();
 
@@ -64,15 +63,6 @@ public class SocialTests : GameTest
         Store("7103", "Cat", 4, 4, "\"currentLevelNumber\":3,\"stars\":900012,\"xp\":900500,\"achievements\":900000001");
     }
 
-    public override void Dispose()
-    {
-        FB.LogOut();
-        Environment.SetEnvironmentVariable("FB_USER_ID", null);
-        Environment.SetEnvironmentVariable("FB_USER_NAME", null);
-        Environment.SetEnvironmentVariable("FB_GRAPH", null);
-        base.Dispose();
-    }
-
     // A friend's profile as the server stores it: hearts and the scores of the leaderboards.
     private static void Store(string id, string name, int hearts, int maxHearts, string scores = "\"currentLevelNumber\":1")
     {
@@ -84,33 +74,13 @@ public class SocialTests : GameTest
         }
     }
 
-    // Runs the player's frames until what show prints holds the text (the requests answer in real time).
-    private string ShowWhen(string text, float seconds = 20)
-    {
-        string shown = player.Show();
-        for (float t = 0; t < seconds && !shown.Contains(text); t += 0.1f)
-        {
-            player.Wait(0.1f);
-            shown = player.Show();
-        }
-        Assert.Contains(text, shown);
-        return shown;
-    }
-
-    private string Tap(string path, float wait = 0.5f)
-    {
-        player.Run("tap " + path);
-        player.Wait(wait);
-        return player.Show();
-    }
-
     // Launches the game with the graph file and signs in through the stand-in, up to the stage map.
     private void SignIn(string graphJson = Graph)
     {
         File.WriteAllText(graph, graphJson);
-        player.Start();
+        Player.Start();
         ShowWhen("Canvas/startgame/login/facebook: [button]");
-        player.Run("tap Canvas/startgame/login/facebook");
+        Player.Run("tap Canvas/startgame/login/facebook");
         ShowWhen("stageitem(Clone)[1]/status: ");
     }
 
@@ -118,7 +88,7 @@ public class SocialTests : GameTest
     private void ToLevelMap(string graphJson = Graph)
     {
         SignIn(graphJson);
-        player.Run("tap Canvas/stageselector/list/stageitem(Clone)[0]/bg");
+        Player.Run("tap Canvas/stageselector/list/stageitem(Clone)[0]/bg");
         ShowWhen("map: level 1: ");
     }
 
@@ -213,7 +183,7 @@ public class SocialTests : GameTest
         ToLevelMap();
         Profile profile = DataCenter.Instance.CurrentProfile;
         long gold = profile.goldCount; // with the first sign-in's reward
-        Assert.Contains(Canvas + "message/notice/Text: 4", player.Show());
+        Assert.Contains(Canvas + "message/notice/Text: 4", Player.Show());
         const string list = "Canvas/tips_messagebox(Clone)/scrollrect/list/";
         string inbox = Tap(Canvas + "message");
         Assert.Contains(list + "listmessageitem(Clone)[0]/message: Send you one heart!", inbox);

@@ -12,34 +12,16 @@ using Facebook.Unity;
 using UnityEngine;
 using Xunit;
 
-public class StartTests : GameTest
+public class StartTests : PlayerTest
 {
-    private readonly GamePlayer player = new GamePlayer(TextWriter.Null);
-
-    public override void Dispose()
-    {
-        FB.LogOut();
-        Environment.SetEnvironmentVariable("FB_USER_ID", null);
-        Environment.SetEnvironmentVariable("FB_GRAPH", null);
-        base.Dispose();
-    }
-
-    // Runs the player's frames until the object at the path is there (the requests answer in real time),
-    // then what show prints.
-    private string ShowWhen(string path, float seconds = 20)
-    {
-        for (float t = 0; t < seconds && GamePlayer.Find(path) == null; t += 0.1f) player.Wait(0.1f);
-        Assert.NotNull(GamePlayer.Find(path));
-        return player.Show();
-    }
 
     // Launches the game and signs in with the given button, up to the stage map with both stages loaded.
     private string StartWith(string button)
     {
-        player.Start();
-        ShowWhen("Canvas/startgame/login/" + button);
-        player.Run("tap Canvas/startgame/login/" + button);
-        return ShowWhen("Canvas/stageselector/list/stageitem(Clone)[1]/status");
+        Player.Start();
+        ShowWhenFound("Canvas/startgame/login/" + button);
+        Player.Run("tap Canvas/startgame/login/" + button);
+        return ShowWhenFound("Canvas/stageselector/list/stageitem(Clone)[1]/status");
     }
 
     [Fact]
@@ -87,12 +69,12 @@ public class StartTests : GameTest
     [Fact]
     public void SceneChangeFadesOutThenShowsALoadingTip()
     {
-        player.Start();
-        ShowWhen("Canvas/startgame/login/guest");
-        player.Run("tap Canvas/startgame/login/guest");
-        for (int i = 0; i < 200 && Camera.main.GetComponent<FadeScreenManager>() == null; i++) player.Wait(0.1f);
-        Assert.Matches("^scene: StartGame\n(.*\n)*fade\n", player.Show());
-        string arrived = ShowWhen("Canvas/stageselector");
+        Player.Start();
+        ShowWhenFound("Canvas/startgame/login/guest");
+        Player.Run("tap Canvas/startgame/login/guest");
+        for (int i = 0; i < 200 && Camera.main.GetComponent<FadeScreenManager>() == null; i++) Player.Wait(0.1f);
+        Assert.Matches("^scene: StartGame\n(.*\n)*fade\n", Player.Show());
+        string arrived = ShowWhenFound("Canvas/stageselector");
         Assert.StartsWith("scene: StageScene", arrived);
         Assert.Matches("passed SwitchScene: Canvas/switchscene/tip: [A-Z]", arrived);
     }
@@ -105,9 +87,9 @@ public class StartTests : GameTest
         DataCenter.Instance.CurrentProfile.UpdateLevelNumber(2);
         new Stars(1, 2, 50, "1").InsertToDatabase();
         new UserDaoju { type = DaojuTypeNew.Add5Moves, userid = "1", isGetFree = true }.SaveToDatabase();
-        player.Run("tap Canvas/stageselector/list/stageitem(Clone)[0]/bg");
+        Player.Run("tap Canvas/stageselector/list/stageitem(Clone)[0]/bg");
 
-        string shown = ShowWhen("MapRoot/maproot(Clone)/LayerNear/number/levelnumber(Clone)");
+        string shown = ShowWhenFound("MapRoot/maproot(Clone)/LayerNear/number/levelnumber(Clone)");
         Assert.StartsWith("scene: LevelScene", shown);
         Assert.Contains("map: level 1: open, 2 stars", shown);
         Assert.Contains("Canvas/levelscene/heart/number: 3", shown);
@@ -154,18 +136,18 @@ public class StartTests : GameTest
     public void BackKeyOpensTheQuitDialogWhoseButtonsCloseItOrQuit()
     {
         StartWith("guest");
-        player.Run("key escape");
-        player.Wait(0.5f);
-        Assert.Contains("Canvas/tips_quitgame(Clone)/ok: [button]", player.Show());
-        player.Run("tap Canvas/tips_quitgame(Clone)/close");
-        player.Wait(0.5f);
-        Assert.DoesNotContain("tips_quitgame", player.Show());
+        Player.Run("key escape");
+        Player.Wait(0.5f);
+        Assert.Contains("Canvas/tips_quitgame(Clone)/ok: [button]", Player.Show());
+        Player.Run("tap Canvas/tips_quitgame(Clone)/close");
+        Player.Wait(0.5f);
+        Assert.DoesNotContain("tips_quitgame", Player.Show());
         Assert.False(PlayerLoop.QuitRequested);
 
-        player.Run("key escape");
-        player.Wait(0.5f);
-        player.Run("tap Canvas/tips_quitgame(Clone)/ok");
-        Assert.False(player.Run("wait 0.5"));
+        Player.Run("key escape");
+        Player.Wait(0.5f);
+        Player.Run("tap Canvas/tips_quitgame(Clone)/ok");
+        Assert.False(Player.Run("wait 0.5"));
         Assert.True(PlayerLoop.QuitRequested);
         Assert.Empty(PlayerLoop.Errors);
     }
