@@ -2,6 +2,7 @@
 // music). There is no sound device: load hands out ids counting up from 1, and the other calls only
 // keep each id's state (file, playing, position, looping, volume, play in background) in a
 // dictionary. pauseAll pauses what is playing and resumeAll plays those again.
+using System;
 using System.Collections.Generic;
 
 public static class AndroidNativeAudio
@@ -54,60 +55,22 @@ public static class ANAMusic
         return id;
     }
 
-    public static void play(int musicID)
-    {
-        Music m;
-        if (musics.TryGetValue(musicID, out m))
-        {
-            m.playing = true;
-            m.pausedByPauseAll = false;
-        }
-    }
+    public static void play(int musicID) { With(musicID, m => { m.playing = true; m.pausedByPauseAll = false; }); }
 
-    public static void pause(int musicID)
-    {
-        Music m;
-        if (musics.TryGetValue(musicID, out m))
-        {
-            m.playing = false;
-            m.pausedByPauseAll = false;
-        }
-    }
+    public static void pause(int musicID) { With(musicID, m => { m.playing = false; m.pausedByPauseAll = false; }); }
 
-    public static void seekTo(int musicID, int msec)
-    {
-        Music m;
-        if (musics.TryGetValue(musicID, out m))
-        {
-            m.positionMsec = msec;
-        }
-    }
+    public static void seekTo(int musicID, int msec) { With(musicID, m => m.positionMsec = msec); }
 
-    public static void setLooping(int musicID, bool looping)
-    {
-        Music m;
-        if (musics.TryGetValue(musicID, out m))
-        {
-            m.looping = looping;
-        }
-    }
+    public static void setLooping(int musicID, bool looping) { With(musicID, m => m.looping = looping); }
 
-    public static void setVolume(int musicID, float volume)
-    {
-        Music m;
-        if (musics.TryGetValue(musicID, out m))
-        {
-            m.volume = volume;
-        }
-    }
+    public static void setVolume(int musicID, float volume) { With(musicID, m => m.volume = volume); }
 
-    public static void setPlayInBackground(int musicID, bool playInBackground)
+    public static void setPlayInBackground(int musicID, bool playInBackground) { With(musicID, m => m.playInBackground = playInBackground); }
+
+    private static void With(int musicID, Action<Music> change)
     {
         Music m;
-        if (musics.TryGetValue(musicID, out m))
-        {
-            m.playInBackground = playInBackground;
-        }
+        if (musics.TryGetValue(musicID, out m)) change(m);
     }
 
     public static void pauseAll()
