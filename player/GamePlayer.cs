@@ -56,7 +56,11 @@ public sealed partial class GamePlayer
         scene = now;
         shownSinceChange = false;
         sceneTexts = new List<KeyValuePair<string, Text>>();
-        foreach (GameObject root in PlayerLoop.Roots()) CollectTexts(root.transform, RootName(root), sceneTexts);
+        Walk((path, t) =>
+        {
+            Text text = t.GetComponent<Text>();
+            if (text != null && text.enabled) sceneTexts.Add(new KeyValuePair<string, Text>(path, text));
+        });
     }
 
     /// <summary>Carries out one command line; false once the game should stop.</summary>
@@ -160,7 +164,13 @@ public sealed partial class GamePlayer
     {
         StringWriter w = new StringWriter();
         w.WriteLine("scene: " + SceneManager.GetActiveScene().name);
-        foreach (GameObject root in PlayerLoop.Roots()) ShowObjects(root.transform, RootName(root), w);
+        Walk((path, t) =>
+        {
+            Text text = t.GetComponent<Text>();
+            if (text != null && text.enabled) w.WriteLine(path + ": " + text.text);
+            Button button = t.GetComponent<Button>();
+            if (button != null && button.enabled) w.WriteLine(path + ": [button]");
+        });
         Camera cam = Camera.main;
         if (cam != null && cam.GetComponent<FadeScreenManager>() != null) w.WriteLine("fade");
         ShowMap(w);
@@ -171,22 +181,17 @@ public sealed partial class GamePlayer
         return w.ToString();
     }
 
-    private static void ShowObjects(Transform t, string path, TextWriter w)
+    /// <summary>Visits every active object of the scene with its path, as show writes it.</summary>
+    private static void Walk(Action<string, Transform> visit)
     {
-        if (!t.gameObject.activeInHierarchy) return;
-        Text text = t.GetComponent<Text>();
-        if (text != null && text.enabled) w.WriteLine(path + ": " + text.text);
-        Button button = t.GetComponent<Button>();
-        if (button != null && button.enabled) w.WriteLine(path + ": [button]");
-        foreach (Transform child in t) ShowObjects(child, path + "/" + ChildName(child), w);
+        foreach (GameObject root in PlayerLoop.Roots()) Walk(root.transform, RootName(root), visit);
     }
 
-    private static void CollectTexts(Transform t, string path, List<KeyValuePair<string, Text>> texts)
+    private static void Walk(Transform t, string path, Action<string, Transform> visit)
     {
         if (!t.gameObject.activeInHierarchy) return;
-        Text text = t.GetComponent<Text>();
-        if (text != null && text.enabled) texts.Add(new KeyValuePair<string, Text>(path, text));
-        foreach (Transform child in t) CollectTexts(child, path + "/" + ChildName(child), texts);
+        visit(path, t);
+        foreach (Transform child in t) Walk(child, path + "/" + ChildName(child), visit);
     }
 
     /// <summary>The level map's entries, one a line: "map: level N: portal" (the level to play next),
