@@ -29,7 +29,7 @@ public class EndGameFailUIManager : TipsUIManager {
     EndGameFailType type;
     System.Action<bool, EndGameFailType> closeCallback;
     bool canContinue = false;
-    int failTime = 0;
+    public static int failTime = 0;
     
     void Awake()
     {
@@ -51,8 +51,8 @@ public class EndGameFailUIManager : TipsUIManager {
         daoju2 = transform.Find("image3").gameObject;
         daoju3 = transform.Find("image4").gameObject;
 
-        // failTime is an instance field starting at 0, so each new screen sees 1 here; the 2, 3
-        // and default branches need the value carried between screens.
+        // failTime is static and carries between screens within one play; GameSceneUIManager sets
+        // it back to 0 when a play starts.
         failTime++;
         // Shows one to four power-up icons centred for their count; daojuList keeps the same order
         // as the icons.
@@ -135,9 +135,9 @@ public class EndGameFailUIManager : TipsUIManager {
             int baseValue = 1;
             // The bonus scales only after the third fail: failTime 5 gives baseValue 2, so 10
             // extra moves or 60 extra seconds.
-            if (this.failTime > 3)
+            if (failTime > 3)
             {
-                baseValue = this.failTime - 3;
+                baseValue = failTime - 3;
             }
 
             // 添加步数

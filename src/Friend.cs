@@ -114,9 +114,6 @@ public class Friend
         }
     }
 
-    /// <summary>
-    /// Gold and diamond counts are not copied, so they keep their earlier values.
-    /// </summary>
     public void CopyUserScore(FriendCollection.FriendModel pFriend)
     {
         this.currentHeart = pFriend.currentHeart;
@@ -126,6 +123,8 @@ public class Friend
         this.stars = pFriend.stars;
         this.xp = pFriend.xp;
         this.achievements = pFriend.achievements;
+        this.goldCount = pFriend.goldCount;
+        this.diamondCount = pFriend.diamondCount;
     }
 
     /// <summary>

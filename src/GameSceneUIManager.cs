@@ -60,6 +60,7 @@ public class GameSceneUIManager : MonoBehaviour
 
         FadeScreenManager.CreateFadeIn(null);
 
+        EndGameFailUIManager.failTime = 0;
         Root.CreateGameMainRoot();
         MainGameUIManager.CreatMainGameUI(transform);
     }
@@ -68,6 +69,7 @@ public class GameSceneUIManager : MonoBehaviour
     {
         // Retry rebuilds the game root and main UI from scratch rather than resetting the existing
         // ones.
+        EndGameFailUIManager.failTime = 0;
         Root.CreateGameMainRoot();
         MainGameUIManager.CreatMainGameUI(transform);
     }
@@ -106,6 +108,7 @@ public class GameSceneUIManager : MonoBehaviour
                 {
                     DataCenter.Instance.CurrentProfile.CurrentHeart = 0;
                 }
+                DataCenter.Instance.CurrentProfile.SaveCurrentHeart();
             }
         }
     }

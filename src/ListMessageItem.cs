@@ -70,9 +70,8 @@ public class ListMessageItem : MonoBehaviour {
 			case FacebookManager.RequestType.SendCoin:
 				txtMessage.text = FacebookManager.SendCoinTitle;
 				break;
-			// SendDiamond shows the ask-for-diamond title.
 			case FacebookManager.RequestType.SendDiamond:
-				txtMessage.text = FacebookManager.AskForDiamondTitle;
+				txtMessage.text = FacebookManager.SendDiamondTitle;
 				break;
 		}
 	}

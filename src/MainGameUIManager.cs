@@ -438,6 +438,7 @@ public class MainGameUIManager : MonoBehaviour {
 	/// destroys this UI.
 	/// </summary>
 	public void OnOutStage() {
+		LevelInfoWrapper.Instance.StoreDaojuAndCollectItem ();
 		if (gameSuccess) {
 			GameSceneUIManager.Instance.ShowEndGameSuccessUI ();
 		} else {

@@ -42,6 +42,7 @@ public class TipsUIManagerEndOrContinue :  TipsUIManager
 			DataCenter.Instance.CurrentProfile.CurrentHeart--;
 			if (DataCenter.Instance.CurrentProfile.CurrentHeart < 0)
 				DataCenter.Instance.CurrentProfile.CurrentHeart = 0;
+			DataCenter.Instance.CurrentProfile.SaveCurrentHeart ();
 		}
 		if (Instance != null) {
 			// Cleared so the base dialog does not invoke this handler again while the scene is

@@ -89,6 +89,9 @@ public class TipsUIManagerLeaderboard : TipsUIManager
                 downTagRt.localPosition = new Vector3(friendRt.localPosition.x, downTagRt.localPosition.y, 0);
                 isSelectGlobalLeaderboard = false;
                 AudioManager.Instance.PlayTone(ToneType.ButtonClick);
+                this.currentLeaderboardType = LeaderboardType.FriendLevel;
+                ClearFriendLeaderboard();
+                LoadFriendLeaderboard(LeaderboardType.FriendLevel);
             });
         //选择global leaderboard
         this.transform.Find("global").GetComponent<Button>().onClick.AddListener(

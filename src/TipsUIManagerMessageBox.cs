@@ -69,6 +69,7 @@ public class TipsUIManagerMessageBox : TipsUIManager {
                     DealAllSendMessage(lstToDelete, () =>
                     {
                         OnCloseClick();
+                        MessageButtonUIManager.Instance.RefreshNoticeText();
                     });
                 }
             });
@@ -201,6 +202,7 @@ public class TipsUIManagerMessageBox : TipsUIManager {
             case FacebookManager.RequestType.SendDiamond:
                 DealAllSendMessage(lstToDelete, () =>
                 {
+                    MessageButtonUIManager.Instance.RefreshNoticeText();
                 });
                 break;
             case FacebookManager.RequestType.AskHeart:

@@ -59,10 +59,15 @@ public class TipsUIManagerQiandao : TipsUIManager
             int lastDay = stamp / SecondsOfDay;
             int currentDay = DataCenter.Instance.TimeStamp / SecondsOfDay;
             int differ = currentDay - lastDay;
-            // The panel shows only when the last check-in was exactly the previous day; the same
-            // day or a longer gap gives no panel.
+            // The panel shows when the last check-in was the previous day; after a longer gap the
+            // streak starts over at 0. The same day gives no panel.
             if (differ == 1)
             {
+                return true;
+            }
+            else if (differ > 1)
+            {
+                PlayerPrefs.SetInt(keyTemp2, 0);
                 return true;
             }
             else

@@ -407,16 +407,4 @@ public class BoardTests : GameTest
         Assert.Equal(stars, DataCenter.Instance.CurrentProfile.stars);
         Assert.Empty(PlayerLoop.Errors);
     }
-
-    [Theory]
-    [InlineData(1, 0, "endgamefail_nomove")]
-    [InlineData(0, 2, "endgamefail_notime")]
-    public void ALevelIsLostWhenItsMovesOrTimeRunOut(int moves, int time, string screen)
-    {
-        Play(new Board { Rows = new[] { ". . . . .", "0p1 5 0 . .", ". 0 . . ." }, Shells = 2, Moves = moves, Time = time });
-        if (moves > 0) Swap(1, 0, "up");
-        Player.Wait(3);
-        Assert.NotNull(GamePlayer.Find("Canvas/" + screen + "(Clone)/continue"));
-        Assert.Empty(PlayerLoop.Errors);
-    }
 }

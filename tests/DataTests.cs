@@ -48,19 +48,6 @@ public class DataTests : GameTest
     }
 
     [Fact]
-    public void ClaimingAnAchievementRaisesItsGrade()
-    {
-        Guest();
-        Achievements.AddAchievements(Achievements.AchievementId.BigWinner, 5);
-        Achievements.UpgradeAchievements(Achievements.AchievementId.BigWinner);
-        Achievements achievements = new Achievements();
-        Achievements.AchievementOfUser mine = achievements.UserAchievements[(int)Achievements.AchievementId.BigWinner];
-        Assert.Equal(5, mine.score);
-        Assert.Equal((Achievements.AchievementGrade)1, mine.grade);
-        Assert.NotEqual(0, achievements.AchievementCellArray[0].limit);
-    }
-
-    [Fact]
     public void PowerUpCountIsSaved()
     {
         Guest();
@@ -70,21 +57,5 @@ public class DataTests : GameTest
         items[2].count = 6;
         items[2].SaveToDatabase();
         Assert.Equal(6, DaojuManager.ReadUserDaojuCount(items.Count)[2].count);
-    }
-
-    [Fact]
-    public void FadeInRunsThroughTheFrameLoopAndRemovesItself()
-    {
-        GameObject cam = new GameObject("Main Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
-        bool done = false;
-        FadeScreenManager.CreateFadeIn(() => done = true);
-        Run(0.5f);
-        Assert.False(done);
-        Run(0.6f);
-        Assert.True(done);
-        Assert.Null(cam.GetComponent<FadeScreenManager>());
-        Assert.Empty(PlayerLoop.Errors);
     }
 }

@@ -104,6 +104,7 @@ public class PlayTests : PlayerTest
         Assert.Contains("Canvas/endgamesuccess(Clone)/xpsum/text: 140", shown);
         Assert.Equal(3, Stars.ReadStarsDictionary(me, 0)[7].star);
         Assert.Equal(8, Profile.CreateUserProfile(me).currentLevelNumber);
+        Assert.Equal(1, Achievements.ReadAllAchievement(me, out int rows)[(int)Achievements.AchievementId.ShellCollector].score);
 
         Player.Run("tap Canvas/endgamesuccess(Clone)/continue");
         shown = ShowWhenFound("MapRoot/maproot(Clone)/LayerNear/number/levelnumber(Clone)[6]");
@@ -145,15 +146,24 @@ public class PlayTests : PlayerTest
             Assert.Equal(5, me.diamondCount);
             Assert.Matches(screen == "endgamefail_nomove" ? "board: level 7, moves 5\n" : screen == "endgamefail_notime" ? "board: level 7, time 2[78] s\n" : "goals: jellyfish 1/2\n", shown);
             Assert.Contains(GameRoot.Instance.ChipsMatrixForShow.Cast<Chip>(), c => c != null && c.type == ChipType.Dynamite);
+            if (screen == "endgamefail_notime")
+            {
+                ShowWhenFound("Canvas/" + screen + "(Clone)/continue", 32); // the second fail of the play offers two
+                Assert.NotNull(GamePlayer.Find("Canvas/" + screen + "(Clone)/image2"));
+            }
         }
         else
         {
             Assert.Contains("Canvas/tips_endgame(Clone)/heart/text: 2", shown);
+            Assert.Equal(2, Profile.CreateUserProfile(me.userid).CurrentHeart);
             Player.Run("tap Canvas/tips_endgame(Clone)/retry");
             ShowWhenFound("Canvas/tips_startgame(Clone)/play");
             Player.Wait(0.1f);
             Assert.Contains("board: level 7, moves 1", Play());
             Assert.Equal(2, me.CurrentHeart);
+            Player.Run("swipe 1 0 up");
+            ShowWhenFound("Canvas/" + screen + "(Clone)/continue", 6);
+            Assert.Null(GamePlayer.Find("Canvas/" + screen + "(Clone)/image2")); // a new play: its first fail
         }
         Assert.Empty(PlayerLoop.Errors);
     }

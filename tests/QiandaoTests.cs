@@ -62,7 +62,7 @@ public class QiandaoTests : LevelMapTest
         Assert.Equal(3, Achievements.ReadAllAchievement("1", out int rows)[(int)Achievements.AchievementId.SignInEveryDay].score);
         Assert.Equal("day3, 2 done", Today(1, 9));
         Assert.Null(Today(0, 3)); // signed in today already
-        Assert.Null(Today(2, 3)); // a day missed: the code shows no sign-in then
+        Assert.Equal("day1, 0 done", Today(2, 3)); // a day missed: the streak starts over
     }
 
     [Fact]

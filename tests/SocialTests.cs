@@ -229,6 +229,7 @@ public class SocialTests : PlayerTest
     [Fact]
     public void WhoMayBeHelpedOrAskedFollowsHeartsCoinsAndPendingRequests()
     {
+        Store("7103", "Cat", 4, 4, "\"goldCount\":6000");
         Store("7104", "Dov", 2, 4);
         Store("7105", "Eli", 0, 3);
         PlayerPrefs.SetString("7104" + Friend.SendHeartKey, "950_7104");
@@ -237,7 +238,6 @@ public class SocialTests : PlayerTest
         PlayerPrefs.SetString("7103" + Friend.AskHeartKey, "948_7103");
         ToLevelMap(FourFriends);
         Assert.False(PlayerPrefs.HasKey("7105" + Friend.SendHeartKey));
-        DataCenter.Instance.FriendDictionary["7103"].goldCount = 5000;
 
         Tap(Canvas + "setting/button");
         Assert.Equal(new[] { "Bob", "Eli" }, Names(Tap(Canvas + "setting/setting_panel/button4"), "listhelpitem"));
@@ -267,24 +267,6 @@ public class SocialTests : PlayerTest
         Assert.Equal(new[] { "902_1" }, Received());
         Assert.Equal(new[] { "7102:1" }, Sent());
         Assert.Equal(4, profile.CurrentHeart);
-        Assert.Empty(PlayerLoop.Errors);
-    }
-
-    // Friends (the player among them) rank by the chosen score, highest first; so do the global pages.
-    [Fact]
-    public void RankingsGoFromTheHighestScoreDown()
-    {
-        SignIn();
-        const string board = "Canvas/tips_leaderboard(Clone)/";
-        const string row = "listleaderboarditem";
-        Tap("Canvas/stageselector/friends/leaderboard");
-        Assert.Equal(new[] { "Cat", "Bob", "Ann" }, Names(Tap(board + "lefttag/star"), row));
-        Assert.Equal(new[] { "Cat", "Bob", "Ann" }, Names(Tap(board + "lefttag/xp"), row));
-        Assert.Equal(new[] { "Bob", "Cat", "Ann" }, Names(Tap(board + "lefttag/achievement"), row));
-        Tap(board + "global", 2);
-        Assert.Equal(new[] { "Cat", "Bob" }, Names(Tap(board + "lefttag/star", 2), row).Take(2));
-        Assert.Equal(new[] { "Cat", "Bob" }, Names(Tap(board + "lefttag/xp", 2), row).Take(2));
-        Tap(board + "close");
         Assert.Empty(PlayerLoop.Errors);
     }
 }

@@ -97,9 +97,7 @@ public class StartTests : PlayerTest
         Assert.Contains("Canvas/levelscene/diamond/number: 20", shown);
         Assert.True(File.Exists(Path.Combine(DataDir, "stage_0.db")));
         Assert.Equal(1, PlayerPrefs.GetInt("StagesVersion/stage_0"));
-        // The level map opens dialogs of its own at start (the daily sign-in or the fish guide, and the
-        // preloaded ones) whose views other jobs write; until they are all there, those are the only faults.
-        Assert.All(PlayerLoop.Errors, e => Assert.Contains("at LevelSceneUIManager.", e.StackTrace));
+        Assert.Empty(PlayerLoop.Errors);
     }
 
     [Fact]

@@ -11,21 +11,23 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; private set; }
-        public static float time { get; private set; }
+        public static float time { get { return (float)now; } }
+        /// <summary>The time in double, so a long run of float steps does not fall behind.</summary>
+        internal static double now;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
 
         internal static void Advance(float dt)
         {
             deltaTime = dt * timeScale;
-            time += deltaTime;
+            now += deltaTime;
             frameCount++;
         }
 
         internal static void Reset()
         {
             deltaTime = 0f;
-            time = 0f;
+            now = 0;
             frameCount = 0;
             timeScale = 1f;
         }

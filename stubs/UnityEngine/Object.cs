@@ -41,7 +41,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t)
         {
-            if (!IsNull(obj)) PlayerLoop.ScheduleDestroy(obj, Time.time + t);
+            if (!IsNull(obj)) PlayerLoop.ScheduleDestroy(obj, Time.now + t);
         }
 
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)

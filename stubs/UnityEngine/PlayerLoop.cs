@@ -14,7 +14,7 @@ namespace UnityEngine
 {
     public static class PlayerLoop
     {
-        private class Invocation { public MonoBehaviour owner; public string method; public float due; public float repeat; }
+        private class Invocation { public MonoBehaviour owner; public string method; public double due; public float repeat; }
 
         private static readonly List<GameObject> sceneObjects = new List<GameObject>();
         private static readonly List<Behaviour> behaviours = new List<Behaviour>();
@@ -22,7 +22,7 @@ namespace UnityEngine
         private static readonly HashSet<Behaviour> enabledOnce = new HashSet<Behaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<Invocation> invokes = new List<Invocation>();
-        private static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
+        private static readonly List<KeyValuePair<Object, double>> pendingDestroy = new List<KeyValuePair<Object, double>>();
         private static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
 
         /// <summary>Exceptions thrown by game code and logged, oldest first.</summary>
@@ -188,14 +188,14 @@ namespace UnityEngine
 
         // ---- destroy ----
 
-        internal static void ScheduleDestroy(Object obj, float at)
+        internal static void ScheduleDestroy(Object obj, double at)
         {
-            pendingDestroy.Add(new KeyValuePair<Object, float>(obj, at));
+            pendingDestroy.Add(new KeyValuePair<Object, double>(obj, at));
         }
 
         private static void RunDestroys()
         {
-            var due = pendingDestroy.Where(p => p.Value <= Time.time).ToList();
+            var due = pendingDestroy.Where(p => p.Value <= Time.now).ToList();
             foreach (var p in due) pendingDestroy.Remove(p);
             foreach (var p in due) DestroyNow(p.Key);
         }
@@ -304,7 +304,7 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
         {
-            invokes.Add(new Invocation { owner = owner, method = method, due = Time.time + time, repeat = repeat });
+            invokes.Add(new Invocation { owner = owner, method = method, due = Time.now + time, repeat = repeat });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method) { invokes.RemoveAll(i => i.owner == owner && i.method == method); }
@@ -313,7 +313,7 @@ namespace UnityEngine
 
         private static void RunInvokes()
         {
-            foreach (Invocation i in invokes.Where(i => i.due <= Time.time).OrderBy(i => i.due).ToArray())
+            foreach (Invocation i in invokes.Where(i => i.due <= Time.now).OrderBy(i => i.due).ToArray())
             {
                 if (!invokes.Contains(i)) continue;
                 if (i.repeat < 0) invokes.Remove(i);
@@ -340,7 +340,7 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToArray())
             {
                 if (c.done || !coroutines.Contains(c) || c.endOfFrame != endOfFrame) continue;
-                if (c.waitUntil > Time.time) continue;
+                if (c.waitUntil > Time.now) continue;
                 if (c.waitFor is Coroutine other && !other.done) continue;
                 if (c.waitFor is AsyncOperation op && !op.isDone) continue;
                 Step(c);
@@ -351,7 +351,7 @@ namespace UnityEngine
         private static void Step(Coroutine c)
         {
             c.waitFor = null;
-            c.waitUntil = 0f;
+            c.waitUntil = 0;
             c.endOfFrame = false;
             while (c.stack.Count > 0)
             {
@@ -362,7 +362,7 @@ namespace UnityEngine
                 if (failed) { c.done = true; return; }
                 if (!more) { c.stack.Pop(); continue; }
                 object y = top.Current;
-                if (y is WaitForSeconds w) { c.waitUntil = Time.time + w.seconds; return; }
+                if (y is WaitForSeconds w) { c.waitUntil = Time.now + w.seconds; return; }
                 if (y is WaitForEndOfFrame) { c.endOfFrame = true; return; }
                 if (y is Coroutine || y is AsyncOperation) { c.waitFor = y; return; }
                 if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
@@ -423,7 +423,7 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
-        internal float waitUntil;
+        internal double waitUntil;
         internal bool endOfFrame;
         internal bool done;
     }
