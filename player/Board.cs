@@ -13,7 +13,7 @@ public sealed partial class GamePlayer
     private bool TapCell(string[] words)
     {
         if (words.Length != 3 || !int.TryParse(words[1], out int i) || !int.TryParse(words[2], out int j)) return false;
-        TapCell(i, j);
+        if (HasBoard()) TapCell(i, j);
         return true;
     }
 
@@ -34,7 +34,15 @@ public sealed partial class GamePlayer
             output.WriteLine("usage: swipe I J up|down|left|right");
             return;
         }
-        Swipe(i, j, words[3]);
+        if (HasBoard()) Swipe(i, j, words[3]);
+    }
+
+    /// <summary>True in the game scene with its board; else writes that there is none.</summary>
+    private bool HasBoard()
+    {
+        if (SceneManager.GetActiveScene().name == Utility.GameSceneName && GameRoot.Instance != null && DataCenter.Instance != null) return true;
+        output.WriteLine("no board here: tap I J and swipe work in the game scene");
+        return false;
     }
 
     public void Swipe(int i, int j, string dir)

@@ -76,6 +76,14 @@ public sealed partial class GamePlayer
             case "swipe":
                 Swipe(words);
                 break;
+            case "drag":
+                Drag(words);
+                break;
+            case "pause":
+            case "resume":
+                PlayerLoop.Pause(words[0] == "pause");
+                Step();
+                break;
             case "key":
                 if (words.Length > 1 && words[1] == "escape") Input.SimulateKeyPress(KeyCode.Escape);
                 Settle();
@@ -118,6 +126,22 @@ public sealed partial class GamePlayer
             Input.SimulatePointerDown(new Vector2(p.x, p.y));
             Input.SimulatePointerUp(new Vector2(p.x, p.y));
         }
+        Settle();
+    }
+
+    /// <summary>"drag X1 Y1 X2 Y2": a finger down at screen point (x1, y1), moved to (x2, y2), lifted, over no object.</summary>
+    private void Drag(string[] words)
+    {
+        float[] p = new float[4];
+        if (words.Length != 5 || !words.Skip(1).Select((x, k) => float.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out p[k])).All(ok => ok))
+        {
+            output.WriteLine("usage: drag X1 Y1 X2 Y2");
+            return;
+        }
+        EventSystem.SetRaycastHits();
+        Input.SimulatePointerDown(new Vector2(p[0], p[1]));
+        Input.SimulatePointerMove(new Vector2(p[2], p[3]));
+        Input.SimulatePointerUp(new Vector2(p[2], p[3]));
         Settle();
     }
 
@@ -195,7 +219,7 @@ public sealed partial class GamePlayer
     }
 
     /// <summary>The level map's entries, one a line: "map: level N: portal" (the level to play next),
-    /// "open, K stars" or "locked".</summary>
+    /// "open, K stars" or "locked"; then "camera: x X", the map camera's x.</summary>
     private static void ShowMap(TextWriter w)
     {
         MapRootManager map = MapRootManager.Instance;
@@ -210,5 +234,6 @@ public sealed partial class GamePlayer
             string state = !entry.gameObject.activeSelf ? "portal" : sr != null && sr.sprite != null && sr.sprite == map.levelUnlock ? "open, " + stars + " stars" : "locked";
             w.WriteLine("map: level " + (map.StartLevel + i) + ": " + state);
         }
+        if (MoveCamera.Instance != null) w.WriteLine("camera: x " + MoveCamera.Instance.transform.position.x.ToString("0.00", CultureInfo.InvariantCulture));
     }
 }

@@ -1,8 +1,8 @@
 // The level map's settings, fish, profile card and artwork details, as a player reaches them through GamePlayer
 // (the server stand-in runs in this process, see ServerTests): the settings panel and dialog with their switches,
 // sign-in and sign-out, addresses and the end button; the first-time guide's fish choice; the profile card; an
-// artwork's details. Then the rules they rest on: saved switches read at the next start, the chosen fish on later
-// visits, what a passed artwork no longer offers.
+// artwork's details; the map panned by a drag; the app paused and resumed. Then the rules they rest on: saved
+// switches read at the next start, the chosen fish on later visits, what a passed artwork no longer offers.
 using System;
 using System.IO;
 using Facebook.Unity;
@@ -240,6 +240,53 @@ public class MapDialogTests : PlayerTest
         Assert.DoesNotContain("tips_artworkdetails", Player.Show());
         Player.Run("tap Canvas/levelscene/profile");
         Assert.Contains(Card + "nextgoal/default: no artwork to unlock here", ShowWhen(Card + "level: 2"));
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
+    public void DragPansTheMapCameraWhichEasesBackToTheMapsEnd()
+    {
+        ToMap();
+        Assert.Contains("camera: x 0.00", Player.Show());
+        Player.Run("drag 400 300 200 300");
+        Player.Wait(5);
+        Assert.Contains("camera: x 7.95", Player.Show());
+        string end = "camera: x " + MapRootManager.Instance.cameraRange.y.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+        Player.Run("drag 1200 300 0 300");
+        Player.Wait(10);
+        Assert.Contains(end, Player.Show());
+        Player.Run("drag 1200 300 0 300");
+        Player.Wait(10);
+        Assert.Contains(end, Player.Show());
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    // What the stand-ins log (Debug.Log) while the commands run.
+    private string Logged(params string[] commands)
+    {
+        TextWriter console = Console.Error;
+        StringWriter logged = new StringWriter();
+        Console.SetError(logged);
+        try { foreach (string command in commands) Player.Run(command); }
+        finally { Console.SetError(console); }
+        return logged.ToString();
+    }
+
+    [Fact]
+    public void PauseAndResumeStopAndRestartTheMusicAndTellUmengButMusicOffStaysPaused()
+    {
+        ToMap();
+        string logged = Logged("pause", "resume");
+        Assert.Contains("[ANAMusic] pauseAll sound/music/Stage.mp3", logged);
+        Assert.Contains("[Umeng] onPause", logged);
+        Assert.Contains("[ANAMusic] resumeAll sound/music/Stage.mp3", logged);
+        Assert.Contains("[Umeng] onResume", logged);
+
+        Player.Run("tap Canvas/levelscene/setting/button");
+        Player.Run("tap " + Panel + "button1");
+        logged = Logged("pause", "resume");
+        Assert.Contains("[Umeng] onResume", logged);
+        Assert.DoesNotContain("resumeAll", logged);
         Assert.Empty(PlayerLoop.Errors);
     }
 }

@@ -131,6 +131,20 @@ public class StartTests : PlayerTest
     }
 
     [Fact]
+    public void DragOnTheStageMapStepsOneStageWhenLongerThanATenthOfTheScreen()
+    {
+        StartWith("guest");
+        Player.Run("drag 600 300 200 300");
+        Assert.Contains("Canvas/stageselector/info/level: 10-16", ShowWhen("Canvas/stageselector/info/star: 0/21", 2));
+        Player.Run("drag 200 300 600 300");
+        ShowWhen("Canvas/stageselector/info/level: 1-9", 2);
+        Player.Run("drag 600 300 500 300");
+        Player.Wait(2);
+        Assert.Contains("Canvas/stageselector/info/level: 1-9", Player.Show());
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
     public void BackKeyOpensTheQuitDialogWhoseButtonsCloseItOrQuit()
     {
         StartWith("guest");

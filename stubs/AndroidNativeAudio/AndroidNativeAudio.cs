@@ -1,9 +1,11 @@
 // Stand-in for the Android Native Audio plug-in (AndroidNativeAudio for sound effects, ANAMusic for
 // music). There is no sound device: load hands out ids counting up from 1, and the other calls only
 // keep each id's state (file, playing, position, looping, volume, play in background) in a
-// dictionary. pauseAll pauses what is playing and resumeAll plays those again.
+// dictionary. pauseAll pauses what is playing and resumeAll plays those again; both log the music with Debug.Log.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
 
 public static class AndroidNativeAudio
 {
@@ -75,25 +77,23 @@ public static class ANAMusic
 
     public static void pauseAll()
     {
-        foreach (Music m in musics.Values)
+        Music[] paused = musics.Values.Where(m => m.playing).ToArray();
+        foreach (Music m in paused)
         {
-            if (m.playing)
-            {
-                m.playing = false;
-                m.pausedByPauseAll = true;
-            }
+            m.playing = false;
+            m.pausedByPauseAll = true;
         }
+        Debug.Log("[ANAMusic] pauseAll" + string.Concat(paused.Select(m => " " + m.file)));
     }
 
     public static void resumeAll()
     {
-        foreach (Music m in musics.Values)
+        Music[] resumed = musics.Values.Where(m => m.pausedByPauseAll).ToArray();
+        foreach (Music m in resumed)
         {
-            if (m.pausedByPauseAll)
-            {
-                m.playing = true;
-                m.pausedByPauseAll = false;
-            }
+            m.playing = true;
+            m.pausedByPauseAll = false;
         }
+        Debug.Log("[ANAMusic] resumeAll" + string.Concat(resumed.Select(m => " " + m.file)));
     }
 }

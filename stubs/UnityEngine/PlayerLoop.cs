@@ -1,5 +1,5 @@
 // Stand-in for the Unity player's frame loop: the magic methods by reflection (Awake, OnEnable, Start,
-// Update, LateUpdate, OnGUI, OnDisable, OnDestroy, OnApplicationQuit), coroutines, Invoke by name,
+// Update, LateUpdate, OnGUI, OnDisable, OnDestroy, OnApplicationPause/Quit), coroutines, Invoke by name,
 // deferred Destroy, Instantiate (clone of the object tree, references inside the clone re-pointed),
 // tweens, animators and pending scene loads. Frames run on a fixed delta time given by the caller.
 // An exception in game code is logged, as Unity does, and the frame goes on; Errors keeps them.
@@ -75,6 +75,13 @@ namespace UnityEngine
             Input.EndFrame();
             RunDestroys();
             SceneManager.RunPendingLoad();
+        }
+
+        /// <summary>Sends OnApplicationPause(paused) to every live script, as the player does; a script may declare it without the bool.</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (Behaviour b in behaviours.ToArray())
+                if (!b.destroyed) { if (HasMethod(b, "OnApplicationPause", 1)) Send(b, "OnApplicationPause", paused); else Send(b, "OnApplicationPause"); }
         }
 
         internal static void Quit()
