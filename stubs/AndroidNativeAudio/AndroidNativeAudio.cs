@@ -50,6 +50,9 @@ public static class ANAMusic
 
     private static readonly Dictionary<int, Music> musics = new Dictionary<int, Music>();
 
+    /// <summary>A new world has no music loaded (PlayerLoop.Reset).</summary>
+    internal static void Reset() { musics.Clear(); }
+
     public static int load(string audioFile)
     {
         int id = musics.Count + 1;

@@ -56,6 +56,7 @@ namespace UnityEngine
             Resources.Reset();
             SceneManager.Reset();
             DG.Tweening.TweenManager.Reset();
+            ANAMusic.Reset();
         }
 
         /// <summary>Runs one frame of deltaTime seconds.</summary>
