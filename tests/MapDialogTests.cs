@@ -57,17 +57,9 @@ public class MapDialogTests : PlayerTest
         Assert.Contains(Dialog + "update/off: auto download off", Player.Show());
         Assert.Equal(0, PlayerPrefs.GetInt(LevelInfoWrapper.AutoDownloadStageKey));
 
-        TextWriter console = Console.Out;
-        StringWriter printed = new StringWriter();
-        Console.SetOut(printed);
-        try
-        {
-            Player.Run("tap " + Dialog + "rate");
-            Player.Run("tap " + Dialog + "mail");
-        }
-        finally { Console.SetOut(console); }
-        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.match3", printed.ToString());
-        Assert.Contains("OpenURL: mailto:feedback@studio.example?subject=", printed.ToString());
+        string printed = Printed("tap " + Dialog + "rate", "tap " + Dialog + "mail");
+        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.match3", printed);
+        Assert.Contains("OpenURL: mailto:feedback@studio.example?subject=", printed);
         Player.Run("tap " + Dialog + "close");
         Player.Wait(0.5f);
         Assert.DoesNotContain("tips_setting", Player.Show());
@@ -261,22 +253,23 @@ public class MapDialogTests : PlayerTest
         Assert.Empty(PlayerLoop.Errors);
     }
 
-    // What the stand-ins log (Debug.Log) while the commands run.
-    private string Logged(params string[] commands)
+    // What the stand-ins print (OpenURL) and log (Debug.Log) while the commands run.
+    private string Printed(params string[] commands)
     {
-        TextWriter console = Console.Error;
-        StringWriter logged = new StringWriter();
-        Console.SetError(logged);
+        TextWriter output = Console.Out, error = Console.Error;
+        StringWriter printed = new StringWriter();
+        Console.SetOut(printed);
+        Console.SetError(printed);
         try { foreach (string command in commands) Player.Run(command); }
-        finally { Console.SetError(console); }
-        return logged.ToString();
+        finally { Console.SetOut(output); Console.SetError(error); }
+        return printed.ToString();
     }
 
     [Fact]
     public void PauseAndResumeStopAndRestartTheMusicAndTellUmengButMusicOffStaysPaused()
     {
         ToMap();
-        string logged = Logged("pause", "resume");
+        string logged = Printed("pause", "resume");
         Assert.Contains("[ANAMusic] pauseAll sound/music/Stage.mp3", logged);
         Assert.Contains("[Umeng] onPause", logged);
         Assert.Contains("[ANAMusic] resumeAll sound/music/Stage.mp3", logged);
@@ -284,7 +277,7 @@ public class MapDialogTests : PlayerTest
 
         Player.Run("tap Canvas/levelscene/setting/button");
         Player.Run("tap " + Panel + "button1");
-        logged = Logged("pause", "resume");
+        logged = Printed("pause", "resume");
         Assert.Contains("[Umeng] onResume", logged);
         Assert.DoesNotContain("resumeAll", logged);
         Assert.Empty(PlayerLoop.Errors);
