@@ -123,8 +123,10 @@ public class FishNoticeUIManager : MonoBehaviour
         controlButtonCallback = c1;
         targetButtonCallback = c2;
         position = ps;
-        // Each click handler calls RemoveAllListeners before doing anything else. A chained Init
-        // therefore adds exactly one listener per button again.
+        // A step that ended by an outside Clear still has its listeners, so they are removed first
+        // and a chained Init adds exactly one listener per button again.
+        controlButton.onClick.RemoveAllListeners();
+        targetButton.onClick.RemoveAllListeners();
         controlButton.onClick.AddListener(OnControlButtonClick);
         targetButton.onClick.AddListener(OnTargetButtonClick);
 
@@ -858,9 +860,10 @@ public class FishNoticeUIManager : MonoBehaviour
             Destroy(firworkCanvas);
         }
 
-        // The firework sprites are set to PopUI here.
-        MainGameUIManager.Instance.FireworkGameobject.transform.Find("root/sprite").GetComponent<SpriteRenderer>().sortingLayerID = popUIId;
-        MainGameUIManager.Instance.FireworkGameobject.transform.Find("root/yinxian").GetComponent<SpriteRenderer>().sortingLayerID = popUIId;
+        // The firework sprites go to the given layer: PopUI when raised, FrontUI when Clear puts
+        // them back.
+        MainGameUIManager.Instance.FireworkGameobject.transform.Find("root/sprite").GetComponent<SpriteRenderer>().sortingLayerID = layerId;
+        MainGameUIManager.Instance.FireworkGameobject.transform.Find("root/yinxian").GetComponent<SpriteRenderer>().sortingLayerID = layerId;
     }
 
 

@@ -123,6 +123,20 @@ public class MapDialogTests : PlayerTest
     }
 
     [Fact]
+    public void SkippedFireworkLessonPutsTheFireworkBackOnItsLayer()
+    {
+        ToMap("guest", 0, p => { p.fish = 1; p.SaveFish(); p.UpdateLevelNumber(5); });
+        PlayLevel();
+        ShowWhen(Guide + "root/dialog/Text: Use the Firwork");
+        Transform firework = MainGameUIManager.Instance.FireworkGameobject.transform.Find("root");
+        Assert.Equal(SortingLayer.NameToID("PopUI"), firework.Find("sprite").GetComponent<SpriteRenderer>().sortingLayerID);
+        Player.Run("tap " + Guide + "root/control");
+        Assert.Equal(SortingLayer.NameToID("FrontUI"), firework.Find("sprite").GetComponent<SpriteRenderer>().sortingLayerID);
+        Assert.Equal(SortingLayer.NameToID("FrontUI"), firework.Find("yinxian").GetComponent<SpriteRenderer>().sortingLayerID);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
     public void SavedSwitchesAreObeyedAtTheNextStart()
     {
         PlayerPrefs.SetInt("music", 0);
