@@ -197,8 +197,10 @@ public class SimpleAi : MonoBehaviour
 
 	public void ToLevelPortal(Vector3 cp, System.Action callback)
 	{
-		// Also kills the target tween here, before centerPosition changes.
+		// Also kills the target tween here, before centerPosition changes, and the pending return to
+		// WaitForCommand of a stand-still, which would stop the swim to the portal.
 		targetObject.transform.DOKill(false);
+		CancelInvoke("DoWaitForCommand");
 		centerPosition = cp;
 		actionType = FishActionType.ToLevelPortal;
 		DoSwimTo(cp, callback);

@@ -198,6 +198,23 @@ public class MapDialogTests : PlayerTest
     }
 
     [Fact]
+    public void FishStandingStillWhenPlayIsTappedSwimsOnToThePortal()
+    {
+        ToMap("guest", 0, p => { p.fish = 1; p.SaveFish(); });
+        SimpleAi fish = GamePlayer.Find("fish(Clone)").GetComponent<SimpleAi>();
+        Player.Run("tap Canvas/levelscene/play");
+        ShowWhen("Canvas/tips_startgame(Clone)/close: [button]");
+        Player.Wait(0.5f);
+        Player.Run("tap Canvas/tips_startgame(Clone)/close"); // the fish swims about, then stands still a while
+        for (int i = 0; i < 300 && !fish.IsInvoking("DoWaitForCommand"); i++) Player.Wait(0.1f);
+        Player.Run("tap Canvas/levelscene/play");
+        Player.Wait(6);
+        Assert.Equal(SimpleAi.FishActionType.ToLevelPortal, fish.ActionType);
+        ShowWhen("Canvas/tips_startgame(Clone)/play: [button]");
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
     public void ProfileCardShowsLevelStarsXpAchievementsAndTheNextArtwork()
     {
         ToMap("guest", 0, p =>
