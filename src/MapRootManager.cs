@@ -327,12 +327,12 @@ public class MapRootManager : MonoBehaviour
 			Transform tempArtwork = artworkRootTransform.GetChild (i);
 			tempStageArtworkArray [i] = tempArtwork.transform.Find ("root").gameObject;
 			// The artwork tied to the level now open is animated. Earlier artworks get their full
-			// colour.
+			// colour; later ones stay as they are, still locked.
 			if (artworkInfoList [i].unlock_level == unlockLevelNumber) {
 				Animator tempAniamtor= tempArtwork.gameObject.AddComponent<Animator>();
 				tempAniamtor.runtimeAnimatorController = artworkAnimator;
 
-			} else {
+			} else if (artworkInfoList [i].unlock_level < unlockLevelNumber) {
 				tempArtwork.Find ("root/artwork").GetComponent<Image> ().color = Color.white;
 
 				// After a win, the artwork whose level was just cleared plays the unlock particle.
@@ -399,8 +399,9 @@ public class MapRootManager : MonoBehaviour
 			} else {
 				BoxManager bm = Instantiate (boxInScene) as BoxManager;
 				bm.transform.SetParent (artworkRootTransform, false);
-				// The box is placed at the entry after its unlock level, at a fixed height of -3.
-				Vector3 tempPosition = levelRoot.GetChild (di.unlockLevel - startLevel + 1).position;
+				// The box is placed at the entry after its unlock level (at the stage's last entry when
+				// the unlock level is the last), at a fixed height of -3.
+				Vector3 tempPosition = levelRoot.GetChild (System.Math.Min (di.unlockLevel - startLevel + 1, levelRoot.childCount - 1)).position;
 				bm.transform.position = new Vector3 (tempPosition.x, -3, 0);
 
 				bm.AsignValue (ud, di, di.daojuSprite);

@@ -267,6 +267,20 @@ public class MapDialogTests : PlayerTest
     }
 
     [Fact]
+    public void GiftOfTheStagesLastLevelStandsByItsLastEntry()
+    {
+        ToMap("guest", 0, p =>
+        {
+            p.UpdateLevelNumber(10);
+            LevelInfoWrapper.Instance.InitDaojuInfoList();
+            LevelInfoWrapper.Instance.DaojuInfoList[0].unlockLevel = 9;
+        });
+        float last = GamePlayer.Find("MapRoot/maproot(Clone)/LayerNear/level/9").transform.position.x;
+        Assert.Equal(last, GamePlayer.Find(Artwork + "box(Clone)[0]").transform.position.x);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
     public void DragPansTheMapCameraWhichEasesBackToTheMapsEnd()
     {
         ToMap();
