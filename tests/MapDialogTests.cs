@@ -1,8 +1,10 @@
 // The level map's settings, fish, profile card and artwork details, as a player reaches them through GamePlayer
 // (the server stand-in runs in this process, see ServerTests): the settings panel and dialog with their switches,
 // sign-in and sign-out, addresses and the end button; the first-time guide's fish choice; the profile card; an
-// artwork's details; the map panned by a drag; the app paused and resumed. Then the rules they rest on: saved
-// switches read at the next start, the chosen fish on later visits, what a passed artwork no longer offers.
+// artwork's details; the map panned by a drag; the app paused and resumed; the firework lesson's skip; the fish
+// called to the portal while it stands still. Then the rules they rest on: saved switches read at the next start,
+// the chosen fish on later visits, what a passed artwork no longer offers, the gift box of a stage's last level,
+// a progress bar's value set before the bar starts.
 using System;
 using System.IO;
 using Facebook.Unity;
@@ -326,5 +328,16 @@ public class MapDialogTests : PlayerTest
         Assert.Contains("[Umeng] onResume", logged);
         Assert.DoesNotContain("resumeAll", logged);
         Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
+    public void ValueSetBeforeTheProgressBarStartsIsKept()
+    {
+        GameObject bar = new GameObject("bar");
+        UnityEngine.UI.Image fill = bar.AddComponent<UnityEngine.UI.Image>();
+        bar.AddComponent<ProgressBar.ProgressRadialBehaviour>().ProgressSpeed = 1;
+        ProgressBar.ProgressRadialBehaviour.Instance.Value = 40; // as another script's Awake
+        Run(1);
+        Assert.Equal(0.4f, fill.fillAmount, 3);
     }
 }

@@ -57,8 +57,9 @@ namespace ProgressBar{
 
 		void Start(){
 			m_Fill = GetComponent<Image> ();
-			m_Value = 0;
-			SetFillerSize (m_Value);
+			// The bar is drawn from empty; a value set before Start (say in another script's Awake)
+			// stays the target.
+			SetFillerSize (TransitoryValue);
 		}
 		void Update(){
 
