@@ -22,7 +22,11 @@ public class ArtworkDialogUIManager : MonoBehaviour
 
 	void OnDestroy()
 	{
-		Instance = null;
+		// A newer dialog may have taken Instance meanwhile; it stays tracked.
+		if (Instance == this)
+		{
+			Instance = null;
+		}
 	}
 
 

@@ -37,15 +37,18 @@ public class FadeScreenManager : MonoBehaviour
     public System.Action doneCallback;
     private bool isDone;
     private float lerpTime;
+    private int lerpFrame = -1;
     void OnGUI()
     {
         // lerpTime is not scaled, so every fade takes one second; Lerp clamps once lerpTime passes
-        // 1.
-        lerpTime += Time.deltaTime;
+        // 1. OnGUI can run several times per frame, so the time is added once a frame.
+        if (lerpFrame != Time.frameCount)
+        {
+            lerpFrame = Time.frameCount;
+            lerpTime += Time.deltaTime;
+        }
         tempAlpha = Mathf.Lerp(startAlpha, endAlpha, lerpTime);
 
-        // OnGUI can run several times per frame, and each call adds Time.deltaTime, so the fade
-        // can finish faster than one second.
         GUIDrawRect(new Rect(0, 0, Screen.width, Screen.height), new Color(0, 0, 0, tempAlpha));
 
 

@@ -82,8 +82,8 @@ public class FishHome : MonoBehaviour {
             if (friend.currentLevelNumber >= MapRootManager.Instance.StartLevel && friend.currentLevelNumber <= MapRootManager.Instance.EndLevel && friend.userid != profile.userid) {
                 Vector3 position = MapRootManager.Instance.GetLevelPortalPosition(friend.currentLevelNumber);
                 // Friend indexes start at 1 and count only the placed fish; 0 is the player's.
-                SimpleAi ai = CreateFish(friend.userid, position, friend.fish, fishIndex++, friend.picture);
-                fishList.Add(ai);
+                // CreateFish adds the fish to fishList.
+                CreateFish(friend.userid, position, friend.fish, fishIndex++, friend.picture);
             }
         }
     }

@@ -152,6 +152,7 @@ public class StageItemUIManager : MonoBehaviour
 			focused = true;
 		}
 		stageItem = si;
+		stageNumber = si.stageNumber;
 		si.setCommingSoon = ShowCommingSoon;
 		if (si.isCommingSoon)
 		{

@@ -1,10 +1,7 @@
 using UnityEngine;
 
 public class StageSceneUIManager : MonoBehaviour {
-    /// <summary>
-    /// Unity only calls OnDestroy, so this method name is not invoked by the engine.
-    /// </summary>
-    void  OnDestro()
+    void  OnDestroy()
     {
         Utility.ReleaseUI(transform);
     }
