@@ -139,8 +139,13 @@ public class TipsUIManagerQiandao : TipsUIManager
         // The reward amount is read from the prefab's "count" label, which must hold a plain
         // integer.
         int rewardCoin = int.Parse(todayRewardTransfrom.Find("count").GetComponent<Text>().text);
-        // Coins are saved at once, before any fly animation runs.
+        // Coins are saved at once, before any fly animation runs, and the stamp and streak with
+        // them, so a quit before the animation ends can't give the day's reward twice.
         DataCenter.Instance.CurrentProfile.SaveCoinCount(rewardCoin + DataCenter.Instance.CurrentProfile.goldCount);
+        string keyTemp1 = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastStampTime;
+        string keyTemp2 = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastContinueDay;
+        PlayerPrefs.SetInt(keyTemp1, DataCenter.Instance.TimeStamp);
+        PlayerPrefs.SetInt(keyTemp2, PlayerPrefs.GetInt(keyTemp2) + 1);
 
         // One flying coin plus one per full 1000; a reward of 2500 flies 3 coins.
         int flyCoinCount = 1 + rewardCoin / 1000;
@@ -151,7 +156,7 @@ public class TipsUIManagerQiandao : TipsUIManager
             this.Invoke("CoinFly", i * 0.2f);
         }
 
-        // Fires 2 s after the last coin's launch slot, so the stamp waits for the coin animation.
+        // Fires 2 s after the last coin's launch slot, so the done mark waits for the coin animation.
         this.Invoke("GetRewardOver", 2f + flyCoinCount * 0.2f);
     }
 
@@ -166,13 +171,6 @@ public class TipsUIManagerQiandao : TipsUIManager
             transform.Find("collect").gameObject.SetActive(true);
             canClose = true;
         });
-
-        string keyTemp1 = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastStampTime;
-        string keyTemp2 = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastContinueDay;
-
-        // The stamp and streak are written only here, after the reward is shown.
-        PlayerPrefs.SetInt(keyTemp1, DataCenter.Instance.TimeStamp);
-        PlayerPrefs.SetInt(keyTemp2, PlayerPrefs.GetInt(keyTemp2) + 1);
     }
 
     private void CoinFly()

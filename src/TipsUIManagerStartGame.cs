@@ -59,8 +59,8 @@ public class TipsUIManagerStartGame : TipsUIManager
 			titleText.text = "time";
 			timeText.gameObject.SetActive(true);
 			moveText.gameObject.SetActive(false);
-			// Seconds are not zero-padded: 125 shows "2:5".
-			timeText.text = (tlevel.timeLimit/60) + ":" + (tlevel.timeLimit%60);
+			// Seconds are zero-padded: 125 shows "2:05".
+			timeText.text = (tlevel.timeLimit/60) + ":" + (tlevel.timeLimit%60).ToString("00");
 		}else{
 			titleText.text = "move";
 			timeText.gameObject.SetActive(false);
