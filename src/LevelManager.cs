@@ -121,6 +121,9 @@ public class Level
                 this.trashChipsLevel = trashLevel == Utility.DATANULL ? 0 : trashLevel;
                 this.levelReward = optionRs.GetInt32(optionRs.GetOrdinal("levelReward"));
                 this.xpReward = optionRs.GetInt32(optionRs.GetOrdinal("xpReward"));
+                this.levelgoalrequired_shell = optionRs.GetInt32(optionRs.GetOrdinal("levelgoalrequired_shell"));
+                this.levelgoalrequired_diamond = optionRs.GetInt32(optionRs.GetOrdinal("levelgoalrequired_diamond"));
+                this.levelgoalrequired_haixing = optionRs.GetInt32(optionRs.GetOrdinal("levelgoalrequired_haixing"));
             }
         }
 

@@ -192,6 +192,10 @@ public class ServerTests : GameTest
             Level level = stages.GetCompleteLevelInfo(n);
             Assert.True(level.movesLimit > 0 || level.timeLimit > 0);
             Assert.NotEmpty(level.chipSets);
+            // A level read whole (one outside the preloaded range) has the same goals.
+            Level whole = new Level(DataCenter.Instance.StageDbAccess, n);
+            Assert.Equal((level.levelgoalrequired_shell, level.levelgoalrequired_diamond, level.levelgoalrequired_haixing),
+                (whole.levelgoalrequired_shell, whole.levelgoalrequired_diamond, whole.levelgoalrequired_haixing));
         }
         Assert.NotNull(stages.mapRootGameObject.transform.Find("LayerNear/level"));
     }
