@@ -323,8 +323,8 @@ public class Profile
 
     public static void UpdateOrInsertUserProfile(ProfileModel pm)
     {
-        // The update only applies when the stored level is lower than the incoming one, so an
-        // older or equal snapshot never overwrites progress.
+        // The update applies when the stored level is at most the incoming one, so a newer copy at
+        // the same level (more xp) replaces it, and an older snapshot never overwrites progress.
         int effect = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { 
             "max_heart","current_heart","gold","diamond",
             "level","xp","stars","achievements",
@@ -332,9 +332,9 @@ public class Profile
             pm.maxHeart+"",pm.currentHeart+"",pm.goldCount+"",pm.diamondCount+"",
             pm.currentLevelNumber+"",pm.xp+"",pm.stars+"",pm.achievements+"",
             pm.name,pm.picurl,  pm.fish + ""},  
-            "userid" + "=" +ToSqlValue(pm.userid)+" and "+"level"+"<"+pm.currentLevelNumber);
-        // No row changed means either no row exists or the stored level is already at least as
-        // high; in the second case the insert may collide with the existing row.
+            "userid" + "=" +ToSqlValue(pm.userid)+" and "+"level"+"<="+pm.currentLevelNumber);
+        // No row changed means either no row exists or the stored level is already higher; in the
+        // second case the table's ON CONFLICT IGNORE drops the insert and keeps the existing row.
         if (effect <= 0)
         {
             using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.InsertIntoSpecific("profile", new string[] { 

@@ -115,6 +115,20 @@ public class ServerTests : GameTest
     }
 
     [Fact]
+    public void MoreXpAtTheSameLevelComesDownToADeviceThatHasThatLevel()
+    {
+        string me = NewUser();
+        SignIn(me, "tablet");
+        Profile phone = SignIn(me, "phone");
+        phone.xp = 300;
+        phone.SaveXp();
+        SignIn(me, "phone"); // the same level with more xp: the server stores it
+
+        // The tablet, still at that level, takes the server's copy.
+        Assert.Equal(300, SignIn(me, "tablet").xp);
+    }
+
+    [Fact]
     public void StarsGoUpFromOneDeviceAndDownToAnother()
     {
         string me = NewUser();
