@@ -15,6 +15,8 @@ public class Stars {
         level = pLevel;
         star = pStar;
         xp = pXp;
+        // The current profile's, under which InsertToDatabase stores the row.
+        userid = DataCenter.Instance.CurrentProfile.userid;
     }
     public Stars(int pLevel, int pStar, int pXp,string puserid)
     {

@@ -48,6 +48,17 @@ public class DataTests : GameTest
     }
 
     [Fact]
+    public void StarsMadeWithoutAUserAreImprovedForTheCurrentOne()
+    {
+        Guest();
+        Stars stars = new Stars(2, 1, 10);
+        stars.InsertToDatabase();
+        stars.xp = 40;
+        stars.UpdateToDatabase();
+        Assert.Equal(40, Stars.ReadStarsDictionary("1", 2)[2].xp);
+    }
+
+    [Fact]
     public void PowerUpCountIsSaved()
     {
         Guest();
