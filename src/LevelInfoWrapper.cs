@@ -447,6 +447,16 @@ public class LevelInfoWrapper : MonoBehaviour {
 		yield return wwwAsset;
 		
 		AssetBundle stageAsset = wwwAsset.assetBundle;
+		if (stageAsset == null) {
+			// No bundle (network error or no such file): once the card's level scene is up, the
+			// network-error notice takes the player back to the stages, where the card loads again.
+			currentStage = -1;
+			while (MapRootManager.Instance == null) {
+				yield return null;
+			}
+			TipsUIManagerNetworkError.CreateNetworkErrorNotice(SceneLoader.Instance.LoadStageScene);
+			yield break;
+		}
 		if (!PlayerPrefs.HasKey(stageKey) || PlayerPrefs.GetInt(stageKey) < currentVersion) {		
 			TextAsset dbAsset = stageAsset.LoadAsset<TextAsset>("database");
 			DataCenter.Instance.StoreDatabaseFile(stageName, dbAsset.bytes);

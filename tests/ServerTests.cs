@@ -213,4 +213,24 @@ public class ServerTests : GameTest
         }
         Assert.NotNull(stages.mapRootGameObject.transform.Find("LayerNear/level"));
     }
+
+    // A stage chosen as its card does, whose bundle the server has not got: the level scene shows
+    // the network error, whose button goes back to the stages.
+    [Fact]
+    public void AStageBundleThatCannotBeHadShowsTheNetworkError()
+    {
+        GamePlayer player = new GamePlayer(TextWriter.Null);
+        player.Start();
+        player.Wait(3);
+        player.Run("tap Canvas/startgame/login/guest");
+        player.Wait(5);
+        SceneLoader.Instance.LoadLevelScene();
+        LevelInfoWrapper.Instance.LoadStage(new StageItem(2) { serverVersion = 1, currentVersion = 1 });
+        player.Wait(4);
+        Assert.Contains("Canvas/tips_networkerror(Clone)/ok: [button]", player.Show());
+        player.Run("tap Canvas/tips_networkerror(Clone)/ok");
+        player.Wait(4);
+        Assert.StartsWith("scene: StageScene", player.Show());
+        Assert.Empty(PlayerLoop.Errors);
+    }
 }
