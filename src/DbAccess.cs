@@ -16,8 +16,7 @@ public class DbAccess
 
     public DbAccess(string connectionString)
     {
-        // OpenDB logs and swallows failures, so a bad connection string leaves dbConnection
-        // unusable and the first query throws instead.
+        // OpenDB logs a failure and throws it on, so no unusable object is made.
         this.OpenDB(connectionString);
     }
 
@@ -32,7 +31,7 @@ public class DbAccess
     /// <param name="connectionString">连接字符串</param>
     public void OpenDB(string connectionString)
     {
-        // Errors here are only logged; callers get no signal that the connection failed to open.
+        // Errors here are logged, then thrown on to the caller.
         try
         {
             dbConnection = new SqliteConnection(connectionString);
@@ -43,6 +42,7 @@ public class DbAccess
         {
             string temp = e.ToString();
             UnityEngine.Debug.Log(temp);
+            throw;
         }
     }
 
@@ -231,7 +231,7 @@ public class DbAccess
     public void TransactionUpdateInto(string tableName, string cols1Name, string cols2Name, Dictionary<string, object> values)
     {
         // All pairs are applied in one transaction; any failure rolls back every pair and the
-        // exception is swallowed, so the caller cannot tell it failed.
+        // exception goes on to the caller.
         using (DbTransaction trans = dbConnection.BeginTransaction())
         using (DbCommand command = dbConnection.CreateCommand())
         {
@@ -260,6 +260,7 @@ public class DbAccess
             catch
             {
                 trans.Rollback();
+                throw;
             }
         }
     }
@@ -293,6 +294,7 @@ public class DbAccess
             catch
             {
                 trans.Rollback();
+                throw;
             }
         }
     }
@@ -325,6 +327,7 @@ public class DbAccess
             catch
             {
                 trans.Rollback();
+                throw;
             }
         }
     }
@@ -332,8 +335,7 @@ public class DbAccess
     public int TransactionInsertIntoStars(StarCollection.StarModel[] starsList)
     {
         int temp = 0;
-        // If any insert fails, everything rolls back, but temp may already be nonzero, so the
-        // returned count can overstate what was written.
+        // If any insert fails, everything rolls back and nothing is written, so the count is 0.
         using (DbTransaction trans = dbConnection.BeginTransaction())
         using (DbCommand command = dbConnection.CreateCommand())
         {
@@ -352,6 +354,7 @@ public class DbAccess
             catch
             {
                 trans.Rollback();
+                temp = 0;
             }
 
         }
