@@ -170,6 +170,9 @@ public class DataCenter : MonoBehaviour {
     }
     public void LoadStageDatabase(string stageName) {
         string filePath = Application.persistentDataPath + "/" + stageName + ".db";
+        if (stageDbAccess != null) {
+            stageDbAccess.CloseSqlConnection();
+        }
         stageDbAccess = new DbAccess("Data Source=" + filePath);
     }
     public void InitUserData(string userid) {
@@ -244,11 +247,10 @@ public class DataCenter : MonoBehaviour {
 
         Vector3 axisInWorldSpace = mainCamera.ScreenToWorldPoint(tAxis);
 
-        // Adding 0.5 before the int cast rounds to the nearest cell for points right of and above
-        // the centre, but the cast truncates toward zero, so points that map slightly below zero
-        // become 0 instead of -1.
-        int indexJ = (int)((axisInWorldSpace.x - mapCenterPoint.x) / touchFractor + centerX + 0.5f);
-        int indexI = (int)((axisInWorldSpace.y - mapCenterPoint.y) / touchFractor + centerY + 0.5f);
+        // Adding 0.5 and flooring rounds to the nearest cell, below zero too, so a touch just left of
+        // or below cell 0 gives -1, off the board.
+        int indexJ = (int)Math.Floor((axisInWorldSpace.x - mapCenterPoint.x) / touchFractor + centerX + 0.5f);
+        int indexI = (int)Math.Floor((axisInWorldSpace.y - mapCenterPoint.y) / touchFractor + centerY + 0.5f);
 
         return new Vector2Int(indexJ, indexI);
     }
