@@ -216,6 +216,10 @@ public class LevelInfoWrapper : MonoBehaviour {
 		
 		if (userDaojuList == null || userDaojuList[0].userid != DataCenter.Instance.CurrentProfile.userid) {
 			userDaojuList = DaojuManager.ReadUserDaojuCount(daojuInfoList.Count);
+			// Items made for an earlier profile show this one's counts.
+			for (int i = 0; daojuItemArray != null && i < userDaojuList.Count; i++) {
+				daojuItemArray[i].AsignValue(userDaojuList[i], daojuInfoList[i]);
+			}
 		}
 		if (daojuItemArray == null) {
 			daojuItemArray = new DaojuItem[daojuInfoList.Count];
@@ -447,6 +451,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		yield return wwwAsset;
 		
 		AssetBundle stageAsset = wwwAsset.assetBundle;
+		wwwAsset.Dispose();
 		if (stageAsset == null) {
 			// No bundle (network error or no such file): once the card's level scene is up, the
 			// network-error notice takes the player back to the stages, where the card loads again.
@@ -686,6 +691,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 				}
 				tempStageItem.isCommingSoon = true;
 			}
+			wwwAsset.Dispose();
 		}
 	}
 }
