@@ -115,6 +115,20 @@ public class ServerTests : GameTest
     }
 
     [Fact]
+    public void MoreXpAtTheSameLevelComesDownToADeviceThatHasThatLevel()
+    {
+        string me = NewUser();
+        SignIn(me, "tablet");
+        Profile phone = SignIn(me, "phone");
+        phone.xp = 300;
+        phone.SaveXp();
+        SignIn(me, "phone"); // the same level with more xp: the server stores it
+
+        // The tablet, still at that level, takes the server's copy.
+        Assert.Equal(300, SignIn(me, "tablet").xp);
+    }
+
+    [Fact]
     public void StarsGoUpFromOneDeviceAndDownToAnother()
     {
         string me = NewUser();
@@ -192,7 +206,31 @@ public class ServerTests : GameTest
             Level level = stages.GetCompleteLevelInfo(n);
             Assert.True(level.movesLimit > 0 || level.timeLimit > 0);
             Assert.NotEmpty(level.chipSets);
+            // A level read whole (one outside the preloaded range) has the same goals.
+            Level whole = new Level(DataCenter.Instance.StageDbAccess, n);
+            Assert.Equal((level.levelgoalrequired_shell, level.levelgoalrequired_diamond, level.levelgoalrequired_haixing),
+                (whole.levelgoalrequired_shell, whole.levelgoalrequired_diamond, whole.levelgoalrequired_haixing));
         }
         Assert.NotNull(stages.mapRootGameObject.transform.Find("LayerNear/level"));
+    }
+
+    // A stage chosen as its card does, whose bundle the server has not got: the level scene shows
+    // the network error, whose button goes back to the stages.
+    [Fact]
+    public void AStageBundleThatCannotBeHadShowsTheNetworkError()
+    {
+        GamePlayer player = new GamePlayer(TextWriter.Null);
+        player.Start();
+        player.Wait(3);
+        player.Run("tap Canvas/startgame/login/guest");
+        player.Wait(5);
+        SceneLoader.Instance.LoadLevelScene();
+        LevelInfoWrapper.Instance.LoadStage(new StageItem(2) { serverVersion = 1, currentVersion = 1 });
+        player.Wait(4);
+        Assert.Contains("Canvas/tips_networkerror(Clone)/ok: [button]", player.Show());
+        player.Run("tap Canvas/tips_networkerror(Clone)/ok");
+        player.Wait(4);
+        Assert.StartsWith("scene: StageScene", player.Show());
+        Assert.Empty(PlayerLoop.Errors);
     }
 }
