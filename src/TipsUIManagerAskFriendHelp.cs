@@ -18,6 +18,7 @@ public class TipsUIManagerAskFriendHelp : TipsUIManager
     private GameObject checkSprite;
     private GameObject partialSprite;
     private Transform scrollViewTransform;
+    private Vector2 scrollViewSize;
     private RectTransform tagRectTransform;
 
     public ListItemInvite itemInvitePref;
@@ -37,6 +38,7 @@ public class TipsUIManagerAskFriendHelp : TipsUIManager
 
         tagRectTransform = transform.Find("tag").GetComponent<RectTransform>();
         scrollViewTransform = transform.Find("scrollrect/list");
+        scrollViewSize = scrollViewTransform.GetComponent<RectTransform>().sizeDelta;
         selectAllBtn = transform.Find("selectall").GetComponent<Button>();
         partialSprite = transform.Find("selectall/partial").gameObject;
         checkSprite = transform.Find("selectall/check").gameObject;
@@ -231,8 +233,8 @@ public class TipsUIManagerAskFriendHelp : TipsUIManager
 
             double temp = (listTransform.childCount - 10) / 2.0;
 
-            // The height is added to the current size, so switching tabs repeatedly keeps growing
-            // the list.
+            // The height is added to the current size, which ClearListInvite has set back to the
+            // layout's own size.
             scrollListRect.sizeDelta = new Vector2(scrollListRect.sizeDelta.x, scrollListRect.sizeDelta.y + (float)Math.Ceiling(temp) * oneItemHeight);
             scrollListRect.localPosition = new Vector3(0, 0, 0);
         }
@@ -255,16 +257,19 @@ public class TipsUIManagerAskFriendHelp : TipsUIManager
     }
 
     /// <summary>
-    /// Destroy takes effect at the end of the frame, so childCount may still include the old rows
-    /// when ResizeScrollView runs right after this.
+    /// Each row is detached before Destroy, because Destroy only takes effect at the end of the
+    /// frame; until then the rows would still count as children when ResizeScrollView runs right
+    /// after this. The list gets back the layout's own size.
     /// </summary>
     public void ClearListInvite()
     {
         foreach (var li in listInvites)
         {
+            li.transform.SetParent(null);
             Destroy(li.gameObject);
         }
         listInvites.Clear();
+        scrollViewTransform.GetComponent<RectTransform>().sizeDelta = scrollViewSize;
     }
 
     public static TipsUIManagerAskFriendHelp CreateAskFriendsForHelp(bool showUIAnimation = true)

@@ -155,6 +155,22 @@ public class SocialTests : PlayerTest
         Assert.Empty(PlayerLoop.Errors);
     }
 
+    // Twelve friends on each tab: past ten rows the list grows a line for every two, from its own size each time.
+    [Fact]
+    public void TheAskListKeepsItsHeightWhenTheTabsSwitch()
+    {
+        string rows(string id) => string.Join(",", Enumerable.Range(10, 12).Select(i => "{\"id\":\"" + id + i + "\",\"name\":\"F\",\"picture\":{\"data\":{\"url\":\"\"}}}"));
+        ToLevelMap("{\"me/friends\":{\"data\":[" + rows("71") + "]},\"me/invitable_friends\":{\"data\":[" + rows("AV") + "]}}");
+        Tap(Canvas + "heart");
+        Tap(Canvas + "heart/popup/button4");
+        RectTransform list = GamePlayer.Find("Canvas/tips_askfriend(Clone)/scrollrect/list").GetComponent<RectTransform>();
+        Assert.Equal(100, list.sizeDelta.y);
+        Tap("Canvas/tips_askfriend(Clone)/allfriend");
+        Tap("Canvas/tips_askfriend(Clone)/gamefriend");
+        Assert.Equal(100, list.sizeDelta.y);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
     [Fact]
     public void HelpingSendsHeartsAndCoinsToFriendsWhoNeedThem()
     {
