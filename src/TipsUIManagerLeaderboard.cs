@@ -33,6 +33,12 @@ public class TipsUIManagerLeaderboard : TipsUIManager
 
     LeaderboardType currentLeaderboardType;
 
+    /// <summary>
+    /// Counts the clears of the global list, so a global page that answers after a later clear is
+    /// dropped.
+    /// </summary>
+    int globalClearCount;
+
     List<ListLeaderboarItem> friendLeaderboardList = new List<ListLeaderboarItem>();
     List<ListTopPlayerItem> topplayerList = new List<ListTopPlayerItem>();
     public ListLeaderboarItem leaderboardItem;
@@ -87,6 +93,7 @@ public class TipsUIManagerLeaderboard : TipsUIManager
             {
                 ClearGlobalLeaderboard();
                 downTagRt.localPosition = new Vector3(friendRt.localPosition.x, downTagRt.localPosition.y, 0);
+                leftTagRt.localPosition = levelRt.localPosition;
                 isSelectGlobalLeaderboard = false;
                 AudioManager.Instance.PlayTone(ToneType.ButtonClick);
                 this.currentLeaderboardType = LeaderboardType.FriendLevel;
@@ -101,6 +108,7 @@ public class TipsUIManagerLeaderboard : TipsUIManager
                 // cache check starts at 0 and the global tab always opens on the level ranking.
                 ClearFriendLeaderboard();
                 downTagRt.localPosition = new Vector3(globalRt.localPosition.x, downTagRt.localPosition.y, 0);
+                leftTagRt.localPosition = levelRt.localPosition;
                 isSelectGlobalLeaderboard = true;
                 AudioManager.Instance.PlayTone(ToneType.ButtonClick);
                 this.currentLeaderboardType = LeaderboardType.GlobalLevel;
@@ -348,6 +356,7 @@ public class TipsUIManagerLeaderboard : TipsUIManager
     /// </summary>
     void ClearGlobalLeaderboard()
     {
+        globalClearCount++;
         ClearTopPlayer();
         List<GameObject> templist = new List<GameObject>();
 
@@ -381,6 +390,7 @@ public class TipsUIManagerLeaderboard : TipsUIManager
     /// </summary>
     IEnumerator LoadGlobalLeaderboard(LeaderboardType type)
     {
+        int clearCount = globalClearCount;
         List<ListLeaderboarItem> tempItemList = GlobalLeaderboardLevelList;
         bool loadFromMem = false;
 
@@ -454,9 +464,10 @@ public class TipsUIManagerLeaderboard : TipsUIManager
 
             yield return www;
 
-            // On a network error or a false status nothing is added, so the cache count is
-            // unchanged and the next request asks for the same range again.
-            if (string.IsNullOrEmpty(www.error))
+            // On a network error, a false status or a clear of the list since the request nothing is
+            // added, so the cache count is unchanged and the next request asks for the same range
+            // again.
+            if (string.IsNullOrEmpty(www.error) && clearCount == globalClearCount)
             {
                 GlobalPlayerCollection gc = JsonUtility.FromJson<GlobalPlayerCollection>(www.text);
                 if (gc.status)

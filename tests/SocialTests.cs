@@ -239,6 +239,36 @@ public class SocialTests : PlayerTest
         Assert.Empty(PlayerLoop.Errors);
     }
 
+    // Taps within one frame, so each comes before the server answers the one before it.
+    private static void TapAtOnce(params string[] paths)
+    {
+        foreach (string path in paths) GamePlayer.Find(path).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+    }
+
+    // The global tab twice, then a ranking and the friend tab, each before the answer: a list shows one
+    // page of its own, and the ranking's marker is back on the level at each tab.
+    [Fact]
+    public void ALeaderboardTabShowsOnlyItsOwnListAndMarker()
+    {
+        Store("7199", "Top", 5, 5, "\"currentLevelNumber\":999999999");
+        SignIn();
+        const string board = "Canvas/tips_leaderboard(Clone)/";
+        Tap("Canvas/stageselector/friends/leaderboard");
+        Transform marker = GamePlayer.Find(board + "lefttag/tag").transform;
+        Vector3 level = GamePlayer.Find(board + "lefttag/level").transform.localPosition;
+        Tap(board + "lefttag/star");
+        TapAtOnce(board + "global", board + "global");
+        Player.Wait(1);
+        Assert.Single(Names(Player.Show(), "listleaderboarditem"), name => name == "Top");
+        Assert.Equal(level, marker.localPosition);
+
+        TapAtOnce(board + "lefttag/star", board + "friend");
+        Player.Wait(1);
+        Assert.Equal(new[] { "Bob", "Cat", "Ann" }, Names(Player.Show(), "listleaderboarditem"));
+        Assert.Equal(level, marker.localPosition);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
     // A heart goes to a friend short of hearts with no heart of ours pending, coins to a friend under 5000
     // coins, an ask to a friend with no ask of ours pending. A request id kept for a friend is pending while
     // the graph still answers it; one that no longer answers is forgotten at sign-in.
