@@ -27,9 +27,11 @@ public class ListTopPlayerItem : MonoBehaviour {
 		WWW www = new WWW (url);
 		yield return www;
 		// The sprite is set only when the download succeeded; on failure the image stays as it
-		// was.
-		if (string.IsNullOrEmpty (www.error) == true && www.texture != null) {
-			imgPic.sprite = Sprite.Create (www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f)); 
+		// was. The texture is read once, as each read makes a new one.
+		Texture2D texture = string.IsNullOrEmpty (www.error) == true ? www.texture : null;
+		www.Dispose ();
+		if (texture != null) {
+			imgPic.sprite = Sprite.Create (texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)); 
 		}
 	}
 
