@@ -535,10 +535,13 @@ public class TipsUIManagerLeaderboard : TipsUIManager
        
             WWW www = new WWW(url);
             yield return www;
-            if (string.IsNullOrEmpty(www.error) && www.texture!=null)
+            // The texture is read once, as each read makes a new one.
+            Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
+            www.Dispose();
+            if (texture != null)
             {
-                tempList[index].imgPic.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
-                 tempList[index].texture = www.texture;
+                tempList[index].imgPic.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                 tempList[index].texture = texture;
             }
       
        
