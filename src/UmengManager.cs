@@ -7,10 +7,9 @@ using UnityEngine;
 public class UmengManager : MonoBehaviour
 {
     /// <summary>
-    /// Starts true because Start has already resumed the session, so the first focus change reports
-    /// a pause.
+    /// The pause state that the engine last reported.
     /// </summary>
-    bool isPause = true;
+    bool isPause;
 
     // Use this for initialization
     void Start ()
@@ -22,16 +21,13 @@ public class UmengManager : MonoBehaviour
         Umeng.Analytics.onResume(Umeng.Analytics.AppKey, Umeng.Analytics.ChannelId);
     }
 
-    void OnApplicationPause()
+    void OnApplicationPause(bool pauseStatus)
     {
+        isPause = pauseStatus;
         if (isPause)
             Umeng.Analytics.onPause();
         else
             Umeng.Analytics.onResume(Umeng.Analytics.AppKey, Umeng.Analytics.ChannelId);
-
-        // Relies on pause and resume callbacks strictly alternating; the method does not read the
-        // actual pause state.
-        isPause = !isPause;
     }
 
     void OnApplicationQuit()

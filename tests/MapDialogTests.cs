@@ -269,6 +269,7 @@ public class MapDialogTests : PlayerTest
     public void PauseAndResumeStopAndRestartTheMusicAndTellUmengButMusicOffStaysPaused()
     {
         ToMap();
+        Assert.DoesNotContain("onPause", Printed("resume")); // as the engine tells a script at launch
         string logged = Printed("pause", "resume");
         Assert.Contains("[ANAMusic] pauseAll sound/music/Stage.mp3", logged);
         Assert.Contains("[Umeng] onPause", logged);
