@@ -11,9 +11,21 @@ public class UmengManager : MonoBehaviour
     /// </summary>
     bool isPause;
 
+    /// <summary>
+    /// The instance kept across scene loads; a reloaded start scene brings another, which removes
+    /// itself.
+    /// </summary>
+    static UmengManager instance;
+
     // Use this for initialization
     void Start ()
     {
+        if (instance != null)
+        {
+            Destroy(this);
+            return;
+        }
+        instance = this;
         // Kept across scene loads so one instance keeps pausing and resuming the session for the
         // whole app.
         DontDestroyOnLoad(transform.gameObject);
