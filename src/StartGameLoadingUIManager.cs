@@ -451,8 +451,8 @@ public class StartGameLoadingUIManager : MonoBehaviour {
 
 		FriendCollection fc = JsonUtility.FromJson<FriendCollection> (wwwFriend.text);
 		int belowFriendCount = 0;
-		// A null or failed reply makes fc null and this access throws.
-		for (int i = 0; fc.data != null && i < fc.data.Length; i++) {
+		// A failed or empty reply makes fc null: no friend is counted.
+		for (int i = 0; fc != null && fc.data != null && i < fc.data.Length; i++) {
 			FriendCollection.FriendModel tempFriend = fc.data [i];
 			if (friendDictionary.ContainsKey (tempFriend.userid)) {
 				friendDictionary [tempFriend.userid].CopyUserScore (tempFriend);

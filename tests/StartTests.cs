@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using Facebook.Unity;
 using UnityEngine;
@@ -54,6 +55,19 @@ public class StartTests : PlayerTest
         Assert.Equal(1, me.currentLevelNumber);
         Assert.Equal(2000, me.goldCount);
         Assert.Contains("\"userid\":\"100\"", Post("getusersscore.php", "{\"data\":[\"100\"]}"));
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    // The friends' scores fail to load (the server has no such page): the start goes on without them.
+    [Fact]
+    public void FacebookStartGoesOnWhenTheFriendsScoresFailToLoad()
+    {
+        Environment.SetEnvironmentVariable("FB_USER_ID", "101");
+        FieldInfo scores = typeof(ServerWrapper).GetField("url_get_users_score", BindingFlags.NonPublic | BindingFlags.Static);
+        string url = (string)scores.GetValue(null);
+        scores.SetValue(null, url + ".missing");
+        try { Assert.StartsWith("scene: StageScene", StartWith("facebook")); }
+        finally { scores.SetValue(null, url); }
         Assert.Empty(PlayerLoop.Errors);
     }
 
