@@ -101,13 +101,12 @@ public class StartGameLoadingUIManager : MonoBehaviour {
     {
 		AudioManager.Instance.PlayTone(ToneType.ButtonClick);
 
-        // All guests share the same id; the key is written only on the first guest login and
-        // currentUserId is set only then.
+        // All guests share the same id; the key is written only on the first guest login.
         int tempGuestId = GusetId;
 		if (!PlayerPrefs.HasKey (GuestLoginId)) {
 			PlayerPrefs.SetInt (GuestLoginId, tempGuestId);
-			currentUserId = tempGuestId + "";
 		}
+		currentUserId = tempGuestId + "";
 
         ShowLoading();
         StartCoroutine(NonFacebookLogin());
