@@ -346,8 +346,8 @@ public class StartGameLoadingUIManager : MonoBehaviour {
             else
             {
                 // Server time unavailable: the device clock in seconds since the epoch is used,
-                // computed from local rather than UTC time.
-                DataCenter.Instance.TimeStamp = Convert.ToInt32((DateTime.Now - TimeZeroPoint).TotalSeconds);
+                // computed from UTC time.
+                DataCenter.Instance.TimeStamp = Convert.ToInt32((DateTime.UtcNow - TimeZeroPoint).TotalSeconds);
             }
 
             if (DataCenter.Instance.NeedReDownloadPicture(id, picURL))
@@ -425,7 +425,7 @@ public class StartGameLoadingUIManager : MonoBehaviour {
         }
         else
         {
-            DataCenter.Instance.TimeStamp = Convert.ToInt32((DateTime.Now - TimeZeroPoint).TotalSeconds);
+            DataCenter.Instance.TimeStamp = Convert.ToInt32((DateTime.UtcNow - TimeZeroPoint).TotalSeconds);
         }
 
         UIHide();
