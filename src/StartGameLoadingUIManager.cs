@@ -205,7 +205,8 @@ public class StartGameLoadingUIManager : MonoBehaviour {
             ProfileModel pmRecieve = JsonUtility.FromJson<ProfileModel>(www.text);
 
             // No usable status: a brand-new user (no local profile) is seeded with starting
-            // values; an existing local profile is left unchanged.
+            // values; an existing local profile is left unchanged. Either way the level sent is
+            // used for the friend comparison.
             if (pmRecieve == null || pmRecieve.status == ProfileModel.StatusType.None)
             {
                 if (tempProfile == null)
@@ -221,7 +222,7 @@ public class StartGameLoadingUIManager : MonoBehaviour {
 
                     Profile.UpdateOrInsertUserProfile(pmSend);
                 }
-
+                currentLevel = pmSend.currentLevelNumber;
             }
             else if (pmRecieve.status == ProfileModel.StatusType.UpdateClient)
             {
