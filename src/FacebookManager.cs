@@ -178,17 +178,17 @@ public class FacebookManager : MonoBehaviour
 
     /// <summary>
     /// The callback runs whatever the result, including cancellation or error; the first-login flag
-    /// is only set when a callback was supplied.
+    /// is only set when a callback was supplied, before it runs, so that it can read the flag.
     /// </summary>
     private void LoginCallback(ILoginResult result)
     {
         if (loginResultCallback != null)
         {
-            loginResultCallback();
             if (!PlayerPrefs.HasKey(fbFirstLoginKey))
             {
                 isFBFirstLogin = true;
             }
+            loginResultCallback();
         }
     }
 
