@@ -178,13 +178,14 @@ public class FacebookManager : MonoBehaviour
 
     /// <summary>
     /// The callback runs whatever the result, including cancellation or error; the first-login flag
-    /// is only set when a callback was supplied, before it runs, so that it can read the flag.
+    /// is only set when a callback was supplied and the login succeeded, before the callback runs,
+    /// so that it can read the flag.
     /// </summary>
     private void LoginCallback(ILoginResult result)
     {
         if (loginResultCallback != null)
         {
-            if (!PlayerPrefs.HasKey(fbFirstLoginKey))
+            if (FB.IsLoggedIn && !PlayerPrefs.HasKey(fbFirstLoginKey))
             {
                 isFBFirstLogin = true;
             }

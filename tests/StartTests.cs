@@ -144,6 +144,18 @@ public class StartTests : PlayerTest
         }
     }
 
+    // The stage map's Facebook sign-in, cancelled (no FB_USER_ID): the level map gives no first sign-in reward.
+    [Fact]
+    public void ACancelledFacebookSignInEarnsNoFirstSignInReward()
+    {
+        StartWith("guest");
+        Tap("Canvas/stageselector/friends/nologin/facebook", 1);
+        Player.Run("tap Canvas/stageselector/list/stageitem(Clone)[0]/bg");
+        ShowWhen("map: level 1: ");
+        Assert.Equal(2000, Profile.CreateUserProfile("1").goldCount);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
     [Fact]
     public void DragOnTheStageMapStepsOneStageWhenLongerThanATenthOfTheScreen()
     {
