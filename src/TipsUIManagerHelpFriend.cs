@@ -271,9 +271,10 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 				}
 		},(bool obj) => 
 		{
-			if(obj)
+			// On success only this friend's row is removed, if a tab switch has not already done so;
+			// the dialog stays open.
+			if(obj && listHelpsDictionary.ContainsValue(tempItem))
 			{
-				// On success only this friend's row is removed; the dialog stays open.
 				Destroy(tempItem.gameObject);
 				listHelpsDictionary.Remove(fId);
 			}
