@@ -101,13 +101,12 @@ public class StartGameLoadingUIManager : MonoBehaviour {
     {
 		AudioManager.Instance.PlayTone(ToneType.ButtonClick);
 
-        // All guests share the same id; the key is written only on the first guest login and
-        // currentUserId is set only then.
+        // All guests share the same id; the key is written only on the first guest login.
         int tempGuestId = GusetId;
 		if (!PlayerPrefs.HasKey (GuestLoginId)) {
 			PlayerPrefs.SetInt (GuestLoginId, tempGuestId);
-			currentUserId = tempGuestId + "";
 		}
+		currentUserId = tempGuestId + "";
 
         ShowLoading();
         StartCoroutine(NonFacebookLogin());
@@ -206,7 +205,8 @@ public class StartGameLoadingUIManager : MonoBehaviour {
             ProfileModel pmRecieve = JsonUtility.FromJson<ProfileModel>(www.text);
 
             // No usable status: a brand-new user (no local profile) is seeded with starting
-            // values; an existing local profile is left unchanged.
+            // values; an existing local profile is left unchanged. Either way the level sent is
+            // used for the friend comparison.
             if (pmRecieve == null || pmRecieve.status == ProfileModel.StatusType.None)
             {
                 if (tempProfile == null)
@@ -222,7 +222,7 @@ public class StartGameLoadingUIManager : MonoBehaviour {
 
                     Profile.UpdateOrInsertUserProfile(pmSend);
                 }
-
+                currentLevel = pmSend.currentLevelNumber;
             }
             else if (pmRecieve.status == ProfileModel.StatusType.UpdateClient)
             {
@@ -347,8 +347,8 @@ public class StartGameLoadingUIManager : MonoBehaviour {
             else
             {
                 // Server time unavailable: the device clock in seconds since the epoch is used,
-                // computed from local rather than UTC time.
-                DataCenter.Instance.TimeStamp = Convert.ToInt32((DateTime.Now - TimeZeroPoint).TotalSeconds);
+                // computed from UTC time.
+                DataCenter.Instance.TimeStamp = Convert.ToInt32((DateTime.UtcNow - TimeZeroPoint).TotalSeconds);
             }
 
             if (DataCenter.Instance.NeedReDownloadPicture(id, picURL))
@@ -426,7 +426,7 @@ public class StartGameLoadingUIManager : MonoBehaviour {
         }
         else
         {
-            DataCenter.Instance.TimeStamp = Convert.ToInt32((DateTime.Now - TimeZeroPoint).TotalSeconds);
+            DataCenter.Instance.TimeStamp = Convert.ToInt32((DateTime.UtcNow - TimeZeroPoint).TotalSeconds);
         }
 
         UIHide();
@@ -451,8 +451,8 @@ public class StartGameLoadingUIManager : MonoBehaviour {
 
 		FriendCollection fc = JsonUtility.FromJson<FriendCollection> (wwwFriend.text);
 		int belowFriendCount = 0;
-		// A null or failed reply makes fc null and this access throws.
-		for (int i = 0; fc.data != null && i < fc.data.Length; i++) {
+		// A failed or empty reply makes fc null: no friend is counted.
+		for (int i = 0; fc != null && fc.data != null && i < fc.data.Length; i++) {
 			FriendCollection.FriendModel tempFriend = fc.data [i];
 			if (friendDictionary.ContainsKey (tempFriend.userid)) {
 				friendDictionary [tempFriend.userid].CopyUserScore (tempFriend);

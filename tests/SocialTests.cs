@@ -155,6 +155,22 @@ public class SocialTests : PlayerTest
         Assert.Empty(PlayerLoop.Errors);
     }
 
+    // Twelve friends on each tab: past ten rows the list grows a line for every two, from its own size each time.
+    [Fact]
+    public void TheAskListKeepsItsHeightWhenTheTabsSwitch()
+    {
+        string rows(string id) => string.Join(",", Enumerable.Range(10, 12).Select(i => "{\"id\":\"" + id + i + "\",\"name\":\"F\",\"picture\":{\"data\":{\"url\":\"\"}}}"));
+        ToLevelMap("{\"me/friends\":{\"data\":[" + rows("71") + "]},\"me/invitable_friends\":{\"data\":[" + rows("AV") + "]}}");
+        Tap(Canvas + "heart");
+        Tap(Canvas + "heart/popup/button4");
+        RectTransform list = GamePlayer.Find("Canvas/tips_askfriend(Clone)/scrollrect/list").GetComponent<RectTransform>();
+        Assert.Equal(100, list.sizeDelta.y);
+        Tap("Canvas/tips_askfriend(Clone)/allfriend");
+        Tap("Canvas/tips_askfriend(Clone)/gamefriend");
+        Assert.Equal(100, list.sizeDelta.y);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
     [Fact]
     public void HelpingSendsHeartsAndCoinsToFriendsWhoNeedThem()
     {
@@ -220,6 +236,36 @@ public class SocialTests : PlayerTest
         Assert.Contains(list + "[0]/score: 900000002", global);
         Assert.Contains(list + "[1]/name: Cat", global);
         Tap("Canvas/tips_leaderboard(Clone)/close"); // its global pages are kept till it goes
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    // Taps within one frame, so each comes before the server answers the one before it.
+    private static void TapAtOnce(params string[] paths)
+    {
+        foreach (string path in paths) GamePlayer.Find(path).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+    }
+
+    // The global tab twice, then a ranking and the friend tab, each before the answer: a list shows one
+    // page of its own, and the ranking's marker is back on the level at each tab.
+    [Fact]
+    public void ALeaderboardTabShowsOnlyItsOwnListAndMarker()
+    {
+        Store("7199", "Top", 5, 5, "\"currentLevelNumber\":999999999");
+        SignIn();
+        const string board = "Canvas/tips_leaderboard(Clone)/";
+        Tap("Canvas/stageselector/friends/leaderboard");
+        Transform marker = GamePlayer.Find(board + "lefttag/tag").transform;
+        Vector3 level = GamePlayer.Find(board + "lefttag/level").transform.localPosition;
+        Tap(board + "lefttag/star");
+        TapAtOnce(board + "global", board + "global");
+        Player.Wait(1);
+        Assert.Single(Names(Player.Show(), "listleaderboarditem"), name => name == "Top");
+        Assert.Equal(level, marker.localPosition);
+
+        TapAtOnce(board + "lefttag/star", board + "friend");
+        Player.Wait(1);
+        Assert.Equal(new[] { "Bob", "Cat", "Ann" }, Names(Player.Show(), "listleaderboarditem"));
+        Assert.Equal(level, marker.localPosition);
         Assert.Empty(PlayerLoop.Errors);
     }
 
