@@ -64,7 +64,7 @@ public class ChipBasic : Chip
 
     /// <summary>
     /// Each call peels at most one layer, lock before ice, and a layered piece goes back to Normal
-    /// instead of dying, so it can be matched again.
+    /// instead of dying, so it can be matched again; the bomb its match chose is dropped.
     /// </summary>
     public override void Match()
     {   
@@ -73,6 +73,7 @@ public class ChipBasic : Chip
             locks--;
             chipLock.Broke();
             status = ChipStatus.Normal;
+            generateBombType = ChipType.Random;
             return;
         }
         else if (ices > 0)
@@ -80,6 +81,7 @@ public class ChipBasic : Chip
             ices--;
             chipIce.Broke();
             status = ChipStatus.Normal;
+            generateBombType = ChipType.Random;
             return;
         }
         

@@ -246,6 +246,20 @@ public class BoardTests : GameTest
     }
 
     [Fact]
+    public void ALockedChipThatALongMatchFreesMakesNoBombInALaterThree()
+    {
+        Play(new Board { Rows = new[] { "0 . .", "0 . 5", "5 5 0", "0 . 0", "0l1 0 5" } });
+        Chip locked = At(0, 0);
+        Swap(2, 3, "down");
+        Player.Wait(2);
+        Assert.Equal(0, locked.Locks);
+        Swap(2, 1, "down");
+        Assert.Equal(Chip.ChipStatus.Died, locked.Status);
+        Assert.DoesNotContain(Chips(), c => c.type == ChipType.FireCracker);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
     public void BoxesTrashAndStarfishLoseALayerToEachMatchOrBlastBeside()
     {
         Play(new Board { Rows = new[] { "0b1 E1 T1 S0 .", "0 5 0 0 .", ". 0 . . ." }, Starfish = 2 });
