@@ -169,7 +169,7 @@ public class ChipShuimu : ChipBasic
                 if (tCellMatrix[i, j].existence == false) continue;
                 if (tCellMatrix[i, j].jellyFish == Utility.DATANULL) continue;
 
-                JellyfishCell tJellyfishCell = new JellyfishCell(i, j, DataCenter.Instance.CurrentLevel.jellyfishBornMovesCount, DataCenter.Instance.CurrentLevel.jellyfishRebornMovesCount);
+                JellyfishCell tJellyfishCell = new JellyfishCell(i, j, DataCenter.Instance.CurrentLevel.jellyfishBornMovesCount, 0);
                 JellyfishCellList.Add(tJellyfishCell);
             }
         }

@@ -343,6 +343,17 @@ public class BoardTests : GameTest
     }
 
     [Fact]
+    public void AJellyfishIsFirstBornAfterItsBornMovesAlone()
+    {
+        Play(new Board { Rows = new[] { "0 5 0 .", ". 0 . .j" }, Jellyfish = 1, JellyfishBorn = 1, JellyfishReborn = 5 });
+        Assert.IsNotType<ChipShuimu>(At(3, 0));
+        Swap(1, 0, "up");
+        Player.Wait(1);
+        Assert.IsType<ChipShuimu>(At(3, 0));
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
     public void ChipsFallThroughHolesAndPortals()
     {
         Play(new Board { Rows = new[] { ". . .", ". .P-1 .", "g x .", ". 0P1 .", "0 5 0" } });
