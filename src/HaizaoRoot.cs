@@ -12,7 +12,7 @@ public class HaizaoRoot : MonoBehaviour {
         set { active = value; }
     }
 
-    private int[] ExpandArray = new int[Utility.MapWidth * Utility.MapHeight];
+    private int[] ExpandArray = new int[Utility.MapWidth * Utility.MapHeight * 4];
     private int ExpandArraySize;
 
     private void Awake() {

@@ -298,12 +298,14 @@ public class BoardTests : GameTest
     [Fact]
     public void SeaweedSpreadsEveryTwoMovesAndBreaksBesideAMatch()
     {
-        Play(new Board { Rows = new[] { ". . . . . . .", ". . . Z . . .", "0 5 0 . 0 5 0", ". 0 . . . 0 ." } });
+        // Seaweed on every other cell has more ways to grow than the board has cells.
+        string[] weed = { "Z . Z . Z . Z . Z . Z .", ". Z . Z . Z . Z . Z . Z" };
+        Play(new Board { Rows = weed.Concat(weed).Concat(weed).Concat(new[] { ". . . . . . . . . . . .", "0 5 0 . 0 5 0 . . . . .", ". 0 . . . 0 . . . . . ." }).ToArray() });
         Swap(1, 0, "up");
         Player.Wait(1);
         Swap(5, 0, "up");
-        Player.Wait(1.5f);
-        Assert.Equal(2, Chips().Count(c => c is ChipHaizao));
+        Player.Wait(2.5f);
+        Assert.Equal(37, Chips().Count(c => c is ChipHaizao));
 
         Play(new Board { Rows = new[] { ". . . . .", ". Z . . .", "0 5 0 . .", ". 0 . . ." } });
         Swap(1, 0, "up");
