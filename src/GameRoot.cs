@@ -334,7 +334,7 @@ public class GameRoot : MonoBehaviour
         if(MainGameUIManager.Instance.FireworkButtonClicked)
             return;
         Vector2 position = Input.GetTouch(0).position;
-        if (isMoveDone || Vector2.Distance(lastTouchLocation,position) < minMoveDistance)
+        if (!canMouseMove || isMoveDone || Vector2.Distance(lastTouchLocation,position) < minMoveDistance)
             return;
         int indexi = selectedIndex.x;
         int indexj = selectedIndex.y;

@@ -356,6 +356,17 @@ public class BoardTests : GameTest
     }
 
     [Fact]
+    public void ADragThatStartsOffTheBoardSwapsNothing()
+    {
+        Play(new Board { Rows = new[] { ". . . . .", "0 5 0 . .", ". 0 . . ." } });
+        Player.TapCell(1, 0);
+        Player.Run("drag 0 0 640 720");
+        Player.Wait(0.4f);
+        Assert.Equal(20, DataCenter.Instance.CurrentLevel.currentMovesLimit);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
     public void ChipsFallThroughHolesAndPortals()
     {
         Play(new Board { Rows = new[] { ". . .", ". .P-1 .", "g x .", ". 0P1 .", "0 5 0" } });
