@@ -309,6 +309,7 @@ public class ChipBomb : Chip
                    
             explodeChipList = new List<Chip>();
             bombList = new List<ChipBomb>();
+            currentExplodeDistance = 0;
 
             for (int i = 0; i < Utility.MapWidth; i++)
             {
