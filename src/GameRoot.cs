@@ -926,7 +926,7 @@ public class GameRoot : MonoBehaviour
         }
 
         // Shuffling only rearranges the matrix. This pass moves each chip's transform and stored
-        // coordinate to its new cell and clears the Shuffle status set by TrySwitchForPotential.
+        // coordinate to its new cell and puts every status back to Normal.
         for (int i = 0; i < Utility.MapWidth; i++)
         {
             for (int j = 0; j < Utility.MapHeight; j++)
@@ -2744,7 +2744,8 @@ public class GameRoot : MonoBehaviour
     /// <summary>
     /// This tries to create a possible move by bringing a third equal chip next to a pair or into a
     /// gap. rs maps each chip's old coordinate to its cell in the shuffled matrix. Chips used in a
-    /// placed pattern are marked Shuffle so later passes leave them alone.
+    /// placed pattern are marked Shuffle so later areas leave them alone; the marks are cleared at
+    /// the end, since FindPotential only sees Normal chips.
     /// </summary>
     private void ShuffleAdjustPotential()
     {
@@ -2780,8 +2781,8 @@ public class GameRoot : MonoBehaviour
             int indexj = pArea.point1.y;
             pChip1 = chipsMatrixForShow[pArea.point1.x, pArea.point1.y];
             pChip2 = chipsMatrixForShow[pArea.point2.x, pArea.point2.y];
-            // An area is skipped when neither of its chips has been marked Shuffle yet.
-            if (pChip1.Status != Chip.ChipStatus.Shuffle && pChip2.Status != Chip.ChipStatus.Shuffle)
+            // An area is skipped when either of its chips has already been marked Shuffle.
+            if (pChip1.Status == Chip.ChipStatus.Shuffle || pChip2.Status == Chip.ChipStatus.Shuffle)
                 continue;
             if (pArea.direction == MoveDirection.Up)
             {
@@ -2841,6 +2842,11 @@ public class GameRoot : MonoBehaviour
                     }
                 }
             }
+        }
+        foreach (Chip pChip in chipsMatrixForShow)
+        {
+            if (pChip != null && pChip.Status == Chip.ChipStatus.Shuffle)
+                pChip.Status = Chip.ChipStatus.Normal;
         }
     }
 
@@ -2997,6 +3003,9 @@ public class GameRoot : MonoBehaviour
                     chipsMatrixForShow[formeri, formerj] = pChip3;
                     continue;
                 }
+                // The chip that left the target now sits in pChip3's old cell, so rs follows it.
+                Chip moved = chipsMatrixForShow[formeri, formerj];
+                pIndexDic[moved.CoordinateInShowMatrix.x * Utility.MapHeight + moved.CoordinateInShowMatrix.y] = Index;
                 chipsMatrixForShow[targeti, targetj].Status = Chip.ChipStatus.Shuffle;
                 pChip3.Status = Chip.ChipStatus.Shuffle;
                 pChip1.Status = Chip.ChipStatus.Shuffle;
