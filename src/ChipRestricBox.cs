@@ -102,6 +102,7 @@ public class ChipRestricBox : MonoBehaviour
     public void BoxBrokenEffect() {
         switch (nested)
         {
+            case 3:
             case 2:
                 EffectManager.Instance.PlayEffect(EffectManager.EffectType.BoxBroken3, brokenPosition);
                 break;

@@ -52,7 +52,7 @@ public class LightningManager : MonoBehaviour
         Instance = this;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         Instance = null;
     }
