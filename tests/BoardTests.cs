@@ -246,6 +246,20 @@ public class BoardTests : GameTest
     }
 
     [Fact]
+    public void ALockedChipThatALongMatchFreesMakesNoBombInALaterThree()
+    {
+        Play(new Board { Rows = new[] { "0 . .", "0 . 5", "5 5 0", "0 . 0", "0l1 0 5" } });
+        Chip locked = At(0, 0);
+        Swap(2, 3, "down");
+        Player.Wait(2);
+        Assert.Equal(0, locked.Locks);
+        Swap(2, 1, "down");
+        Assert.Equal(Chip.ChipStatus.Died, locked.Status);
+        Assert.DoesNotContain(Chips(), c => c.type == ChipType.FireCracker);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
     public void BoxesTrashAndStarfishLoseALayerToEachMatchOrBlastBeside()
     {
         Play(new Board { Rows = new[] { "0b1 E1 T1 S0 .", "0 5 0 0 .", ". 0 . . ." }, Starfish = 2 });
@@ -284,12 +298,14 @@ public class BoardTests : GameTest
     [Fact]
     public void SeaweedSpreadsEveryTwoMovesAndBreaksBesideAMatch()
     {
-        Play(new Board { Rows = new[] { ". . . . . . .", ". . . Z . . .", "0 5 0 . 0 5 0", ". 0 . . . 0 ." } });
+        // Seaweed on every other cell has more ways to grow than the board has cells.
+        string[] weed = { "Z . Z . Z . Z . Z . Z .", ". Z . Z . Z . Z . Z . Z" };
+        Play(new Board { Rows = weed.Concat(weed).Concat(weed).Concat(new[] { ". . . . . . . . . . . .", "0 5 0 . 0 5 0 . . . . .", ". 0 . . . 0 . . . . . ." }).ToArray() });
         Swap(1, 0, "up");
         Player.Wait(1);
         Swap(5, 0, "up");
-        Player.Wait(1.5f);
-        Assert.Equal(2, Chips().Count(c => c is ChipHaizao));
+        Player.Wait(2.5f);
+        Assert.Equal(37, Chips().Count(c => c is ChipHaizao));
 
         Play(new Board { Rows = new[] { ". . . . .", ". Z . . .", "0 5 0 . .", ". 0 . . ." } });
         Swap(1, 0, "up");
@@ -325,6 +341,28 @@ public class BoardTests : GameTest
         Swap(5, 0, "up");
         Player.Wait(1.5f);
         Assert.NotNull(GamePlayer.Find("Canvas/endgamefail_jellyfish(Clone)"));
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
+    public void AJellyfishIsFirstBornAfterItsBornMovesAlone()
+    {
+        Play(new Board { Rows = new[] { "0 5 0 .", ". 0 . .j" }, Jellyfish = 1, JellyfishBorn = 1, JellyfishReborn = 5 });
+        Assert.IsNotType<ChipShuimu>(At(3, 0));
+        Swap(1, 0, "up");
+        Player.Wait(1);
+        Assert.IsType<ChipShuimu>(At(3, 0));
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
+    public void ADragThatStartsOffTheBoardSwapsNothing()
+    {
+        Play(new Board { Rows = new[] { ". . . . .", "0 5 0 . .", ". 0 . . ." } });
+        Player.TapCell(1, 0);
+        Player.Run("drag 0 0 640 720");
+        Player.Wait(0.4f);
+        Assert.Equal(20, DataCenter.Instance.CurrentLevel.currentMovesLimit);
         Assert.Empty(PlayerLoop.Errors);
     }
 
