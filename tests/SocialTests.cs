@@ -250,7 +250,7 @@ public class SocialTests : PlayerTest
     [Fact]
     public void ALeaderboardTabShowsOnlyItsOwnListAndMarker()
     {
-        Store("7199", "Top", 5, 5, "\"currentLevelNumber\":999999999");
+        Store("7199", "Top", 5, 5, "\"currentLevelNumber\":999999");
         SignIn();
         const string board = "Canvas/tips_leaderboard(Clone)/";
         Tap("Canvas/stageselector/friends/leaderboard");
