@@ -235,7 +235,7 @@ public class Chip : MonoBehaviour
 		ChipPoolManager.Instance.AddToPool(this);
 		// RemoveObject can run while GameRoot is gone or destroyed, so it is checked with Unity's
 		// overloaded null test before the selection is reset.
-		if ((UnityEngine.Object)GameRoot.Instance != null && IsSelected)
+		if (GameRoot.Instance != null && IsSelected)
 		{
 			GameRoot.Instance.ResetSelectIndex();
 		}
