@@ -37,7 +37,7 @@ public class Chip : MonoBehaviour
 
 	private float moveTimeLeft;
 	private float totalMoveTime;
-	private float moveRepeatCout;
+	private float moveRepeatCount;
 	public enum ChipActionFlow
 	{
 		Sleep,
@@ -275,38 +275,38 @@ public class Chip : MonoBehaviour
 	/// </summary>
 	public virtual void AffectAround()
 	{
-		Chip chipTemp = null;
+		Chip neighbour = null;
 		if (CoordinateInShowMatrix.x - 1 >= 0)
 		{
-			chipTemp = GameRoot.Instance.ChipsMatrixForShow[CoordinateInShowMatrix.x - 1, CoordinateInShowMatrix.y];
-			if (chipTemp != null)
+			neighbour = GameRoot.Instance.ChipsMatrixForShow[CoordinateInShowMatrix.x - 1, CoordinateInShowMatrix.y];
+			if (neighbour != null)
 			{
-				chipTemp.Affected();
+				neighbour.Affected();
 			}
 		}
 		if (CoordinateInShowMatrix.x + 1 < Utility.MapWidth)
 		{
-			chipTemp = GameRoot.Instance.ChipsMatrixForShow[CoordinateInShowMatrix.x + 1, CoordinateInShowMatrix.y];
-			if (chipTemp != null)
+			neighbour = GameRoot.Instance.ChipsMatrixForShow[CoordinateInShowMatrix.x + 1, CoordinateInShowMatrix.y];
+			if (neighbour != null)
 			{
-				chipTemp.Affected();
+				neighbour.Affected();
 			}
 		}
 		if (CoordinateInShowMatrix.y - 1 >= 0)
 		{
-			chipTemp = GameRoot.Instance.ChipsMatrixForShow[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y - 1];
-			if (chipTemp != null)
+			neighbour = GameRoot.Instance.ChipsMatrixForShow[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y - 1];
+			if (neighbour != null)
 			{
 
-				chipTemp.Affected();
+				neighbour.Affected();
 			}
 		}
 		if (CoordinateInShowMatrix.y + 1 < Utility.MapHeight)
 		{
-			chipTemp = GameRoot.Instance.ChipsMatrixForShow[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y + 1];
-			if (chipTemp != null)
+			neighbour = GameRoot.Instance.ChipsMatrixForShow[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y + 1];
+			if (neighbour != null)
 			{
-				chipTemp.Affected();
+				neighbour.Affected();
 			}
 		}
 	}
@@ -521,12 +521,12 @@ public class Chip : MonoBehaviour
 	}
 	public void ExchangePosition(Vector2Int pTarget)
 	{
-		Chip chipTemp = GameRoot.Instance.ChipsMatrixForShow[pTarget.x, pTarget.y];
-		if (chipTemp != null)
+		Chip targetChip = GameRoot.Instance.ChipsMatrixForShow[pTarget.x, pTarget.y];
+		if (targetChip != null)
 		{
-			GameRoot.Instance.ChipsMatrixForShow[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y] = chipTemp;
-			GameRoot.Instance.ChipsMatrixForShow[chipTemp.CoordinateInShowMatrix.x, chipTemp.CoordinateInShowMatrix.y] = this;
-			chipTemp.CoordinateInShowMatrix.Swap(ref this.CoordinateInShowMatrix);
+			GameRoot.Instance.ChipsMatrixForShow[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y] = targetChip;
+			GameRoot.Instance.ChipsMatrixForShow[targetChip.CoordinateInShowMatrix.x, targetChip.CoordinateInShowMatrix.y] = this;
+			targetChip.CoordinateInShowMatrix.Swap(ref this.CoordinateInShowMatrix);
 		}
 		else
 		{
@@ -751,7 +751,7 @@ public class Chip : MonoBehaviour
 		Cell[,] cellMatrix = DataCenter.Instance.CurrentLevel.cellMatrix;
 		moveTimeLeft = ChipFallDownTime;
 		totalMoveTime = ChipFallDownTime;
-		moveRepeatCout = 0;
+		moveRepeatCount = 0;
 		// The chip claims its destination cell at once, before the animation ends, so that other
 		// chips see the cell as taken in the same frame.
 		GameRoot.Instance.ChipsMatrixForShow[endi, endj] = this;
@@ -782,12 +782,12 @@ public class Chip : MonoBehaviour
 	private void DoMoveWhenFallen(int endi, int endj, float time)
 	{
 		Cell[,] cellMatrix = DataCenter.Instance.CurrentLevel.cellMatrix;
-		moveRepeatCout++;
+		moveRepeatCount++;
 		// Each chained step is ChipFallDownTimeStep shorter, so a chip speeds up as it falls. For
 		// example, 0.2, 0.18, 0.16 and so on. From the tenth step the duration is zero and from
 		// then on negative, which the division by totalMoveTime depends on.
-		moveTimeLeft = ChipFallDownTime - moveRepeatCout * ChipFallDownTimeStep;
-		totalMoveTime = ChipFallDownTime - moveRepeatCout * ChipFallDownTimeStep;
+		moveTimeLeft = ChipFallDownTime - moveRepeatCount * ChipFallDownTimeStep;
+		totalMoveTime = ChipFallDownTime - moveRepeatCount * ChipFallDownTimeStep;
 		// The overshoot from the last frame is put at the start of the new step, so there is no
 		// pause between cells.
 		transform.localPosition += (currentMoveVector / totalMoveTime) * (-time);
