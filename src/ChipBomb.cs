@@ -227,22 +227,22 @@ public class ChipBomb : Chip
                     for (int j = 0; j < Utility.MapHeight; j++)
                     {
 
-                        Chip temp = GameRoot.Instance.ChipsMatrixForShow[i, j];
+                        Chip chip = GameRoot.Instance.ChipsMatrixForShow[i, j];
                         
                         // Only Normal pieces with no box are struck; boxed or busy pieces are
                         // skipped.
-                        if (temp != null && pTargetChip.Equals(temp) && temp.Status == ChipStatus.Normal)
+                        if (chip != null && pTargetChip.Equals(chip) && chip.Status == ChipStatus.Normal)
                         {
-                            if (temp.Box < 0)
+                            if (chip.Box < 0)
                             {
 
                                 // Status goes to Explode first, because LightningHit does nothing
                                 // to a piece in any other state.
-                                temp.Status = ChipStatus.Explode;
-                                lightningEffectList.Add(EffectManager.Instance.PlayLightningEffect(gameObject,temp.gameObject));
-                                explodeChipList.Add(temp);
+                                chip.Status = ChipStatus.Explode;
+                                lightningEffectList.Add(EffectManager.Instance.PlayLightningEffect(gameObject,chip.gameObject));
+                                explodeChipList.Add(chip);
 
-                                temp.LightningHit();
+                                chip.LightningHit();
 
 
                             }
@@ -285,11 +285,11 @@ public class ChipBomb : Chip
                 {
                     for (int j = 0; j < Utility.MapHeight; j++)
                     {
-                        int temp1 = DataCenter.Instance.DistMatrix[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y, i, j];
-                        int temp2 = DataCenter.Instance.DistMatrix[pTargetChip.CoordinateInShowMatrix.x, pTargetChip.CoordinateInShowMatrix.y, i, j];
+                        int distToThis = DataCenter.Instance.DistMatrix[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y, i, j];
+                        int distToTarget = DataCenter.Instance.DistMatrix[pTargetChip.CoordinateInShowMatrix.x, pTargetChip.CoordinateInShowMatrix.y, i, j];
                         // Each cell takes the shorter distance to either lightning bomb, so the
                         // joint area is the union of two blasts reaching this bomb's exploidType.
-                        dist = temp1 < temp2 ? temp1 : temp2;
+                        dist = distToThis < distToTarget ? distToThis : distToTarget;
                         if (dist <= (int)exploidType && dist < distMatrix[i, j] && cellMatrix[i, j] != null && cellMatrix[i, j].existence)
                         {                           
                             distMatrix[i, j] = dist;
@@ -335,7 +335,7 @@ public class ChipBomb : Chip
     /// </summary>
     private void BlastOneDistance()
     {
-        bool flag = false;
+        bool ringHadCell = false;
         // Empty rings are passed over in the same call, and the loop stops after the first ring
         // that had a cell.
         while (currentExplodeDistance <= (int)maxExploidType)
@@ -347,7 +347,7 @@ public class ChipBomb : Chip
                 {
                     if (distMatrix[i, j] == currentExplodeDistance)
                     {
-                        flag = true;                       
+                        ringHadCell = true;                       
                         Chip chip = GameRoot.Instance.ChipsMatrixForShow[i, j];
 
                         if (chip != null && chip.Status == ChipStatus.Normal)
@@ -390,7 +390,7 @@ public class ChipBomb : Chip
                 }
             }
             currentExplodeDistance++;
-            if (flag) break;
+            if (ringHadCell) break;
         }
         // Moving one past maxExploidType + 1 makes the delayed call go to cleanup instead of
         // blasting again.
@@ -430,7 +430,7 @@ public class ChipBomb : Chip
     /// </summary>
     private void BlastOneDistanceWhenLightning()
     {
-        bool flag = false;
+        bool ringHadCell = false;
         while (currentExplodeDistance <= (int)maxExploidType)
         {
 
@@ -440,7 +440,7 @@ public class ChipBomb : Chip
                 {
                     if (distMatrix[i, j] == currentExplodeDistance)
                     {
-                        flag = true;
+                        ringHadCell = true;
                         Chip chip = GameRoot.Instance.ChipsMatrixForShow[i, j];
 
                         if (chip != null)
@@ -479,7 +479,7 @@ public class ChipBomb : Chip
                 }
             }
             currentExplodeDistance++;
-            if (flag) break;
+            if (ringHadCell) break;
         }
         if (currentExplodeDistance == (int)maxExploidType + 1)
         {
@@ -551,10 +551,10 @@ public class ChipBomb : Chip
         TouchEnableSwitch = false;
         AffectAround();
         RemoveFromGame();
-        GemBlock gemBlock2 = GameRoot.Instance.GemBlockMatrix[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y];
-        if (gemBlock2 != null)
+        GemBlock ownGemBlock = GameRoot.Instance.GemBlockMatrix[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y];
+        if (ownGemBlock != null)
         {
-            gemBlock2.Affected();
+            ownGemBlock.Affected();
         }
         else
         {
@@ -575,10 +575,10 @@ public class ChipBomb : Chip
         Cell[,] cellMatrix = DataCenter.Instance.CurrentLevel.cellMatrix;
         bombList.Add(pBomb);
         // The furthest radius in the chain sets how many rings are blasted.
-        ExploidType type = pBomb.exploidType;
-        if (maxExploidType < type)
+        ExploidType bombExploidType = pBomb.exploidType;
+        if (maxExploidType < bombExploidType)
         {
-            maxExploidType = type;
+            maxExploidType = bombExploidType;
         }
         for (int i = 0; i < Utility.MapWidth; i++)
         {
@@ -591,12 +591,12 @@ public class ChipBomb : Chip
                     if (dist < distMatrix[i, j])
                     {
                         distMatrix[i, j] = dist;
-                        Chip temp = GameRoot.Instance.ChipsMatrixForShow[i, j];
+                        Chip chip = GameRoot.Instance.ChipsMatrixForShow[i, j];
                         // Lightning bombs are left out of the chain, so a blast does not set them
                         // off.
-                        if (temp != null && temp.Explosible() && temp.type != ChipType.Lighting && !bombList.Contains((ChipBomb)temp))
+                        if (chip != null && chip.Explosible() && chip.type != ChipType.Lighting && !bombList.Contains((ChipBomb)chip))
                         {
-                            MarkBombExplosionArea((ChipBomb)temp);
+                            MarkBombExplosionArea((ChipBomb)chip);
                         }
                     }
                 }
