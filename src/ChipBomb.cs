@@ -14,7 +14,7 @@ public class ChipBomb : Chip
     /// <summary>
     /// True while a lightning sequence is running; it is cleared only when that sequence ends.
     /// </summary>
-    public static bool TouchEnableSwitch = false;
+    public static bool TouchDisableSwitch = false;
 
     public Transform rootTransform;
 
@@ -256,7 +256,7 @@ public class ChipBomb : Chip
                 Invoke("BlastLightningChip", 1.0f);
 
                 AudioManager.Instance.PlayTone(ToneType.bomb5_start);
-                TouchEnableSwitch = true;
+                TouchDisableSwitch = true;
             }
             else if (pTargetChip.type == ChipType.Lighting)
             {
@@ -300,7 +300,7 @@ public class ChipBomb : Chip
                 AudioManager.Instance.PlayTone(ToneType.bomb5_super);
 
                 Invoke("BlastOneDistanceWhenLightning", 1.0f);
-                TouchEnableSwitch = true;
+                TouchDisableSwitch = true;
             }
         }
         else if (status != ChipStatus.Explode)
@@ -503,7 +503,7 @@ public class ChipBomb : Chip
                     }
                 }
 
-                TouchEnableSwitch = false;
+                TouchDisableSwitch = false;
             }
             else
             {
@@ -548,7 +548,7 @@ public class ChipBomb : Chip
             lightningEffectList[i].StopPlay();
         }
 
-        TouchEnableSwitch = false;
+        TouchDisableSwitch = false;
         AffectAround();
         RemoveFromGame();
         GemBlock ownGemBlock = GameRoot.Instance.GemBlockMatrix[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y];

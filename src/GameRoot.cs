@@ -221,7 +221,7 @@ public class GameRoot : MonoBehaviour
             return;
         if (ChipShuimu.ShuimuSwimTouchSwitch)
             return;
-        if(ChipBomb.TouchEnableSwitch)
+        if(ChipBomb.TouchDisableSwitch)
             return;
         if(MainGameUIManager.Instance.FireworkButtonClicked)
             return;
@@ -329,7 +329,7 @@ public class GameRoot : MonoBehaviour
             return;
         if (ChipShuimu.ShuimuSwimTouchSwitch)
             return;
-        if(ChipBomb.TouchEnableSwitch)
+        if(ChipBomb.TouchDisableSwitch)
             return;
         if(MainGameUIManager.Instance.FireworkButtonClicked)
             return;

@@ -41,7 +41,7 @@ public class BoardTests : GameTest
     {
         PlayerLoop.Reset();
         // Set while a lightning strikes, and left set when an earlier test's world was cleared in the middle of one.
-        ChipBomb.TouchEnableSwitch = false;
+        ChipBomb.TouchDisableSwitch = false;
         GameObject keeper = new GameObject("GameManager");
         DataCenter dc = keeper.AddComponent<DataCenter>();
         keeper.AddComponent<ServerWrapper>();
