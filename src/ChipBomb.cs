@@ -24,8 +24,8 @@ public class ChipBomb : Chip
     private int currentExplodeDistance = 0;
 
     /// <summary>
-    /// Holds for each cell the ring it blows up on, with 200 meaning out of reach; it is refilled
-    /// before every blast.
+    /// Holds for each cell the ring it blows up on, with ExploidType.Max meaning out of reach; it is
+    /// refilled before every blast.
     /// </summary>
     private int[,] distMatrix = new int[Utility.MapWidth, Utility.MapHeight];
 
@@ -275,11 +275,11 @@ public class ChipBomb : Chip
                 {
                     for (int j = 0; j < Utility.MapHeight; j++)
                     {
-                        distMatrix[i, j] = 200;
+                        distMatrix[i, j] = (int)ExploidType.Max;
                     }
                 }
                 maxExploidType = ExploidType.Lightning;
-                int dist = 200;
+                int dist = (int)ExploidType.Max;
 
                 for (int i = 0; i < Utility.MapWidth; i++)
                 {
@@ -314,7 +314,7 @@ public class ChipBomb : Chip
             {
                 for (int j = 0; j < Utility.MapHeight; j++)
                 {
-                    distMatrix[i, j] = 200;
+                    distMatrix[i, j] = (int)ExploidType.Max;
                 }
             }
 
