@@ -106,10 +106,10 @@ public class ChipBasic : Chip
         // BombGenerate state, and the basic match animation is not played.
         if (generateBombType != ChipType.Random)
         {
-            Chip target = GameRoot.Instance.CreateChip(generateBombType, CoordinateInShowMatrix.x, CoordinateInShowMatrix.y, GameRoot.Instance.transform);          
-            target.Status = ChipStatus.BombGenerate;
-            target.StandStill();
-            ReplaceWith(target);
+            Chip bomb = GameRoot.Instance.CreateChip(generateBombType, CoordinateInShowMatrix.x, CoordinateInShowMatrix.y, GameRoot.Instance.transform);          
+            bomb.Status = ChipStatus.BombGenerate;
+            bomb.StandStill();
+            ReplaceWith(bomb);
             RemoveObject();
             
         }
