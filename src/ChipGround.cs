@@ -59,20 +59,20 @@ public class ChipGround : Chip
 
     private void CreateChip(ChipType pType)
     {
-        Chip temp = GameRoot.Instance.CreateChip(pType, CoordinateInShowMatrix.x, CoordinateInShowMatrix.y, transform.parent);
+        Chip chip = GameRoot.Instance.CreateChip(pType, CoordinateInShowMatrix.x, CoordinateInShowMatrix.y, transform.parent);
         // A bomb dug out of the ground appears without its generate animation.
-        if (temp.Category == ChipCategory.ChipBomb)
+        if (chip.Category == ChipCategory.ChipBomb)
         {
-            ((ChipBomb)temp).PlayGenerateAnimation = false;
+            ((ChipBomb)chip).PlayGenerateAnimation = false;
         }
-        if (temp.category == ChipCategory.ChipTrash)
+        if (chip.category == ChipCategory.ChipTrash)
         {
-            ((ChipTrash)temp).Init(0);
+            ((ChipTrash)chip).Init(0);
         }
         // The new piece is put into the board matrix at once, in this ground piece's cell.
-        temp.CoordinateInShowMatrix.Copy(ref CoordinateInShowMatrix);
-        GameRoot.Instance.ChipsMatrixForShow[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y] = temp;
-        temp.StandStill();
+        chip.CoordinateInShowMatrix.Copy(ref CoordinateInShowMatrix);
+        GameRoot.Instance.ChipsMatrixForShow[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y] = chip;
+        chip.StandStill();
     }
 
 
