@@ -12,8 +12,8 @@ public class ChipHaizao : Chip
 
     public void Init(CoralType pCoralType)
     {
-        Transform rt=transform.FindChild("root");
-        GameObject sprite2=rt.FindChild("sprite2").gameObject;
+        Transform root=transform.FindChild("root");
+        GameObject sprite2=root.FindChild("sprite2").gameObject;
         if (pCoralType == CoralType.Stable)
         {
             sprite2.SetActive(true);
