@@ -110,20 +110,20 @@ public class ChipPoolManager : MonoBehaviour
         for (int i = 0; i <= 6; i++)
         {
             Queue<Chip> queue = this.chipPool[i];
-            foreach (Chip current in queue)
+            foreach (Chip chip in queue)
             {
-                Object.Destroy(current.gameObject);
+                Object.Destroy(chip.gameObject);
             }
             queue.Clear();
         }
         for (int j = 32; j <= 36; j++)
         {
-            Queue<Chip> queue2 = this.chipPool[j];
-            foreach (Chip current2 in queue2)
+            Queue<Chip> queue = this.chipPool[j];
+            foreach (Chip chip in queue)
             {
-                Object.Destroy(current2.gameObject);
+                Object.Destroy(chip.gameObject);
             }
-            queue2.Clear();
+            queue.Clear();
         }
         System.GC.Collect();
     }
