@@ -12,9 +12,6 @@ public class ChipPoolManager : MonoBehaviour
     private Queue<Chip>[] chipPool;
     private List<GameObject> garbagePool;
 
-    public ChipPoolManager()
-    {
-    }
     void Awake()
     {
         ChipPoolManager.Instance=this;
