@@ -36,8 +36,8 @@ public class ChipRestrictLock : MonoBehaviour
         switch (count)
         {
             case 0:
-                SpriteRenderer[] arr = layer1.GetComponentsInChildren<SpriteRenderer>();
-                foreach (SpriteRenderer sr in arr)
+                SpriteRenderer[] layer1Renderers = layer1.GetComponentsInChildren<SpriteRenderer>();
+                foreach (SpriteRenderer sr in layer1Renderers)
                 {
                     sr.sortingLayerID = DataCenter.Instance.EffectLayerId;
                 }
@@ -46,8 +46,8 @@ public class ChipRestrictLock : MonoBehaviour
                 this.animator.Play("LockBroken1");
                 break;
             case 1:
-                SpriteRenderer[] arr1 = layer2.GetComponentsInChildren<SpriteRenderer>();
-                foreach (SpriteRenderer sr in arr1)
+                SpriteRenderer[] layer2Renderers = layer2.GetComponentsInChildren<SpriteRenderer>();
+                foreach (SpriteRenderer sr in layer2Renderers)
                 {
                     sr.sortingLayerID = DataCenter.Instance.EffectLayerId;
                 }
