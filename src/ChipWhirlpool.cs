@@ -19,14 +19,14 @@ public class ChipWhirlpool : Chip
 	public Sprite number3;
 	public SpriteRenderer numberSpriteRenderer;
 
-	Chip tc1;
-	Chip tc2;
-	Chip tc3;
-	Chip tc4;
-	Chip tc5;
-	Chip tc6;
-	Chip tc7;
-	Chip tc8;
+	Chip ringChip1;
+	Chip ringChip2;
+	Chip ringChip3;
+	Chip ringChip4;
+	Chip ringChip5;
+	Chip ringChip6;
+	Chip ringChip7;
+	Chip ringChip8;
 
 	static float WhirlpoolRotateTime = 0.7f;
 
@@ -155,148 +155,148 @@ public class ChipWhirlpool : Chip
 		fanAudioSource.clip = fanWorkAudioClip;
 		fanAudioSource.Play ();
 
-		// The eight neighbours are all read into tc1..tc8 before any cell is overwritten, so the
-		// cyclic shift below loses no chip. Empty cells stay null and are moved as gaps.
-		tc1 = tc2 = tc3 = tc4 = tc5 = tc6 = tc7 = tc8 = null;
+		// The eight neighbours are all read into ringChip1..ringChip8 before any cell is overwritten,
+		// so the cyclic shift below loses no chip. Empty cells stay null and are moved as gaps.
+		ringChip1 = ringChip2 = ringChip3 = ringChip4 = ringChip5 = ringChip6 = ringChip7 = ringChip8 = null;
 		// The animation runs fast while turning and goes back to 1 when the last step ends.
 		animator.speed = 3.0f;
 
 		int xx = CoordinateInShowMatrix.x;
 		int yy = CoordinateInShowMatrix.y;
 
-		// tc1..tc8 go round the ring starting at (xx-1, yy+1), then (xx, yy+1), (xx+1, yy+1),
-		// (xx+1, yy), and on to (xx-1, yy). The whirlpool needs a cell on every side of it for
-		// these indices to exist in the matrix.
-		tc1 = GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy + 1];
-		tc2 = GameRoot.Instance.ChipsMatrixForShow [xx, yy + 1];
-		tc3 = GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy + 1];
-		tc4 = GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy];
-		tc5 = GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy - 1];
-		tc6 = GameRoot.Instance.ChipsMatrixForShow [xx, yy - 1];
-		tc7 = GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy - 1];
-		tc8 = GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy];
+		// ringChip1..ringChip8 go round the ring starting at (xx-1, yy+1), then (xx, yy+1),
+		// (xx+1, yy+1), (xx+1, yy), and on to (xx-1, yy). The whirlpool needs a cell on every side
+		// of it for these indices to exist in the matrix.
+		ringChip1 = GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy + 1];
+		ringChip2 = GameRoot.Instance.ChipsMatrixForShow [xx, yy + 1];
+		ringChip3 = GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy + 1];
+		ringChip4 = GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy];
+		ringChip5 = GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy - 1];
+		ringChip6 = GameRoot.Instance.ChipsMatrixForShow [xx, yy - 1];
+		ringChip7 = GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy - 1];
+		ringChip8 = GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy];
 
 		if (rotateDirection == WhirlPoolDirection.Clockwise) {
 
-			// Clockwise, each chip takes the next slot along the ring and tc8 wraps into tc1's
-			// slot. For example, tc1 at (xx-1, yy+1) ends at (xx, yy+1). The matrix cell and the
-			// chip's own coordinate are set together so that they agree.
-			GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy + 1] = tc8;
-			if (tc8 != null) {
-				tc8.CoordinateInShowMatrix.Set (xx - 1, yy + 1);
+			// Clockwise, each chip takes the next slot along the ring and ringChip8 wraps into
+			// ringChip1's slot. For example, ringChip1 at (xx-1, yy+1) ends at (xx, yy+1). The matrix
+			// cell and the chip's own coordinate are set together so that they agree.
+			GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy + 1] = ringChip8;
+			if (ringChip8 != null) {
+				ringChip8.CoordinateInShowMatrix.Set (xx - 1, yy + 1);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx, yy + 1] = tc1;
-			if (tc1 != null) {
-				tc1.CoordinateInShowMatrix.Set (xx, yy + 1);
+			GameRoot.Instance.ChipsMatrixForShow [xx, yy + 1] = ringChip1;
+			if (ringChip1 != null) {
+				ringChip1.CoordinateInShowMatrix.Set (xx, yy + 1);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy + 1] = tc2;
-			if (tc2 != null) {
-				tc2.CoordinateInShowMatrix.Set (xx + 1, yy + 1);
+			GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy + 1] = ringChip2;
+			if (ringChip2 != null) {
+				ringChip2.CoordinateInShowMatrix.Set (xx + 1, yy + 1);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy] = tc3;
-			if (tc3 != null) {
-				tc3.CoordinateInShowMatrix.Set (xx + 1, yy);
+			GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy] = ringChip3;
+			if (ringChip3 != null) {
+				ringChip3.CoordinateInShowMatrix.Set (xx + 1, yy);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy - 1] = tc4;
-			if (tc4 != null) {
-				tc4.CoordinateInShowMatrix.Set (xx + 1, yy - 1);
+			GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy - 1] = ringChip4;
+			if (ringChip4 != null) {
+				ringChip4.CoordinateInShowMatrix.Set (xx + 1, yy - 1);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx, yy - 1] = tc5;
-			if (tc5 != null) {
-				tc5.CoordinateInShowMatrix.Set (xx, yy - 1);
+			GameRoot.Instance.ChipsMatrixForShow [xx, yy - 1] = ringChip5;
+			if (ringChip5 != null) {
+				ringChip5.CoordinateInShowMatrix.Set (xx, yy - 1);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy - 1] = tc6;
-			if (tc6 != null) {
-				tc6.CoordinateInShowMatrix.Set (xx - 1, yy - 1);
+			GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy - 1] = ringChip6;
+			if (ringChip6 != null) {
+				ringChip6.CoordinateInShowMatrix.Set (xx - 1, yy - 1);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy] = tc7;
-			if (tc7 != null) {
-				tc7.CoordinateInShowMatrix.Set (xx - 1, yy);
+			GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy] = ringChip7;
+			if (ringChip7 != null) {
+				ringChip7.CoordinateInShowMatrix.Set (xx - 1, yy);
 			}
 
 		} else {
 
-			// Anticlockwise, each chip takes the previous slot and tc1 wraps into tc8's slot at
-			// (xx-1, yy).
-			GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy + 1] = tc2;
-			if (tc2 != null) {
-				tc2.CoordinateInShowMatrix.Set (xx - 1, yy + 1);
+			// Anticlockwise, each chip takes the previous slot and ringChip1 wraps into ringChip8's
+			// slot at (xx-1, yy).
+			GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy + 1] = ringChip2;
+			if (ringChip2 != null) {
+				ringChip2.CoordinateInShowMatrix.Set (xx - 1, yy + 1);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx, yy + 1] = tc3;
-			if (tc3 != null) {
-				tc3.CoordinateInShowMatrix.Set (xx, yy + 1);
+			GameRoot.Instance.ChipsMatrixForShow [xx, yy + 1] = ringChip3;
+			if (ringChip3 != null) {
+				ringChip3.CoordinateInShowMatrix.Set (xx, yy + 1);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy + 1] = tc4;
-			if (tc4 != null) {
-				tc4.CoordinateInShowMatrix.Set (xx + 1, yy + 1);
+			GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy + 1] = ringChip4;
+			if (ringChip4 != null) {
+				ringChip4.CoordinateInShowMatrix.Set (xx + 1, yy + 1);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy] = tc5;
-			if (tc5 != null) {
-				tc5.CoordinateInShowMatrix.Set (xx + 1, yy);
+			GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy] = ringChip5;
+			if (ringChip5 != null) {
+				ringChip5.CoordinateInShowMatrix.Set (xx + 1, yy);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy - 1] = tc6;
-			if (tc6 != null) {
-				tc6.CoordinateInShowMatrix.Set (xx + 1, yy - 1);
+			GameRoot.Instance.ChipsMatrixForShow [xx + 1, yy - 1] = ringChip6;
+			if (ringChip6 != null) {
+				ringChip6.CoordinateInShowMatrix.Set (xx + 1, yy - 1);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx, yy - 1] = tc7;
-			if (tc7 != null) {
-				tc7.CoordinateInShowMatrix.Set (xx, yy - 1);
+			GameRoot.Instance.ChipsMatrixForShow [xx, yy - 1] = ringChip7;
+			if (ringChip7 != null) {
+				ringChip7.CoordinateInShowMatrix.Set (xx, yy - 1);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy - 1] = tc8;
-			if (tc8 != null) {
-				tc8.CoordinateInShowMatrix.Set (xx - 1, yy - 1);
+			GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy - 1] = ringChip8;
+			if (ringChip8 != null) {
+				ringChip8.CoordinateInShowMatrix.Set (xx - 1, yy - 1);
 			}
 
-			GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy] = tc1;
-			if (tc1 != null) {
-				tc1.CoordinateInShowMatrix.Set (xx - 1, yy);
+			GameRoot.Instance.ChipsMatrixForShow [xx - 1, yy] = ringChip1;
+			if (ringChip1 != null) {
+				ringChip1.CoordinateInShowMatrix.Set (xx - 1, yy);
 			}
 
 		}
 
 		// The coordinates were already updated above, so each tween heads for the chip's new cell.
-		if (tc1 != null) {
-			tc1.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [tc1.CoordinateInShowMatrix.x, tc1.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
+		if (ringChip1 != null) {
+			ringChip1.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [ringChip1.CoordinateInShowMatrix.x, ringChip1.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
 		}
 
-		if (tc2 != null) {
-			tc2.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [tc2.CoordinateInShowMatrix.x, tc2.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
+		if (ringChip2 != null) {
+			ringChip2.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [ringChip2.CoordinateInShowMatrix.x, ringChip2.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
 		}
 
-		if (tc3 != null) {
-			tc3.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [tc3.CoordinateInShowMatrix.x, tc3.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
+		if (ringChip3 != null) {
+			ringChip3.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [ringChip3.CoordinateInShowMatrix.x, ringChip3.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
 		}
 
-		if (tc4 != null) {
-			tc4.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [tc4.CoordinateInShowMatrix.x, tc4.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
+		if (ringChip4 != null) {
+			ringChip4.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [ringChip4.CoordinateInShowMatrix.x, ringChip4.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
 		}
-		if (tc5 != null) {
-			tc5.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [tc5.CoordinateInShowMatrix.x, tc5.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
-		}
-
-		if (tc6 != null) {
-			tc6.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [tc6.CoordinateInShowMatrix.x, tc6.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
+		if (ringChip5 != null) {
+			ringChip5.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [ringChip5.CoordinateInShowMatrix.x, ringChip5.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
 		}
 
-		if (tc7 != null) {
-			tc7.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [tc7.CoordinateInShowMatrix.x, tc7.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
+		if (ringChip6 != null) {
+			ringChip6.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [ringChip6.CoordinateInShowMatrix.x, ringChip6.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
 		}
 
-		if (tc8 != null) {
-			tc8.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [tc8.CoordinateInShowMatrix.x, tc8.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
+		if (ringChip7 != null) {
+			ringChip7.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [ringChip7.CoordinateInShowMatrix.x, ringChip7.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
+		}
+
+		if (ringChip8 != null) {
+			ringChip8.transform.DOLocalMove (DataCenter.Instance.ChipPositionMatrix [ringChip8.CoordinateInShowMatrix.x, ringChip8.CoordinateInShowMatrix.y], WhirlpoolRotateTime, false);
 		}
 
 		// This runs after the same 0.7 s as the tweens, so a step ends when the motion does.
@@ -310,35 +310,35 @@ public class ChipWhirlpool : Chip
 
 		// Positions are snapped exactly to the grid, so a tween that stops short does not leave
 		// drift from one step to the next.
-		if (tc1 != null) {
-			tc1.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [tc1.CoordinateInShowMatrix.x, tc1.CoordinateInShowMatrix.y];
+		if (ringChip1 != null) {
+			ringChip1.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [ringChip1.CoordinateInShowMatrix.x, ringChip1.CoordinateInShowMatrix.y];
 		}
 
-		if (tc2 != null) {
-			tc2.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [tc2.CoordinateInShowMatrix.x, tc2.CoordinateInShowMatrix.y];
+		if (ringChip2 != null) {
+			ringChip2.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [ringChip2.CoordinateInShowMatrix.x, ringChip2.CoordinateInShowMatrix.y];
 		}
 
-		if (tc3 != null) {
-			tc3.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [tc3.CoordinateInShowMatrix.x, tc3.CoordinateInShowMatrix.y];
+		if (ringChip3 != null) {
+			ringChip3.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [ringChip3.CoordinateInShowMatrix.x, ringChip3.CoordinateInShowMatrix.y];
 		}
 
-		if (tc4 != null) {
-			tc4.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [tc4.CoordinateInShowMatrix.x, tc4.CoordinateInShowMatrix.y];
+		if (ringChip4 != null) {
+			ringChip4.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [ringChip4.CoordinateInShowMatrix.x, ringChip4.CoordinateInShowMatrix.y];
 		}
 
-		if (tc5 != null) {
-			tc5.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [tc5.CoordinateInShowMatrix.x, tc5.CoordinateInShowMatrix.y];
+		if (ringChip5 != null) {
+			ringChip5.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [ringChip5.CoordinateInShowMatrix.x, ringChip5.CoordinateInShowMatrix.y];
 		}
 
-		if (tc6 != null) {
-			tc6.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [tc6.CoordinateInShowMatrix.x, tc6.CoordinateInShowMatrix.y];
+		if (ringChip6 != null) {
+			ringChip6.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [ringChip6.CoordinateInShowMatrix.x, ringChip6.CoordinateInShowMatrix.y];
 		}
 
-		if (tc7 != null) {
-			tc7.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [tc7.CoordinateInShowMatrix.x, tc7.CoordinateInShowMatrix.y];
+		if (ringChip7 != null) {
+			ringChip7.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [ringChip7.CoordinateInShowMatrix.x, ringChip7.CoordinateInShowMatrix.y];
 		}
-		if (tc8 != null) {
-			tc8.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [tc8.CoordinateInShowMatrix.x, tc8.CoordinateInShowMatrix.y];
+		if (ringChip8 != null) {
+			ringChip8.transform.localPosition = DataCenter.Instance.ChipPositionMatrix [ringChip8.CoordinateInShowMatrix.x, ringChip8.CoordinateInShowMatrix.y];
 		}
 
 		// Each call turns the ring by one slot. With whirlpoolStepSize 3, chips move three slots
