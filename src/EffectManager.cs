@@ -91,7 +91,7 @@ public class EffectManager : MonoBehaviour
 		LightningBoltScript.ScriptQueue = LightningArcQueue;
 		
 		for (int i = 0; i < LightningArcCapacity; ++i) {
-			LightningBoltScript e = (LightningBoltScript)Instantiate(LightningPrefab);
+			LightningBoltScript e = Instantiate(LightningPrefab);
 			// Arcs are parented to this manager's parent, not to the manager itself as particle
 			// effects are.
 			e.transform.SetParent(transform.parent);
@@ -119,7 +119,7 @@ public class EffectManager : MonoBehaviour
 		particle = effectPrefabArray[(int)et];
 		duration = effectDurationArray[(int)et];
 
-		ParticleWrapper e = (ParticleWrapper)Instantiate(particle);
+		ParticleWrapper e = Instantiate(particle);
 		e.transform.SetParent(transform);
 		e.transform.localScale = Vector3.one;
 		// When enqueue is true the fresh instance starts out pooled. When it is false, the caller
@@ -159,7 +159,7 @@ public class EffectManager : MonoBehaviour
 			rtn = LightningArcQueue.Dequeue();
 			rtn.gameObject.SetActive(true);
 		} else {
-			rtn = (LightningBoltScript)Instantiate(LightningPrefab);
+			rtn = Instantiate(LightningPrefab);
 			rtn.transform.SetParent(transform.parent);
 			rtn.transform.localScale = Vector3.one;
 		}
@@ -286,7 +286,7 @@ public class EffectManager : MonoBehaviour
 		// second term turns negative.
 		float duration = distance / StarFlySpeed + (1f - distance/20f);
 		
-		var star =  (GameObject) PlayEffect(EffectType.ChargeLightning, startPos);
+		var star =  PlayEffect(EffectType.ChargeLightning, startPos);
 		star.transform.localScale = Vector3.one;
 		star.transform.position = startPos;
 		
