@@ -276,7 +276,7 @@ public class EffectManager : MonoBehaviour
 		Vector3 startPos = pBomb.transform.position;
 		// The control point sits 0 to 3 chip widths above the start, which gives the curve a
 		// random upward bulge.
-		Vector3 endPos = startPos + Delta1 * Random.Range(0f, 3f);
+		Vector3 middlePos = startPos + Delta1 * Random.Range(0f, 3f);
 		
 		Vector3 lightningPos = LightningManager.Instance.LightningChip.transform.position;
 		
@@ -290,7 +290,7 @@ public class EffectManager : MonoBehaviour
 		star.transform.localScale = Vector3.one;
 		star.transform.position = startPos;
 		
-		Vector3[] path = {startPos, endPos, lightningPos};
+		Vector3[] path = {startPos, middlePos, lightningPos};
 		
 		// This is set before the tween, so the flag is raised for the whole flight. Clearing it is
 		// left to LightningManager.
@@ -356,9 +356,9 @@ public class EffectManager : MonoBehaviour
 		});
 	}
 	
-	public void CollectionHaixing(GameObject pDiamond)
+	public void CollectionHaixing(GameObject pHaixing)
 	{
-		Vector3 startPos = pDiamond.transform.position;
+		Vector3 startPos = pHaixing.transform.position;
 		
 		Vector3 middlePos = startPos + Delta1 * Random.Range(0f, 3f);
 		
@@ -371,7 +371,7 @@ public class EffectManager : MonoBehaviour
 		float duration = distance / StarFlySpeed + (1f - distance/20f);
 		
 		var star =  PlayEffect(EffectType.ChargeDiamond, startPos);
-		star.transform.SetParent(pDiamond.transform);
+		star.transform.SetParent(pHaixing.transform);
 		star.transform.localPosition = Vector3.zero;
 		star.transform.localScale = Vector3.one;
 
@@ -381,18 +381,18 @@ public class EffectManager : MonoBehaviour
 		AudioManager.Instance.PlayTone(ToneType.target_fly);
 		
 		Sequence flyingSequence = DOTween.Sequence();
-		flyingSequence.Append(pDiamond.transform.DOPath(path, duration, PathType.CatmullRom, PathMode.TopDown2D, 10).SetEase(Ease.InSine))
+		flyingSequence.Append(pHaixing.transform.DOPath(path, duration, PathType.CatmullRom, PathMode.TopDown2D, 10).SetEase(Ease.InSine))
 		 .OnComplete(()=>{
 			star.transform.SetParent(GameRoot.Instance.transform);
 			star.SetActive(false);
-			ChipPoolManager.Instance.AddToGarbagePool(pDiamond);
+			ChipPoolManager.Instance.AddToGarbagePool(pHaixing);
 			LevelInfoWrapper.Instance.DoCollectItem(CollectItemType.Haixing);
 		});
 	}
 	
-	public void CollectionShuimu(GameObject pDiamond)
+	public void CollectionShuimu(GameObject pShuimu)
 	{
-		Vector3 startPos = pDiamond.transform.position;
+		Vector3 startPos = pShuimu.transform.position;
 		
 		Vector3 middlePos = startPos + Delta1 * Random.Range(0f, 3f);
 		
@@ -403,7 +403,7 @@ public class EffectManager : MonoBehaviour
 		float duration = distance / StarFlySpeed + (1f - distance/20f);
 		
 		var star =  PlayEffect(EffectType.ChargeDiamond, startPos);
-		star.transform.SetParent(pDiamond.transform);
+		star.transform.SetParent(pShuimu.transform);
 		star.transform.localPosition = Vector3.zero;
 		star.transform.localScale = Vector3.one;
 
@@ -413,11 +413,11 @@ public class EffectManager : MonoBehaviour
 		AudioManager.Instance.PlayTone(ToneType.target_fly);
 		
 		Sequence flyingSequence = DOTween.Sequence();
-		flyingSequence.Append(pDiamond.transform.DOPath(path, duration, PathType.CatmullRom, PathMode.TopDown2D, 10).SetEase(Ease.InSine))
+		flyingSequence.Append(pShuimu.transform.DOPath(path, duration, PathType.CatmullRom, PathMode.TopDown2D, 10).SetEase(Ease.InSine))
 		 .OnComplete(()=>{
 			star.transform.SetParent(GameRoot.Instance.transform);
 			star.SetActive(false);
-			ChipPoolManager.Instance.AddToGarbagePool(pDiamond);
+			ChipPoolManager.Instance.AddToGarbagePool(pShuimu);
 			LevelInfoWrapper.Instance.DoCollectItem(CollectItemType.Shuimu);
 		});
 	}
