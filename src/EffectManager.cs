@@ -14,7 +14,7 @@ public class EffectManager : MonoBehaviour
 	private Dictionary<EffectType, Queue<ParticleWrapper>> effectDictionary = new Dictionary<EffectType, Queue<ParticleWrapper>>();
 	private Queue<LightningBoltScript> LightningArcQueue = new Queue<LightningBoltScript>();
 	
-	static Vector3 Delta1 = new Vector3(0, Utility.ChipWidthInWorldSpace, 0);
+	static Vector3 OneChipUp = new Vector3(0, Utility.ChipWidthInWorldSpace, 0);
 	static float StarFlySpeed = 13f;
 	
 	static int PreloadBasicEffectCapacity = 20;
@@ -69,20 +69,20 @@ public class EffectManager : MonoBehaviour
 		// Each bomb-related type is preloaded with 5 instances, and the per-match types below with
 		// 20, so the first plays do not instantiate.
 		for (int i = 0; i < PreloadEffectCapacity; ++i) {
-			MakeEffectWraper(EffectType.BombGenerate, true);
-			MakeEffectWraper(EffectType.YanhuaExplosion, true);
-			MakeEffectWraper(EffectType.PutongExplosion, true);
-			MakeEffectWraper(EffectType.DingshiExplosion, true);
-			MakeEffectWraper(EffectType.YuanzidanExplosion, true);
-			MakeEffectWraper(EffectType.ShandianExplosion, true);
-			MakeEffectWraper(EffectType.ChargeDiamond, true);
-			MakeEffectWraper(EffectType.ChargeLightning, true);
+			MakeEffectWrapper(EffectType.BombGenerate, true);
+			MakeEffectWrapper(EffectType.YanhuaExplosion, true);
+			MakeEffectWrapper(EffectType.PutongExplosion, true);
+			MakeEffectWrapper(EffectType.DingshiExplosion, true);
+			MakeEffectWrapper(EffectType.YuanzidanExplosion, true);
+			MakeEffectWrapper(EffectType.ShandianExplosion, true);
+			MakeEffectWrapper(EffectType.ChargeDiamond, true);
+			MakeEffectWrapper(EffectType.ChargeLightning, true);
 		}
 		
 		for (int i = 0; i < PreloadBasicEffectCapacity; ++i) {
-			MakeEffectWraper(EffectType.BasicMatch, true);
-			MakeEffectWraper(EffectType.GemStone, true);
-			MakeEffectWraper(EffectType.ChipExplode, true);
+			MakeEffectWrapper(EffectType.BasicMatch, true);
+			MakeEffectWrapper(EffectType.GemStone, true);
+			MakeEffectWrapper(EffectType.ChipExplode, true);
 		}
 		
 		
@@ -91,18 +91,18 @@ public class EffectManager : MonoBehaviour
 		LightningBoltScript.ScriptQueue = LightningArcQueue;
 		
 		for (int i = 0; i < LightningArcCapacity; ++i) {
-			LightningBoltScript e = Instantiate(LightningPrefab);
+			LightningBoltScript arc = Instantiate(LightningPrefab);
 			// Arcs are parented to this manager's parent, not to the manager itself as particle
 			// effects are.
-			e.transform.SetParent(transform.parent);
-			e.transform.localScale = Vector3.one;
-			e.gameObject.SetActive(false);
-			LightningArcQueue.Enqueue(e);
+			arc.transform.SetParent(transform.parent);
+			arc.transform.localScale = Vector3.one;
+			arc.gameObject.SetActive(false);
+			LightningArcQueue.Enqueue(arc);
 		}
 	}
 	
 	
-	ParticleWrapper MakeEffectWraper(EffectType et, bool enqueue = false)
+	ParticleWrapper MakeEffectWrapper(EffectType et, bool enqueue = false)
 	{
 		ParticleWrapper particle = null;
 		float duration = 3f;
@@ -119,15 +119,15 @@ public class EffectManager : MonoBehaviour
 		particle = effectPrefabArray[(int)et];
 		duration = effectDurationArray[(int)et];
 
-		ParticleWrapper e = Instantiate(particle);
-		e.transform.SetParent(transform);
-		e.transform.localScale = Vector3.one;
+		ParticleWrapper wrapper = Instantiate(particle);
+		wrapper.transform.SetParent(transform);
+		wrapper.transform.localScale = Vector3.one;
 		// When enqueue is true the fresh instance starts out pooled. When it is false, the caller
 		// plays it at once and it joins the queue only when it is handed back through Init's
 		// queue.
-		e.Init(queue, enqueue);
-		e.SetDuration(duration);
-		return e;
+		wrapper.Init(queue, enqueue);
+		wrapper.SetDuration(duration);
+		return wrapper;
 	}
 
 	#endregion
@@ -154,19 +154,19 @@ public class EffectManager : MonoBehaviour
 	}
 	
 	public LightningBoltScript PlayLightningEffect(GameObject start, GameObject end) {
-		LightningBoltScript rtn = null;
+		LightningBoltScript bolt = null;
 		if (LightningArcQueue.Count > 0) {
-			rtn = LightningArcQueue.Dequeue();
-			rtn.gameObject.SetActive(true);
+			bolt = LightningArcQueue.Dequeue();
+			bolt.gameObject.SetActive(true);
 		} else {
-			rtn = Instantiate(LightningPrefab);
-			rtn.transform.SetParent(transform.parent);
-			rtn.transform.localScale = Vector3.one;
+			bolt = Instantiate(LightningPrefab);
+			bolt.transform.SetParent(transform.parent);
+			bolt.transform.localScale = Vector3.one;
 		}
 		
-		rtn.StartObject = start;
-		rtn.EndObject = end;
-		return rtn;
+		bolt.StartObject = start;
+		bolt.EndObject = end;
+		return bolt;
 	}
 	#endregion
 	
@@ -183,7 +183,7 @@ public class EffectManager : MonoBehaviour
 		PlayEffect(EffectType.YanhuaExplosion, localPosition);
 	}
 	
-	public void PlayBombExplosionEffect(Chip pChip, Vector3 position, int extra)
+	public void PlayBombExplosionEffect(Chip pChip, Vector3 position, int chainBombCount)
 	{
 		float waveSize = 0.05f;
 		// Each bomb tier gets a larger shockwave radius and amplitude, and one more charge star
@@ -233,9 +233,9 @@ public class EffectManager : MonoBehaviour
 		
 		EffectManager.ExplosionCounter++;
 		
-		// Extra is counted from 3, so each value of extra above 2 adds one more charge star. A
-		// value of 2 or less adds none.
-		for (int i = 3; i <= extra; ++i)
+		// The chain is counted from 3, so each value of chainBombCount above 2 adds one more charge
+		// star. A value of 2 or less adds none.
+		for (int i = 3; i <= chainBombCount; ++i)
 		{
 			ChargeLightning(pChip.gameObject);
 		}
@@ -260,7 +260,7 @@ public class EffectManager : MonoBehaviour
 		
 		// If the pool is empty or has no queue yet, a new instance is made. This also registers
 		// the queue, so types with no preloads, such as SnowPop, build their pool on first use.
-		var newInstance = MakeEffectWraper(eType);
+		var newInstance = MakeEffectWrapper(eType);
 		newInstance.Play(position);
 		
 		return newInstance.gameObject;
@@ -276,7 +276,7 @@ public class EffectManager : MonoBehaviour
 		Vector3 startPos = pBomb.transform.position;
 		// The control point sits 0 to 3 chip widths above the start, which gives the curve a
 		// random upward bulge.
-		Vector3 middlePos = startPos + Delta1 * Random.Range(0f, 3f);
+		Vector3 middlePos = startPos + OneChipUp * Random.Range(0f, 3f);
 		
 		Vector3 lightningPos = LightningManager.Instance.LightningChip.transform.position;
 		
@@ -360,7 +360,7 @@ public class EffectManager : MonoBehaviour
 	{
 		Vector3 startPos = pHaixing.transform.position;
 		
-		Vector3 middlePos = startPos + Delta1 * Random.Range(0f, 3f);
+		Vector3 middlePos = startPos + OneChipUp * Random.Range(0f, 3f);
 		
 		CollectItem collectItem = LevelInfoWrapper.Instance.GetCollectItem(CollectItemType.Haixing);
 		Vector3 endPos = collectItem.transform.position;
@@ -394,7 +394,7 @@ public class EffectManager : MonoBehaviour
 	{
 		Vector3 startPos = pShuimu.transform.position;
 		
-		Vector3 middlePos = startPos + Delta1 * Random.Range(0f, 3f);
+		Vector3 middlePos = startPos + OneChipUp * Random.Range(0f, 3f);
 		
 		CollectItem collectItem = LevelInfoWrapper.Instance.GetCollectItem(CollectItemType.Shuimu);
 		Vector3 endPos = collectItem.transform.position;
