@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Data.SqlTypes;
 using UnityEngine;
 using DigitalRuby.LightningBolt;
 
@@ -15,7 +14,7 @@ public class ChipBomb : Chip
     /// <summary>
     /// True while a lightning sequence is running; it is cleared only when that sequence ends.
     /// </summary>
-    public static bool TouchEnableSwitch = false;
+    public static bool TouchDisableSwitch = false;
 
     public Transform rootTransform;
 
@@ -25,8 +24,8 @@ public class ChipBomb : Chip
     private int currentExplodeDistance = 0;
 
     /// <summary>
-    /// Holds for each cell the ring it blows up on, with 200 meaning out of reach; it is refilled
-    /// before every blast.
+    /// Holds for each cell the ring it blows up on, with ExploidType.Max meaning out of reach; it is
+    /// refilled before every blast.
     /// </summary>
     private int[,] distMatrix = new int[Utility.MapWidth, Utility.MapHeight];
 
@@ -228,22 +227,22 @@ public class ChipBomb : Chip
                     for (int j = 0; j < Utility.MapHeight; j++)
                     {
 
-                        Chip temp = GameRoot.Instance.ChipsMatrixForShow[i, j];
+                        Chip chip = GameRoot.Instance.ChipsMatrixForShow[i, j];
                         
                         // Only Normal pieces with no box are struck; boxed or busy pieces are
                         // skipped.
-                        if (temp != null && pTargetChip.Equals(temp) && temp.Status == ChipStatus.Normal)
+                        if (chip != null && pTargetChip.Equals(chip) && chip.Status == ChipStatus.Normal)
                         {
-                            if (temp.Box < 0)
+                            if (chip.Box < 0)
                             {
 
                                 // Status goes to Explode first, because LightningHit does nothing
                                 // to a piece in any other state.
-                                temp.Status = ChipStatus.Explode;
-                                lightningEffectList.Add(EffectManager.Instance.PlayLightningEffect(gameObject,temp.gameObject));
-                                explodeChipList.Add(temp);
+                                chip.Status = ChipStatus.Explode;
+                                lightningEffectList.Add(EffectManager.Instance.PlayLightningEffect(gameObject,chip.gameObject));
+                                explodeChipList.Add(chip);
 
-                                temp.LightningHit();
+                                chip.LightningHit();
 
 
                             }
@@ -257,7 +256,7 @@ public class ChipBomb : Chip
                 Invoke("BlastLightningChip", 1.0f);
 
                 AudioManager.Instance.PlayTone(ToneType.bomb5_start);
-                TouchEnableSwitch = true;
+                TouchDisableSwitch = true;
             }
             else if (pTargetChip.type == ChipType.Lighting)
             {
@@ -276,21 +275,21 @@ public class ChipBomb : Chip
                 {
                     for (int j = 0; j < Utility.MapHeight; j++)
                     {
-                        distMatrix[i, j] = 200;
+                        distMatrix[i, j] = (int)ExploidType.Max;
                     }
                 }
                 maxExploidType = ExploidType.Lightning;
-                int dist = 200;
+                int dist = (int)ExploidType.Max;
 
                 for (int i = 0; i < Utility.MapWidth; i++)
                 {
                     for (int j = 0; j < Utility.MapHeight; j++)
                     {
-                        int temp1 = DataCenter.Instance.DistMatrix[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y, i, j];
-                        int temp2 = DataCenter.Instance.DistMatrix[pTargetChip.CoordinateInShowMatrix.x, pTargetChip.CoordinateInShowMatrix.y, i, j];
+                        int distToThis = DataCenter.Instance.DistMatrix[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y, i, j];
+                        int distToTarget = DataCenter.Instance.DistMatrix[pTargetChip.CoordinateInShowMatrix.x, pTargetChip.CoordinateInShowMatrix.y, i, j];
                         // Each cell takes the shorter distance to either lightning bomb, so the
                         // joint area is the union of two blasts reaching this bomb's exploidType.
-                        dist = temp1 < temp2 ? temp1 : temp2;
+                        dist = distToThis < distToTarget ? distToThis : distToTarget;
                         if (dist <= (int)exploidType && dist < distMatrix[i, j] && cellMatrix[i, j] != null && cellMatrix[i, j].existence)
                         {                           
                             distMatrix[i, j] = dist;
@@ -301,7 +300,7 @@ public class ChipBomb : Chip
                 AudioManager.Instance.PlayTone(ToneType.bomb5_super);
 
                 Invoke("BlastOneDistanceWhenLightning", 1.0f);
-                TouchEnableSwitch = true;
+                TouchDisableSwitch = true;
             }
         }
         else if (status != ChipStatus.Explode)
@@ -315,7 +314,7 @@ public class ChipBomb : Chip
             {
                 for (int j = 0; j < Utility.MapHeight; j++)
                 {
-                    distMatrix[i, j] = 200;
+                    distMatrix[i, j] = (int)ExploidType.Max;
                 }
             }
 
@@ -336,7 +335,7 @@ public class ChipBomb : Chip
     /// </summary>
     private void BlastOneDistance()
     {
-        bool flag = false;
+        bool ringHadCell = false;
         // Empty rings are passed over in the same call, and the loop stops after the first ring
         // that had a cell.
         while (currentExplodeDistance <= (int)maxExploidType)
@@ -348,7 +347,7 @@ public class ChipBomb : Chip
                 {
                     if (distMatrix[i, j] == currentExplodeDistance)
                     {
-                        flag = true;                       
+                        ringHadCell = true;                       
                         Chip chip = GameRoot.Instance.ChipsMatrixForShow[i, j];
 
                         if (chip != null && chip.Status == ChipStatus.Normal)
@@ -391,7 +390,7 @@ public class ChipBomb : Chip
                 }
             }
             currentExplodeDistance++;
-            if (flag) break;
+            if (ringHadCell) break;
         }
         // Moving one past maxExploidType + 1 makes the delayed call go to cleanup instead of
         // blasting again.
@@ -431,7 +430,7 @@ public class ChipBomb : Chip
     /// </summary>
     private void BlastOneDistanceWhenLightning()
     {
-        bool flag = false;
+        bool ringHadCell = false;
         while (currentExplodeDistance <= (int)maxExploidType)
         {
 
@@ -441,7 +440,7 @@ public class ChipBomb : Chip
                 {
                     if (distMatrix[i, j] == currentExplodeDistance)
                     {
-                        flag = true;
+                        ringHadCell = true;
                         Chip chip = GameRoot.Instance.ChipsMatrixForShow[i, j];
 
                         if (chip != null)
@@ -480,7 +479,7 @@ public class ChipBomb : Chip
                 }
             }
             currentExplodeDistance++;
-            if (flag) break;
+            if (ringHadCell) break;
         }
         if (currentExplodeDistance == (int)maxExploidType + 1)
         {
@@ -504,7 +503,7 @@ public class ChipBomb : Chip
                     }
                 }
 
-                TouchEnableSwitch = false;
+                TouchDisableSwitch = false;
             }
             else
             {
@@ -549,13 +548,13 @@ public class ChipBomb : Chip
             lightningEffectList[i].StopPlay();
         }
 
-        TouchEnableSwitch = false;
+        TouchDisableSwitch = false;
         AffectAround();
         RemoveFromGame();
-        GemBlock gemBlock2 = GameRoot.Instance.GemBlockMatrix[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y];
-        if (gemBlock2 != null)
+        GemBlock ownGemBlock = GameRoot.Instance.GemBlockMatrix[CoordinateInShowMatrix.x, CoordinateInShowMatrix.y];
+        if (ownGemBlock != null)
         {
-            gemBlock2.Affected();
+            ownGemBlock.Affected();
         }
         else
         {
@@ -576,10 +575,10 @@ public class ChipBomb : Chip
         Cell[,] cellMatrix = DataCenter.Instance.CurrentLevel.cellMatrix;
         bombList.Add(pBomb);
         // The furthest radius in the chain sets how many rings are blasted.
-        ExploidType type = pBomb.exploidType;
-        if (maxExploidType < type)
+        ExploidType bombExploidType = pBomb.exploidType;
+        if (maxExploidType < bombExploidType)
         {
-            maxExploidType = type;
+            maxExploidType = bombExploidType;
         }
         for (int i = 0; i < Utility.MapWidth; i++)
         {
@@ -592,12 +591,12 @@ public class ChipBomb : Chip
                     if (dist < distMatrix[i, j])
                     {
                         distMatrix[i, j] = dist;
-                        Chip temp = GameRoot.Instance.ChipsMatrixForShow[i, j];
+                        Chip chip = GameRoot.Instance.ChipsMatrixForShow[i, j];
                         // Lightning bombs are left out of the chain, so a blast does not set them
                         // off.
-                        if (temp != null && temp.Explosible() && temp.type != ChipType.Lighting && !bombList.Contains((ChipBomb)temp))
+                        if (chip != null && chip.Explosible() && chip.type != ChipType.Lighting && !bombList.Contains((ChipBomb)chip))
                         {
-                            MarkBombExplosionArea((ChipBomb)temp);
+                            MarkBombExplosionArea((ChipBomb)chip);
                         }
                     }
                 }

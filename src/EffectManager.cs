@@ -14,7 +14,7 @@ public class EffectManager : MonoBehaviour
 	private Dictionary<EffectType, Queue<ParticleWrapper>> effectDictionary = new Dictionary<EffectType, Queue<ParticleWrapper>>();
 	private Queue<LightningBoltScript> LightningArcQueue = new Queue<LightningBoltScript>();
 	
-	static Vector3 Delta1 = new Vector3(0, Utility.ChipWidthInWorldSpace, 0);
+	static Vector3 OneChipUp = new Vector3(0, Utility.ChipWidthInWorldSpace, 0);
 	static float StarFlySpeed = 13f;
 	
 	static int PreloadBasicEffectCapacity = 20;
@@ -69,20 +69,20 @@ public class EffectManager : MonoBehaviour
 		// Each bomb-related type is preloaded with 5 instances, and the per-match types below with
 		// 20, so the first plays do not instantiate.
 		for (int i = 0; i < PreloadEffectCapacity; ++i) {
-			MakeEffectWraper(EffectType.BombGenerate, true);
-			MakeEffectWraper(EffectType.YanhuaExplosion, true);
-			MakeEffectWraper(EffectType.PutongExplosion, true);
-			MakeEffectWraper(EffectType.DingshiExplosion, true);
-			MakeEffectWraper(EffectType.YuanzidanExplosion, true);
-			MakeEffectWraper(EffectType.ShandianExplosion, true);
-			MakeEffectWraper(EffectType.ChargeDiamond, true);
-			MakeEffectWraper(EffectType.ChargeLightning, true);
+			MakeEffectWrapper(EffectType.BombGenerate, true);
+			MakeEffectWrapper(EffectType.YanhuaExplosion, true);
+			MakeEffectWrapper(EffectType.PutongExplosion, true);
+			MakeEffectWrapper(EffectType.DingshiExplosion, true);
+			MakeEffectWrapper(EffectType.YuanzidanExplosion, true);
+			MakeEffectWrapper(EffectType.ShandianExplosion, true);
+			MakeEffectWrapper(EffectType.ChargeDiamond, true);
+			MakeEffectWrapper(EffectType.ChargeLightning, true);
 		}
 		
 		for (int i = 0; i < PreloadBasicEffectCapacity; ++i) {
-			MakeEffectWraper(EffectType.BasicMatch, true);
-			MakeEffectWraper(EffectType.GemStone, true);
-			MakeEffectWraper(EffectType.ChipExplode, true);
+			MakeEffectWrapper(EffectType.BasicMatch, true);
+			MakeEffectWrapper(EffectType.GemStone, true);
+			MakeEffectWrapper(EffectType.ChipExplode, true);
 		}
 		
 		
@@ -91,18 +91,18 @@ public class EffectManager : MonoBehaviour
 		LightningBoltScript.ScriptQueue = LightningArcQueue;
 		
 		for (int i = 0; i < LightningArcCapacity; ++i) {
-			LightningBoltScript e = (LightningBoltScript)Instantiate(LightningPrefab);
+			LightningBoltScript arc = Instantiate(LightningPrefab);
 			// Arcs are parented to this manager's parent, not to the manager itself as particle
 			// effects are.
-			e.transform.SetParent(transform.parent);
-			e.transform.localScale = Vector3.one;
-			e.gameObject.SetActive(false);
-			LightningArcQueue.Enqueue(e);
+			arc.transform.SetParent(transform.parent);
+			arc.transform.localScale = Vector3.one;
+			arc.gameObject.SetActive(false);
+			LightningArcQueue.Enqueue(arc);
 		}
 	}
 	
 	
-	ParticleWrapper MakeEffectWraper(EffectType et, bool enqueue = false)
+	ParticleWrapper MakeEffectWrapper(EffectType et, bool enqueue = false)
 	{
 		ParticleWrapper particle = null;
 		float duration = 3f;
@@ -119,15 +119,15 @@ public class EffectManager : MonoBehaviour
 		particle = effectPrefabArray[(int)et];
 		duration = effectDurationArray[(int)et];
 
-		ParticleWrapper e = (ParticleWrapper)Instantiate(particle);
-		e.transform.SetParent(transform);
-		e.transform.localScale = Vector3.one;
+		ParticleWrapper wrapper = Instantiate(particle);
+		wrapper.transform.SetParent(transform);
+		wrapper.transform.localScale = Vector3.one;
 		// When enqueue is true the fresh instance starts out pooled. When it is false, the caller
 		// plays it at once and it joins the queue only when it is handed back through Init's
 		// queue.
-		e.Init(queue, enqueue);
-		e.SetDuration(duration);
-		return e;
+		wrapper.Init(queue, enqueue);
+		wrapper.SetDuration(duration);
+		return wrapper;
 	}
 
 	#endregion
@@ -154,19 +154,19 @@ public class EffectManager : MonoBehaviour
 	}
 	
 	public LightningBoltScript PlayLightningEffect(GameObject start, GameObject end) {
-		LightningBoltScript rtn = null;
+		LightningBoltScript bolt = null;
 		if (LightningArcQueue.Count > 0) {
-			rtn = LightningArcQueue.Dequeue();
-			rtn.gameObject.SetActive(true);
+			bolt = LightningArcQueue.Dequeue();
+			bolt.gameObject.SetActive(true);
 		} else {
-			rtn = (LightningBoltScript)Instantiate(LightningPrefab);
-			rtn.transform.SetParent(transform.parent);
-			rtn.transform.localScale = Vector3.one;
+			bolt = Instantiate(LightningPrefab);
+			bolt.transform.SetParent(transform.parent);
+			bolt.transform.localScale = Vector3.one;
 		}
 		
-		rtn.StartObject = start;
-		rtn.EndObject = end;
-		return rtn;
+		bolt.StartObject = start;
+		bolt.EndObject = end;
+		return bolt;
 	}
 	#endregion
 	
@@ -183,7 +183,7 @@ public class EffectManager : MonoBehaviour
 		PlayEffect(EffectType.YanhuaExplosion, localPosition);
 	}
 	
-	public void PlayBombExplosionEffect(Chip pChip, Vector3 position, int extra)
+	public void PlayBombExplosionEffect(Chip pChip, Vector3 position, int chainBombCount)
 	{
 		float waveSize = 0.05f;
 		// Each bomb tier gets a larger shockwave radius and amplitude, and one more charge star
@@ -233,9 +233,9 @@ public class EffectManager : MonoBehaviour
 		
 		EffectManager.ExplosionCounter++;
 		
-		// Extra is counted from 3, so each value of extra above 2 adds one more charge star. A
-		// value of 2 or less adds none.
-		for (int i = 3; i <= extra; ++i)
+		// The chain is counted from 3, so each value of chainBombCount above 2 adds one more charge
+		// star. A value of 2 or less adds none.
+		for (int i = 3; i <= chainBombCount; ++i)
 		{
 			ChargeLightning(pChip.gameObject);
 		}
@@ -260,7 +260,7 @@ public class EffectManager : MonoBehaviour
 		
 		// If the pool is empty or has no queue yet, a new instance is made. This also registers
 		// the queue, so types with no preloads, such as SnowPop, build their pool on first use.
-		var newInstance = MakeEffectWraper(eType);
+		var newInstance = MakeEffectWrapper(eType);
 		newInstance.Play(position);
 		
 		return newInstance.gameObject;
@@ -276,7 +276,7 @@ public class EffectManager : MonoBehaviour
 		Vector3 startPos = pBomb.transform.position;
 		// The control point sits 0 to 3 chip widths above the start, which gives the curve a
 		// random upward bulge.
-		Vector3 endPos = startPos + Delta1 * Random.Range(0f, 3f);
+		Vector3 middlePos = startPos + OneChipUp * Random.Range(0f, 3f);
 		
 		Vector3 lightningPos = LightningManager.Instance.LightningChip.transform.position;
 		
@@ -286,11 +286,11 @@ public class EffectManager : MonoBehaviour
 		// second term turns negative.
 		float duration = distance / StarFlySpeed + (1f - distance/20f);
 		
-		var star =  (GameObject) PlayEffect(EffectType.ChargeLightning, startPos);
+		var star =  PlayEffect(EffectType.ChargeLightning, startPos);
 		star.transform.localScale = Vector3.one;
 		star.transform.position = startPos;
 		
-		Vector3[] path = {startPos, endPos, lightningPos};
+		Vector3[] path = {startPos, middlePos, lightningPos};
 		
 		// This is set before the tween, so the flag is raised for the whole flight. Clearing it is
 		// left to LightningManager.
@@ -356,11 +356,11 @@ public class EffectManager : MonoBehaviour
 		});
 	}
 	
-	public void CollectionHaixing(GameObject pDiamond)
+	public void CollectionHaixing(GameObject pHaixing)
 	{
-		Vector3 startPos = pDiamond.transform.position;
+		Vector3 startPos = pHaixing.transform.position;
 		
-		Vector3 middlePos = startPos + Delta1 * Random.Range(0f, 3f);
+		Vector3 middlePos = startPos + OneChipUp * Random.Range(0f, 3f);
 		
 		CollectItem collectItem = LevelInfoWrapper.Instance.GetCollectItem(CollectItemType.Haixing);
 		Vector3 endPos = collectItem.transform.position;
@@ -371,7 +371,7 @@ public class EffectManager : MonoBehaviour
 		float duration = distance / StarFlySpeed + (1f - distance/20f);
 		
 		var star =  PlayEffect(EffectType.ChargeDiamond, startPos);
-		star.transform.SetParent(pDiamond.transform);
+		star.transform.SetParent(pHaixing.transform);
 		star.transform.localPosition = Vector3.zero;
 		star.transform.localScale = Vector3.one;
 
@@ -381,20 +381,20 @@ public class EffectManager : MonoBehaviour
 		AudioManager.Instance.PlayTone(ToneType.target_fly);
 		
 		Sequence flyingSequence = DOTween.Sequence();
-		flyingSequence.Append(pDiamond.transform.DOPath(path, duration, PathType.CatmullRom, PathMode.TopDown2D, 10).SetEase(Ease.InSine))
+		flyingSequence.Append(pHaixing.transform.DOPath(path, duration, PathType.CatmullRom, PathMode.TopDown2D, 10).SetEase(Ease.InSine))
 		 .OnComplete(()=>{
 			star.transform.SetParent(GameRoot.Instance.transform);
 			star.SetActive(false);
-			ChipPoolManager.Instance.AddToGarbagePool(pDiamond);
+			ChipPoolManager.Instance.AddToGarbagePool(pHaixing);
 			LevelInfoWrapper.Instance.DoCollectItem(CollectItemType.Haixing);
 		});
 	}
 	
-	public void CollectionShuimu(GameObject pDiamond)
+	public void CollectionShuimu(GameObject pShuimu)
 	{
-		Vector3 startPos = pDiamond.transform.position;
+		Vector3 startPos = pShuimu.transform.position;
 		
-		Vector3 middlePos = startPos + Delta1 * Random.Range(0f, 3f);
+		Vector3 middlePos = startPos + OneChipUp * Random.Range(0f, 3f);
 		
 		CollectItem collectItem = LevelInfoWrapper.Instance.GetCollectItem(CollectItemType.Shuimu);
 		Vector3 endPos = collectItem.transform.position;
@@ -403,7 +403,7 @@ public class EffectManager : MonoBehaviour
 		float duration = distance / StarFlySpeed + (1f - distance/20f);
 		
 		var star =  PlayEffect(EffectType.ChargeDiamond, startPos);
-		star.transform.SetParent(pDiamond.transform);
+		star.transform.SetParent(pShuimu.transform);
 		star.transform.localPosition = Vector3.zero;
 		star.transform.localScale = Vector3.one;
 
@@ -413,11 +413,11 @@ public class EffectManager : MonoBehaviour
 		AudioManager.Instance.PlayTone(ToneType.target_fly);
 		
 		Sequence flyingSequence = DOTween.Sequence();
-		flyingSequence.Append(pDiamond.transform.DOPath(path, duration, PathType.CatmullRom, PathMode.TopDown2D, 10).SetEase(Ease.InSine))
+		flyingSequence.Append(pShuimu.transform.DOPath(path, duration, PathType.CatmullRom, PathMode.TopDown2D, 10).SetEase(Ease.InSine))
 		 .OnComplete(()=>{
 			star.transform.SetParent(GameRoot.Instance.transform);
 			star.SetActive(false);
-			ChipPoolManager.Instance.AddToGarbagePool(pDiamond);
+			ChipPoolManager.Instance.AddToGarbagePool(pShuimu);
 			LevelInfoWrapper.Instance.DoCollectItem(CollectItemType.Shuimu);
 		});
 	}
