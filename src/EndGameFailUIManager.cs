@@ -27,7 +27,7 @@ public class EndGameFailUIManager : TipsUIManager {
     }
 
     EndGameFailType type;
-    System.Action<bool, EndGameFailType> closeCallback;
+    System.Action<bool, EndGameFailType> resultCallback;
     bool canContinue = false;
     public static int failTime = 0;
     
@@ -118,7 +118,7 @@ public class EndGameFailUIManager : TipsUIManager {
     /// </summary>
     public void Init(EndGameFailType pType, System.Action<bool, EndGameFailType> callback)
     {
-        this.closeCallback = callback;
+        this.resultCallback = callback;
         this.type = pType;
     }
 
@@ -175,7 +175,7 @@ public class EndGameFailUIManager : TipsUIManager {
     public override void OnOutStage()
     {
         // Runs on every exit, including close, so the callback must not be null.
-        closeCallback.Invoke(canContinue, type);
+        resultCallback.Invoke(canContinue, type);
         base.OnOutStage();
     }
 
