@@ -11,7 +11,7 @@ public class TipsUIManager : MonoBehaviour
 {
     #region Variable
 
-    protected Action fn;
+    protected Action closeCallback;
     protected Action okCallback;
     protected Action cancelCallback;
     protected Action onStartCallback;
@@ -32,12 +32,12 @@ public class TipsUIManager : MonoBehaviour
     {
         get
         {
-            return fn;
+            return closeCallback;
         }
 
         set
         {
-            fn = value;
+            closeCallback = value;
         }
     }
 
@@ -173,9 +173,9 @@ public class TipsUIManager : MonoBehaviour
                 }
                 break;
             case ActionType.Close:
-                if (fn != null)
+                if (closeCallback != null)
                 {
-                    fn();
+                    closeCallback();
                 }
                 break;
             case ActionType.Cancel:

@@ -46,7 +46,7 @@ public class TipsUIManagerChooseFish : TipsUIManager
         t.transform.SetParent(GameObject.FindGameObjectWithTag("UIRoot").transform);
         t.transform.localScale = Vector3.zero;
         t.transform.localPosition = Vector3.zero;
-        t.fn = closeCallback;
+        t.closeCallback = closeCallback;
 
     }
 }

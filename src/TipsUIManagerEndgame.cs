@@ -20,7 +20,7 @@ public class TipsUIManagerEndgame : TipsUIManager
 		okButton.onClick.RemoveAllListeners ();
 		// Cleared before anything else so the shared confirm action cannot run a second time after
 		// this click.
-		fn = null;
+		closeCallback = null;
 		DataCenter.Instance.CurrentProfile.UpdateHeartAndTime ();
 		if (DataCenter.Instance.CurrentProfile.CurrentHeart > 0)
 		{

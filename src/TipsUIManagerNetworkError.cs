@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System;
 
 /// <summary>
-/// Single-button notice; the same callback is stored in both okCallback and fn.
+/// Single-button notice; the same callback is stored in both okCallback and closeCallback.
 /// </summary>
 public class TipsUIManagerNetworkError : TipsUIManager {
 
@@ -31,7 +31,7 @@ public class TipsUIManagerNetworkError : TipsUIManager {
         networkError.transform.localScale = Vector3.zero;
         networkError.transform.localPosition = Vector3.zero;
         networkError.okCallback = callback;
-        networkError.fn = callback;
+        networkError.closeCallback = callback;
     }
     
 }

@@ -147,9 +147,9 @@ public class TipsUIManagerShop : TipsUIManager
 		script.Type = type;
 		script.showUIAnimation = showUIAnimation;
 		
-		// A null callback leaves the prefab's existing fn in place.
+		// A null callback leaves the prefab's existing closeCallback in place.
 		if(closeCallback!=null){
-			script.fn = closeCallback;
+			script.closeCallback = closeCallback;
 		}
 		
 		return script;

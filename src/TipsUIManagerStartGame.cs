@@ -38,15 +38,15 @@ public class TipsUIManagerStartGame : TipsUIManager
 		
 		playButton.onClick.AddListener(OnOkClick);
 		onMaskTouchClose = false;
-		// fn runs when the dialog closes: in the game scene it fades out and then reloads the
+		// closeCallback runs when the dialog closes: in the game scene it fades out and then reloads the
 		// level; elsewhere it sends the home fish back to idle.
-		fn = delegate(){
+		closeCallback = delegate(){
 			// 如果是关卡则调用 scene loader，如果是 npc则调用npc 移动
 			if(SceneManager.GetActiveScene().name == Utility.GameSceneName){
 				FadeScreenManager.CreateFadeOut(delegate(){
 						// Cleared first so this close handler cannot run a second time during the
 						// load.
-						fn =null;
+						closeCallback =null;
 						SceneLoader.Instance.LoadLevelScene();
 				});
 			}else if(FishHome.Instance != null){
