@@ -38,11 +38,11 @@ public class AudioManager : MonoBehaviour
         InitSoundStatus();
         AndroidNativeAudio.makePool(10);
 
-        // 63 must cover every ToneType value; each file is named after the enum member, e.g.
+        // ToneType.Max must cover every ToneType value; each file is named after the enum member, e.g.
         // sound/tone/<member>.mp3.
-        toneIdArray = new int[63];
-        toneFlagArray = new int[63];
-        for (int i = 0; i < 63; i++)
+        toneIdArray = new int[(int)ToneType.Max];
+        toneFlagArray = new int[(int)ToneType.Max];
+        for (int i = 0; i < (int)ToneType.Max; i++)
         {
             toneIdArray[i] = AndroidNativeAudio.load("sound/tone/" +(ToneType)i + ".mp3");
         }
@@ -61,10 +61,10 @@ public class AudioManager : MonoBehaviour
         {
             for (int i = 0; i < toneQueueIndex; i++)
             {
-                ToneType index = toneQueue[i];
-                AndroidNativeAudio.play(toneIdArray[(int)index]);
+                ToneType tone = toneQueue[i];
+                AndroidNativeAudio.play(toneIdArray[(int)tone]);
                 // Clearing the flag lets this tone be queued again in the next batch.
-                toneFlagArray[(int)index] = 0;
+                toneFlagArray[(int)tone] = 0;
             }
             toneQueueIndex = 0;
         }
