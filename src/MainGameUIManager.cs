@@ -16,7 +16,7 @@ public class MainGameUIManager : MonoBehaviour {
 	/// One chip width straight up; scaled by a random 5 to 8 it gives the firework's rise before it
 	/// turns toward the target.
 	/// </summary>
-	private static Vector3 Delta1 = new Vector3(0, Utility.ChipWidthInWorldSpace, 0);
+	private static Vector3 FireworkRiseStep = new Vector3(0, Utility.ChipWidthInWorldSpace, 0);
 	private static Color BackgroundDark = new Color (0.2f, 0.2f, 0.2f);
 	private static Color BackgroundLight = new Color (1f, 1f, 1f);
 
@@ -134,22 +134,22 @@ public class MainGameUIManager : MonoBehaviour {
 		// A tile click only counts while the booster is armed, no firework is already in flight
 		// and at least one is owned.
 		if (fireworkButtonClicked && Input.GetMouseButtonDown (0) && fireworkFlying == false && fireworkDaoju.count > 0) {
-			Vector2Int tv = DataCenter.Instance.AxisToIndexij (Input.mousePosition);
+			Vector2Int cellIndex = DataCenter.Instance.AxisToIndexij (Input.mousePosition);
 
 
 			Cell[,] cellMatrix = DataCenter.Instance.CurrentLevel.cellMatrix;
 
 			// Clicks off the board or on a cell that does not exist are ignored, and the booster
 			// stays armed.
-			if (tv.x < 0 || tv.x >= Utility.MapWidth || tv.y < 0 || tv.y >= Utility.MapHeight
-				|| cellMatrix [tv.x, tv.y] == null || cellMatrix [tv.x, tv.y].existence == false) {
+			if (cellIndex.x < 0 || cellIndex.x >= Utility.MapWidth || cellIndex.y < 0 || cellIndex.y >= Utility.MapHeight
+				|| cellMatrix [cellIndex.x, cellIndex.y] == null || cellMatrix [cellIndex.x, cellIndex.y].existence == false) {
 				return;
 			}
-			Chip chip = GameRoot.Instance.ChipsMatrixForShow [tv.x, tv.y];
+			Chip chip = GameRoot.Instance.ChipsMatrixForShow [cellIndex.x, cellIndex.y];
 			// A normal non-bomb chip is a valid target, as is any gem block cell unless a bomb
 			// chip sits on it.
 			if (chip != null && chip.Status == Chip.ChipStatus.Normal && (chip.category != ChipCategory.ChipBomb)
-			    || GameRoot.Instance.GemBlockMatrix[tv.x, tv.y] != null && (chip == null || chip.category != ChipCategory.ChipBomb)) {
+			    || GameRoot.Instance.GemBlockMatrix[cellIndex.x, cellIndex.y] != null && (chip == null || chip.category != ChipCategory.ChipBomb)) {
 
 				// Set before the tween starts so a second click cannot launch another firework
 				// mid-flight.
@@ -163,9 +163,9 @@ public class MainGameUIManager : MonoBehaviour {
 
 
 				Vector3 pStart = fireworkGameobject.transform.position;
-				Vector3 pMiddle = pStart + Delta1 * Random.Range (5f, 8f);
+				Vector3 pMiddle = pStart + FireworkRiseStep * Random.Range (5f, 8f);
 
-				Vector3 localPosition = DataCenter.Instance.ChipPositionMatrix [tv.x, tv.y];
+				Vector3 localPosition = DataCenter.Instance.ChipPositionMatrix [cellIndex.x, cellIndex.y];
 
 				Vector3 pEnd = GameRoot.Instance.transform.TransformPoint (localPosition);
 
@@ -176,21 +176,21 @@ public class MainGameUIManager : MonoBehaviour {
 				float duration = duration1 + duration2;
 
 				// Angles from straight up; the firework is turned to face each leg as it starts.
-				float a1 = Vector3.Angle (Vector3.up, pMiddle - pStart);
-				float a2 = Vector3.Angle (Vector3.up, pEnd - pMiddle);
+				float angle1 = Vector3.Angle (Vector3.up, pMiddle - pStart);
+				float angle2 = Vector3.Angle (Vector3.up, pEnd - pMiddle);
 
 				Vector3[] waypoints = new Vector3[3]{ pStart, pMiddle, pEnd };
 
 				AudioManager.Instance.PlayTone (ToneType.firework_shot);
 
-				Sequence s = DOTween.Sequence();
+				Sequence sequence = DOTween.Sequence();
 				// Scale and rotation tweens are inserted at 0 and at duration1 so they line up
 				// with the two legs of the path.
-				s.Append(fireworkGameobject.transform.DOPath (waypoints, duration, PathType.CatmullRom).SetEase(Ease.InSine))
+				sequence.Append(fireworkGameobject.transform.DOPath (waypoints, duration, PathType.CatmullRom).SetEase(Ease.InSine))
 					.Insert(0, fireworkGameobject.transform.DOScale (FireworkScale * 2 * Vector3.one, duration1))
-					.Insert(0, fireworkGameobject.transform.DOLocalRotate (new Vector3(0, 0, a1), duration1))
+					.Insert(0, fireworkGameobject.transform.DOLocalRotate (new Vector3(0, 0, angle1), duration1))
 					.Insert(duration1, fireworkGameobject.transform.DOScale (FireworkScale * 0.8f * Vector3.one, duration2))
-					.Insert(duration1, fireworkGameobject.transform.DOLocalRotate (new Vector3(0, 0, a2), duration2))
+					.Insert(duration1, fireworkGameobject.transform.DOLocalRotate (new Vector3(0, 0, angle2), duration2))
 					.OnComplete(() => {
 
 						AudioManager.Instance.PlayTone (ToneType.firework_explode);
@@ -229,7 +229,7 @@ public class MainGameUIManager : MonoBehaviour {
 							}
 						}
 
-						GemBlock gemBlock = GameRoot.Instance.GemBlockMatrix [tv.x, tv.y];
+						GemBlock gemBlock = GameRoot.Instance.GemBlockMatrix [cellIndex.x, cellIndex.y];
 
 						if (gemBlock != null) {
 							
@@ -483,9 +483,9 @@ public class MainGameUIManager : MonoBehaviour {
 		}
 
 		DaojuInfo fireworkInfo = LevelInfoWrapper.Instance.GetDaojuInfo (DaojuTypeNew.FireWork);
-		TipsUIManagerBuyDaoju.CreateBuyDaojuTips(fireworkDaoju, fireworkInfo, obj=>{
+		TipsUIManagerBuyDaoju.CreateBuyDaojuTips(fireworkDaoju, fireworkInfo, bought=>{
 			BuyFireworkTipsClose();
-			if(obj){
+			if(bought){
 			BuyFireworkSuccess();
 			}
 		});
@@ -521,9 +521,8 @@ public class MainGameUIManager : MonoBehaviour {
 	/// Loads the prefab and stretches it to fill the parent by zeroing both offsets.
 	/// </summary>
 	public static void CreatMainGameUI(Transform parent) {
-		Object obj = Resources.Load ("Prefab/UI/maingame");
-		GameObject prefab = obj as GameObject;
-		GameObject ins = Instantiate (prefab) as GameObject;
+		GameObject prefab = Resources.Load ("Prefab/UI/maingame") as GameObject;
+		GameObject ins = Instantiate (prefab);
 
 		MainGameUIManager mainGameUI = ins.GetComponent<MainGameUIManager>();
 		mainGameUI.transform.SetParent (parent);
