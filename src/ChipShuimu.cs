@@ -148,7 +148,7 @@ public class ChipShuimu : ChipBasic
         }
         if (tChip != null)
         { 
-            MainGameUIManager.Instance.SetShuimeHomePositionX(tChip.transform.position.x);
+            MainGameUIManager.Instance.SetShuimuHomePositionX(tChip.transform.position.x);
         }
     }
 

@@ -117,7 +117,7 @@ public class MainGameUIManager : MonoBehaviour {
 			timeText.gameObject.SetActive (false);
 		}
 
-		AddCollectItemToPanelAndAdjuestLayout ();
+		AddCollectItemToPanelAndAdjustLayout ();
 
 		animator = GetComponent<Animator>();
 
@@ -307,7 +307,7 @@ public class MainGameUIManager : MonoBehaviour {
 	/// Goal items are moved into the panel; their count picks hard-coded panel height, spacing and
 	/// offsets. Counts outside 1 to 4 leave the prefab layout.
 	/// </summary>
-	private void AddCollectItemToPanelAndAdjuestLayout () {
+	private void AddCollectItemToPanelAndAdjustLayout () {
 		int count = 0;
 		foreach (CollectItem collectItem in LevelInfoWrapper.Instance.CollectItemArray) {
 			if (collectItem != null) {
@@ -401,7 +401,7 @@ public class MainGameUIManager : MonoBehaviour {
 		gameSuccess = false;
 	}
 
-	public void SetShuimeHomePositionX (float positionx) {
+	public void SetShuimuHomePositionX (float positionx) {
 		shuimuHome.SetActive (true);
 		shuimuHome.transform.position = new Vector3 (positionx, shuimuHome.transform.position.y, 0);
 	}
