@@ -47,7 +47,7 @@ public class EndGameSuccessUIManager : TipsUIManager
     public GameObject progressBarRoot;
     public Image progressBar;
 
-    private static Vector3 Delta1 = new Vector3(2, -2, 0);
+    private static Vector3 FlyBendOffset = new Vector3(2, -2, 0);
     private static float CoinFlySpeed = 8;
     private static int RewardXpPerSecond = 5;
     private static int RewardCoinPerSecond = 1;
@@ -251,8 +251,7 @@ public class EndGameSuccessUIManager : TipsUIManager
 
         // The player must press continue; tapping the backdrop must not dismiss this screen.
         onMaskTouchClose = false;//点背景不关闭UI
-        System.Action tDelegate = OnOkClick;
-        continueButton.onClick.AddListener(new UnityEngine.Events.UnityAction(tDelegate));
+        continueButton.onClick.AddListener(OnOkClick);
 
         base.Start();
     }
@@ -353,28 +352,28 @@ public class EndGameSuccessUIManager : TipsUIManager
 
     private bool coinAddSoundFlag;
     /// <summary>
-    /// Flies one coin along a curved path with a random bend toward Delta1; travel time is path
+    /// Flies one coin along a curved path with a random bend toward FlyBendOffset; travel time is path
     /// length / CoinFlySpeed, so a 4-unit path takes 0.5 s.
     /// </summary>
     private void CoinFly(Vector3 pStartPosition, Vector3 pEndPosition)
     {
-        Vector3 StartPos1 = pStartPosition;
-        Vector3 EndPos1 = StartPos1 + Delta1 * Random.Range(0f, 1f);
-        Vector3 StartPos3 = pEndPosition;
+        Vector3 startPos = pStartPosition;
+        Vector3 bendPos = startPos + FlyBendOffset * Random.Range(0f, 1f);
+        Vector3 endPos = pEndPosition;
         float duration = (
-                                Vector3.Distance(StartPos1, EndPos1)
-                                + Vector3.Distance(EndPos1, StartPos3)
+                                Vector3.Distance(startPos, bendPos)
+                                + Vector3.Distance(bendPos, endPos)
                             ) / CoinFlySpeed;
-        GameObject tCoin = Instantiate(jianglijinbiPrefab) as GameObject;
-        tCoin.transform.SetParent(transform);
-        tCoin.transform.position = pStartPosition;
-        tCoin.transform.localScale = Vector3.one;
+        GameObject coin = Instantiate(jianglijinbiPrefab);
+        coin.transform.SetParent(transform);
+        coin.transform.position = pStartPosition;
+        coin.transform.localScale = Vector3.one;
 
 
-        Vector3[] wayPoints = new Vector3[3] { StartPos1, EndPos1, StartPos3 };
-        Sequence tSeq1 = DOTween.Sequence();
-        tSeq1.Append(tCoin.transform.DOPath(wayPoints, duration, PathType.CatmullRom, PathMode.Full3D, 10, null).SetEase(Ease.InOutQuad));
-        tSeq1.OnComplete(delegate()
+        Vector3[] wayPoints = new Vector3[3] { startPos, bendPos, endPos };
+        Sequence sequence = DOTween.Sequence();
+        sequence.Append(coin.transform.DOPath(wayPoints, duration, PathType.CatmullRom, PathMode.Full3D, 10, null).SetEase(Ease.InOutQuad));
+        sequence.OnComplete(delegate()
         {
             // Several coins may land; the flag lets the landing sound play only once per screen.
             if (!coinAddSoundFlag)
@@ -385,32 +384,32 @@ public class EndGameSuccessUIManager : TipsUIManager
             // Each landing restarts the count-up from 0 to the full sum, so the last coin to land
             // sets the final display.
             StartIncreaseCoinCount();
-            Destroy(tCoin);
+            Destroy(coin);
         });
     }
     private void XpFly(Vector3 pStartPosition, Vector3 pEndPosition)
     {
-        Vector3 StartPos1 = pStartPosition;
-        Vector3 EndPos1 = StartPos1 + Delta1 * Random.Range(0f, 1f);
-        Vector3 StartPos3 = pEndPosition;
+        Vector3 startPos = pStartPosition;
+        Vector3 bendPos = startPos + FlyBendOffset * Random.Range(0f, 1f);
+        Vector3 endPos = pEndPosition;
         float duration = (
-                                Vector3.Distance(StartPos1, EndPos1)
-                                + Vector3.Distance(EndPos1, StartPos3)
+                                Vector3.Distance(startPos, bendPos)
+                                + Vector3.Distance(bendPos, endPos)
                             ) / CoinFlySpeed;
-        GameObject tCoin = Instantiate(jianglijinbiPrefab) as GameObject;
-        tCoin.transform.SetParent(transform);
-        tCoin.transform.position = pStartPosition;
-        tCoin.transform.localScale = Vector3.one;
+        GameObject xpIcon = Instantiate(jianglijinbiPrefab);
+        xpIcon.transform.SetParent(transform);
+        xpIcon.transform.position = pStartPosition;
+        xpIcon.transform.localScale = Vector3.one;
         // Reuses the coin prefab, swapping its sprite for the xp icon.
-        tCoin.GetComponent<Image>().sprite = xpSprite;
+        xpIcon.GetComponent<Image>().sprite = xpSprite;
 
-        Vector3[] wayPoints = new Vector3[3] { StartPos1, EndPos1, StartPos3 };
-        Sequence tSeq1 = DOTween.Sequence();
-        tSeq1.Append(tCoin.transform.DOPath(wayPoints, duration, PathType.CatmullRom, PathMode.Full3D, 10, null).SetEase(Ease.InOutQuad));
-        tSeq1.OnComplete(delegate()
+        Vector3[] wayPoints = new Vector3[3] { startPos, bendPos, endPos };
+        Sequence sequence = DOTween.Sequence();
+        sequence.Append(xpIcon.transform.DOPath(wayPoints, duration, PathType.CatmullRom, PathMode.Full3D, 10, null).SetEase(Ease.InOutQuad));
+        sequence.OnComplete(delegate()
         {
             StartIncreaseXpCount();
-            Destroy(tCoin);
+            Destroy(xpIcon);
         });
     }
 
@@ -444,7 +443,7 @@ public class EndGameSuccessUIManager : TipsUIManager
     public static void CreatEndGameSuccessUI()
     {
         GameObject uiPrefab = Resources.Load("Prefab/UI/endgamesuccess") as GameObject;
-        GameObject uiObj = Instantiate(uiPrefab) as GameObject;
+        GameObject uiObj = Instantiate(uiPrefab);
         EndGameSuccessUIManager uiManager = uiObj.GetComponent<EndGameSuccessUIManager>();
 
         // The UI must be created in a scene with an object tagged "UIRoot"; it starts at zero
