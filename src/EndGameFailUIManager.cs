@@ -163,8 +163,8 @@ public class EndGameFailUIManager : TipsUIManager {
         else
         {
             // With too few gems the shop opens on top and this screen stays open.
-            GameObject obj = Resources.Load("Prefab/UI/shop") as GameObject;
-            GameObject go = Instantiate<GameObject>(obj);
+            GameObject shopPrefab = Resources.Load("Prefab/UI/shop") as GameObject;
+            GameObject go = Instantiate<GameObject>(shopPrefab);
             go.transform.SetParent(GameSceneUIManager.Instance.transform);
 		}
 
@@ -188,31 +188,31 @@ public class EndGameFailUIManager : TipsUIManager {
 
     public static void CreatEndGameFailUI(Transform parent, EndGameFailType type, System.Action<bool, EndGameFailType> callback)
     {
-        GameObject obj;
+        GameObject prefab;
         switch (type)
         {
             case EndGameFailType.NoMove:
-                obj = Resources.Load("Prefab/UI/endgamefail_nomove") as GameObject;
+                prefab = Resources.Load("Prefab/UI/endgamefail_nomove") as GameObject;
                 break;
             case EndGameFailType.NoTime:
-                obj = Resources.Load("Prefab/UI/endgamefail_notime") as GameObject;
+                prefab = Resources.Load("Prefab/UI/endgamefail_notime") as GameObject;
                 break;
             case EndGameFailType.ShuimuRun:
-                obj = Resources.Load("Prefab/UI/endgamefail_jellyfish") as GameObject;
+                prefab = Resources.Load("Prefab/UI/endgamefail_jellyfish") as GameObject;
                 break;
             default:
-                obj = Resources.Load("Prefab/UI/endgamefail_nomove") as GameObject;
+                prefab = Resources.Load("Prefab/UI/endgamefail_nomove") as GameObject;
                 break;
         }
 
-        GameObject go = Instantiate<GameObject>(obj);
-        EndGameFailUIManager Em = go.GetComponent<EndGameFailUIManager>();
-        Em.transform.SetParent(parent);
+        GameObject go = Instantiate<GameObject>(prefab);
+        EndGameFailUIManager failUI = go.GetComponent<EndGameFailUIManager>();
+        failUI.transform.SetParent(parent);
         // Starts at zero scale, presumably grown by the show animation.
-        Em.transform.localScale = Vector3.zero;
-        Em.transform.localPosition = Vector3.zero;
-        Em.Init(type, callback);
+        failUI.transform.localScale = Vector3.zero;
+        failUI.transform.localPosition = Vector3.zero;
+        failUI.Init(type, callback);
         // Touching the mask does not close it; only the buttons do.
-        Em.onMaskTouchClose = false;
+        failUI.onMaskTouchClose = false;
     }
 }
