@@ -33,7 +33,7 @@ public class FadeScreenManager : MonoBehaviour
 
     private float startAlpha = 0.0f;
     private float endAlpha = 0.0f;
-    private float tempAlpha = 0.0f;
+    private float currentAlpha = 0.0f;
     public System.Action doneCallback;
     private bool isDone;
     private float lerpTime;
@@ -47,9 +47,9 @@ public class FadeScreenManager : MonoBehaviour
             lerpFrame = Time.frameCount;
             lerpTime += Time.deltaTime;
         }
-        tempAlpha = Mathf.Lerp(startAlpha, endAlpha, lerpTime);
+        currentAlpha = Mathf.Lerp(startAlpha, endAlpha, lerpTime);
 
-        GUIDrawRect(new Rect(0, 0, Screen.width, Screen.height), new Color(0, 0, 0, tempAlpha));
+        GUIDrawRect(new Rect(0, 0, Screen.width, Screen.height), new Color(0, 0, 0, currentAlpha));
 
 
         switch (fadeType)
@@ -57,7 +57,7 @@ public class FadeScreenManager : MonoBehaviour
             case FadeEffect.FadeIn:
                 // isDone makes the callback fire once; without a callback the component keeps
                 // drawing at the final alpha.
-                if (!isDone && tempAlpha <= endAlpha)
+                if (!isDone && currentAlpha <= endAlpha)
                 {
                     if (doneCallback != null)
                     {
@@ -67,7 +67,7 @@ public class FadeScreenManager : MonoBehaviour
                 }
                 break;
             case FadeEffect.FadeOut:
-                if (!isDone && tempAlpha >= endAlpha)
+                if (!isDone && currentAlpha >= endAlpha)
                 {
                     if (doneCallback != null)
                     {
