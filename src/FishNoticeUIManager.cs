@@ -63,8 +63,6 @@ public class FishNoticeUIManager : MonoBehaviour
     private FishNoticeType fishNoticeType;
     private GameObject fishNoticeArrow;
 
-    private Vector3 position;
-
     /// <summary>
     /// ChipsMatrix中的坐标
     /// </summary>
@@ -93,13 +91,10 @@ public class FishNoticeUIManager : MonoBehaviour
     /// it.
     /// </summary>
     private Canvas collectItemCanvas;
-    private Canvas firworkCanvas;
+    private Canvas fireworkCanvas;
     //UI层id
     private int popUIId;
     private int frontUIId;
-
-    //新手指引类型
-    private FishNoticeType noticeType;
 
     private void Awake()
     {
@@ -110,19 +105,19 @@ public class FishNoticeUIManager : MonoBehaviour
 
     /// <summary>
     /// Sets up one step of the notice. ReCreateGuid calls this again on the same object for the
-    /// next step in a chain, so the callbacks passed there are null. c1 runs on the control button
-    /// and c2 on the target button. ps is used only by FacebookLogin as the panel position.
+    /// next step in a chain, so the callbacks passed there are null. controlButtonClick runs on the
+    /// control button and targetButtonClick on the target button. panelPosition is used only by
+    /// FacebookLogin as the panel position.
     /// </summary>
-    public void Init(FishNoticeType type, Action c1, Action c2,Vector3 ps)
+    public void Init(FishNoticeType type, Action controlButtonClick, Action targetButtonClick,Vector3 panelPosition)
     {
         // Layer ids are looked up by name. Renaming the "PopUI" or "FrontUI" sorting layers in the
         // project settings would break the raise and restore.
         popUIId = SortingLayer.NameToID("PopUI");
         frontUIId = SortingLayer.NameToID("FrontUI");
 
-        controlButtonCallback = c1;
-        targetButtonCallback = c2;
-        position = ps;
+        controlButtonCallback = controlButtonClick;
+        targetButtonCallback = targetButtonClick;
         // A step that ended by an outside Clear still has its listeners, so they are removed first
         // and a chained Init adds exactly one listener per button again.
         controlButton.onClick.RemoveAllListeners();
@@ -140,7 +135,6 @@ public class FishNoticeUIManager : MonoBehaviour
         // This is the default scale. Several cases below override it with Vector3.one.
         rootRT.localScale = Vector3.one * DataCenter.Instance.ScaleFactor;
 
-        float f = DataCenter.Instance.ScaleFactor;
         switch (type)
         {
             case FishNoticeType.ChooseFish:
@@ -155,10 +149,10 @@ public class FishNoticeUIManager : MonoBehaviour
                 rootRT.localScale = Vector3.one;
                 maskImage.color = new Color(0, 0, 0, 0.5f);
                 // The portal renderers are moved onto PopUI so they show through the dimmed mask.
-                Renderer[] rds = MapRootManager.Instance.CurrentActiveLevelPortal.GetComponentsInChildren<Renderer>();
-                for (int i = 0; i < rds.Length; i++)
+                Renderer[] portalRenderers = MapRootManager.Instance.CurrentActiveLevelPortal.GetComponentsInChildren<Renderer>();
+                for (int i = 0; i < portalRenderers.Length; i++)
                 {
-                    rds[i].sortingLayerName = "PopUI";
+                    portalRenderers[i].sortingLayerName = "PopUI";
                 }
                 break;
             case FishNoticeType.PlayGameButton:
@@ -167,19 +161,19 @@ public class FishNoticeUIManager : MonoBehaviour
                 rootRT.localScale = Vector3.one;
                 maskImage.color = new Color(0, 0, 0, 0.5f);
 
-                Transform t = LevelSceneUIManager.Instance.playButtonTransform;
+                Transform playButton = LevelSceneUIManager.Instance.playButtonTransform;
                 // The invisible target button sits over the real play button and takes its click
                 // instead.
-                targetButton.transform.position = t.position;
+                targetButton.transform.position = playButton.position;
                 // Moving the play button to the last sibling draws it above its siblings.
-                t.SetAsLastSibling();
+                playButton.SetAsLastSibling();
                 // The real button's image stops taking raycasts, so the click reaches the target
                 // button.
-                t.Find("Image").GetComponent<Image>().raycastTarget = false;
+                playButton.Find("Image").GetComponent<Image>().raycastTarget = false;
 
                 fishNoticeArrow = Instantiate(fishNoticeArrowPrefab);
                 fishNoticeArrow.transform.SetParent(transform, false);
-                fishNoticeArrow.transform.position = t.position + new Vector3(0, 0.2f, 0);
+                fishNoticeArrow.transform.position = playButton.position + new Vector3(0, 0.2f, 0);
                 // The arrow is parented to the UI transform, which is why it needs a scale of 100
                 // here. Arrows parented to chips use a scale of 1.
                 fishNoticeArrow.transform.localScale = new Vector3(100, 100, 0);
@@ -193,7 +187,7 @@ public class FishNoticeUIManager : MonoBehaviour
                 break;
             case FishNoticeType.FacebookLogin:
                 controlButton.gameObject.SetActive(true);
-                rootRT.localPosition = ps;
+                rootRT.localPosition = panelPosition;
                 rootRT.localScale = Vector3.one;
                 maskImage.color = new Color(0, 0, 0, 0);
                 controlButtonText.text = "login";
@@ -431,17 +425,17 @@ public class FishNoticeUIManager : MonoBehaviour
 
                 // The lock sprites on (8,4) are raised to PopUI as well, so the lock shows through
                 // the mask.
-                SpriteRenderer[] sps = GameRoot.Instance.ChipsMatrixForShow[8, 4].chipLock.transform.Find("root/layer1").GetComponentsInChildren<SpriteRenderer>();
-                for (int i = 0; i < sps.Length; i++)
+                SpriteRenderer[] lockSprites = GameRoot.Instance.ChipsMatrixForShow[8, 4].chipLock.transform.Find("root/layer1").GetComponentsInChildren<SpriteRenderer>();
+                for (int i = 0; i < lockSprites.Length; i++)
                 {
-                    sps[i].sortingLayerID = popUIId;
+                    lockSprites[i].sortingLayerID = popUIId;
                 }
                 // The lock sprites are put back on the "Lock" layer only when the control button
                 // is clicked, since Clear does not touch them.
                 controlButtonCallback = () => {
-                    for (int i = 0; i < sps.Length; i++)
+                    for (int i = 0; i < lockSprites.Length; i++)
                     {
-                        sps[i].sortingLayerName = "Lock";
+                        lockSprites[i].sortingLayerName = "Lock";
                     }
                 };
 
@@ -472,20 +466,20 @@ public class FishNoticeUIManager : MonoBehaviour
 
                 // Ice on (6,5) and (5,5) is raised with sortingOrder 3. The control button
                 // callback puts it back on "Ice" with order 2.
-                SpriteRenderer sp1 = GameRoot.Instance.ChipsMatrixForShow[6, 5].chipIce.transform.Find("root/sprite1").GetComponent<SpriteRenderer>();
-                sp1.sortingLayerID = popUIId;
-                sp1.sortingOrder = 3;
+                SpriteRenderer iceSprite1 = GameRoot.Instance.ChipsMatrixForShow[6, 5].chipIce.transform.Find("root/sprite1").GetComponent<SpriteRenderer>();
+                iceSprite1.sortingLayerID = popUIId;
+                iceSprite1.sortingOrder = 3;
 
-                SpriteRenderer sp2 = GameRoot.Instance.ChipsMatrixForShow[5, 5].chipIce.transform.Find("root/sprite1").GetComponent<SpriteRenderer>();
-                sp2.sortingLayerID = popUIId;
-                sp2.sortingOrder = 3;
+                SpriteRenderer iceSprite2 = GameRoot.Instance.ChipsMatrixForShow[5, 5].chipIce.transform.Find("root/sprite1").GetComponent<SpriteRenderer>();
+                iceSprite2.sortingLayerID = popUIId;
+                iceSprite2.sortingOrder = 3;
 
                 controlButtonCallback = () => {
-                    sp1.sortingLayerName = "Ice";
-                    sp1.sortingOrder = 2;
+                    iceSprite1.sortingLayerName = "Ice";
+                    iceSprite1.sortingOrder = 2;
 
-                    sp2.sortingLayerName = "Ice";
-                    sp2.sortingOrder = 2;
+                    iceSprite2.sortingLayerName = "Ice";
+                    iceSprite2.sortingOrder = 2;
                 };
 
                 fishNoticeArrow = Instantiate(fishNoticeArrowPrefab);
@@ -776,13 +770,13 @@ public class FishNoticeUIManager : MonoBehaviour
     /// <summary>
     /// This compares against the chip the current step expects to be picked first.
     /// </summary>
-    public bool IsSelectedChipRight(Vector2Int tv)
+    public bool IsSelectedChipRight(Vector2Int index)
     {
-        return selectedIndex.Equals(tv);
+        return selectedIndex.Equals(index);
     }
-    public bool IsNextChipRight(Vector2Int tv)
+    public bool IsNextChipRight(Vector2Int index)
     {
-        return nextIndex.Equals(tv);
+        return nextIndex.Equals(index);
     }
 
     /// <summary>
@@ -849,15 +843,15 @@ public class FishNoticeUIManager : MonoBehaviour
     {
         Transform fireWorkButtonTransform = MainGameUIManager.Instance.fireworkRoot;
 
-        if (firworkCanvas == null)
+        if (fireworkCanvas == null)
         {
-            firworkCanvas = fireWorkButtonTransform.gameObject.AddComponent<Canvas>();
-            firworkCanvas.overrideSorting = true;
-            firworkCanvas.sortingLayerID = popUIId;
+            fireworkCanvas = fireWorkButtonTransform.gameObject.AddComponent<Canvas>();
+            fireworkCanvas.overrideSorting = true;
+            fireworkCanvas.sortingLayerID = popUIId;
         }
         else
         {
-            Destroy(firworkCanvas);
+            Destroy(fireworkCanvas);
         }
 
         // The firework sprites go to the given layer: PopUI when raised, FrontUI when Clear puts
@@ -875,11 +869,11 @@ public class FishNoticeUIManager : MonoBehaviour
     {
         GameObject prefab = Resources.Load("Prefab/UI/fishnotice") as GameObject;
         GameObject go = GameObject.Instantiate(prefab);
-        FishNoticeUIManager fn = go.GetComponent<FishNoticeUIManager>();
-        fn.transform.SetParent(GameObject.FindWithTag("UIRoot").transform);
-        fn.transform.localScale = Vector3.one;
-        fn.transform.localPosition = Vector3.zero;
-        fn.Init(type, controlButtonClick, targetButtonClick,Vector3.zero);
+        FishNoticeUIManager notice = go.GetComponent<FishNoticeUIManager>();
+        notice.transform.SetParent(GameObject.FindWithTag("UIRoot").transform);
+        notice.transform.localScale = Vector3.one;
+        notice.transform.localPosition = Vector3.zero;
+        notice.Init(type, controlButtonClick, targetButtonClick,Vector3.zero);
     }
 
     /// <summary>
@@ -891,13 +885,13 @@ public class FishNoticeUIManager : MonoBehaviour
     {
         GameObject prefab = Resources.Load("Prefab/UI/fishnotice") as GameObject;
         GameObject go = GameObject.Instantiate(prefab);
-        FishNoticeUIManager fn = go.GetComponent<FishNoticeUIManager>();
-        fn.transform.SetParent(parent);
-        fn.transform.localScale = Vector3.one;
-        fn.transform.localPosition = Vector3.zero;
+        FishNoticeUIManager notice = go.GetComponent<FishNoticeUIManager>();
+        notice.transform.SetParent(parent);
+        notice.transform.localScale = Vector3.one;
+        notice.transform.localPosition = Vector3.zero;
         // This callback is the only exit from the login notice's control button, because
         // OnControlButtonClick does not call Clear for FacebookLogin.
-        fn.Init(type, () => {
+        notice.Init(type, () => {
             GameObject loadingObject = MaskUIManager.CreatMask(parent, false, true);
             FacebookManager.Instance.LoginFB(() => {
                 if (FB.IsLoggedIn)
@@ -920,10 +914,10 @@ public class FishNoticeUIManager : MonoBehaviour
     {
         GameObject prefab = Resources.Load("Prefab/UI/fishnotice") as GameObject;
         GameObject go = GameObject.Instantiate(prefab);
-        FishNoticeUIManager fn = go.GetComponent<FishNoticeUIManager>();
-        fn.transform.SetParent(GameObject.FindWithTag("UIRoot").transform);
-        fn.transform.localScale = Vector3.one;
-        fn.transform.localPosition = Vector3.zero;
-        fn.Init(type, null,null, Vector3.zero);
+        FishNoticeUIManager notice = go.GetComponent<FishNoticeUIManager>();
+        notice.transform.SetParent(GameObject.FindWithTag("UIRoot").transform);
+        notice.transform.localScale = Vector3.one;
+        notice.transform.localPosition = Vector3.zero;
+        notice.Init(type, null,null, Vector3.zero);
     }
 }
