@@ -129,10 +129,10 @@ public class GameSceneUIManager : MonoBehaviour
     /// </summary>
     public void StartToPlay()
     {   
-        List<UserDaoju> tempList = LevelInfoWrapper.Instance.GetStartDaojuList();
-        if (tempList.Count > 0)
+        List<UserDaoju> startDaojuList = LevelInfoWrapper.Instance.GetStartDaojuList();
+        if (startDaojuList.Count > 0)
         {
-            GameRoot.Instance.PutStartGameBomb(tempList);
+            GameRoot.Instance.PutStartGameBomb(startDaojuList);
         }
 
         GameRoot.Instance.PauseMainLoop = false;
