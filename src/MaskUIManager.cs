@@ -62,14 +62,13 @@ public class MaskUIManager : MonoBehaviour {
 	/// Goes under the tagged UIRoot; the owner is then moved directly above the mask so the mask
 	/// sits just behind it.
 	/// </summary>
-	public static GameObject CreatMask(Transform owner, bool tclose, bool maskTransparent = false) {
-		Object obj = Resources.Load ("Prefab/UI/mask");
-		GameObject prefab = obj as GameObject;
-		GameObject ins = Instantiate (prefab) as GameObject;
+	public static GameObject CreatMask(Transform owner, bool touchClose, bool maskTransparent = false) {
+		GameObject prefab = Resources.Load ("Prefab/UI/mask") as GameObject;
+		GameObject ins = Instantiate (prefab);
 		TipsUIManager tipsUIManager = owner.gameObject.GetComponent<TipsUIManager> ();
 		MaskUIManager maskUIManager = ins.GetComponent<MaskUIManager>();
 		maskUIManager.Owner = tipsUIManager;
-		maskUIManager.TouchClose = tclose;
+		maskUIManager.TouchClose = touchClose;
 
 		RectTransform insRT = ins.GetComponent<RectTransform>();
 		insRT.SetParent(GameObject.FindGameObjectWithTag ("UIRoot").transform);
@@ -80,8 +79,6 @@ public class MaskUIManager : MonoBehaviour {
 
 		// Owner must share the mask's parent for this sibling index to put it above the mask.
 		owner.SetSiblingIndex (ins.transform.GetSiblingIndex () + 1);
-
-		prefab = null;
 
 		if (maskTransparent) {
 			maskUIManager.GetComponent<Image> ().color = Color.clear;
@@ -94,9 +91,8 @@ public class MaskUIManager : MonoBehaviour {
 	/// Variant parented to a given transform; tap-to-close is always off.
 	/// </summary>
 	public static GameObject CreatMask(Transform owner, Transform parent) {
-		Object obj = Resources.Load ("Prefab/UI/mask");
-		GameObject prefab = obj as GameObject;
-		GameObject ins = Instantiate (prefab) as GameObject;
+		GameObject prefab = Resources.Load ("Prefab/UI/mask") as GameObject;
+		GameObject ins = Instantiate (prefab);
 		TipsUIManager tipsUIManager = owner.gameObject.GetComponent<TipsUIManager> ();
 		MaskUIManager maskUIManager = ins.GetComponent<MaskUIManager>();
 		maskUIManager.Owner = tipsUIManager;
