@@ -22,8 +22,8 @@ public class TipsUIManagerEndOrContinue :  TipsUIManager
 		if (Instance != null)
 			return;
 		
-		GameObject go = Resources.Load ("Prefab/UI/tips_endorcontinue") as GameObject;
-		GameObject objTips = GameObject.Instantiate (go) as GameObject;
+		GameObject prefab = Resources.Load ("Prefab/UI/tips_endorcontinue") as GameObject;
+		GameObject objTips = GameObject.Instantiate (prefab);
 
 		TipsUIManagerEndOrContinue manager = objTips.GetComponent<TipsUIManagerEndOrContinue> ();
 		manager.transform.localScale = Vector3.zero;

@@ -64,8 +64,8 @@ public class TipsUIManagerEndgame : TipsUIManager
 
 	public static void CreateHeartReducedTips(System.Action closeAction)
 	{
-		GameObject go = Resources.Load ("Prefab/UI/tips_endgame") as GameObject;
-		GameObject objTips = GameObject.Instantiate (go) as GameObject;
+		GameObject prefab = Resources.Load ("Prefab/UI/tips_endgame") as GameObject;
+		GameObject objTips = GameObject.Instantiate (prefab);
 
 		TipsUIManager manager = objTips.GetComponent<TipsUIManager> ();
 			manager.transform.localScale = Vector3.zero;

@@ -25,12 +25,12 @@ public class TipsUIManagerQuitgame : TipsUIManager
         if (Instance != null)
             return;
         GameObject prefab = Resources.Load("Prefab/UI/tips_quitgame") as GameObject;
-        GameObject go = GameObject.Instantiate(prefab) as GameObject;
-        TipsUIManagerQuitgame t = go.GetComponent<TipsUIManagerQuitgame>();
-        t.transform.SetParent(GameObject.FindGameObjectWithTag("UIRoot").transform);
-        t.transform.localScale = Vector3.zero;
-        t.transform.localPosition = Vector3.zero;
-        t.okCallback = delegate ()
+        GameObject go = GameObject.Instantiate(prefab);
+        TipsUIManagerQuitgame tips = go.GetComponent<TipsUIManagerQuitgame>();
+        tips.transform.SetParent(GameObject.FindGameObjectWithTag("UIRoot").transform);
+        tips.transform.localScale = Vector3.zero;
+        tips.transform.localPosition = Vector3.zero;
+        tips.okCallback = delegate ()
         {
             // Confirming quits the application.
             Application.Quit();
