@@ -38,8 +38,8 @@ public class TipsUIManagerStartGame : TipsUIManager
 		
 		playButton.onClick.AddListener(OnOkClick);
 		onMaskTouchClose = false;
-		// closeCallback runs when the dialog closes: in the game scene it fades out and then reloads the
-		// level; elsewhere it sends the home fish back to idle.
+		// closeCallback runs when the dialog closes: in the game scene it fades out and then reloads
+		// the level; elsewhere it sends the home fish back to idle.
 		closeCallback = delegate(){
 			// 如果是关卡则调用 scene loader，如果是 npc则调用npc 移动
 			if(SceneManager.GetActiveScene().name == Utility.GameSceneName){
@@ -54,18 +54,18 @@ public class TipsUIManagerStartGame : TipsUIManager
 			}
 		};
 
-		Level tlevel = LevelInfoWrapper.Instance.GetLevelInfo(level);
-		if(tlevel.timeLimit>0){
+		Level levelInfo = LevelInfoWrapper.Instance.GetLevelInfo(level);
+		if(levelInfo.timeLimit>0){
 			titleText.text = "time";
 			timeText.gameObject.SetActive(true);
 			moveText.gameObject.SetActive(false);
 			// Seconds are zero-padded: 125 shows "2:05".
-			timeText.text = (tlevel.timeLimit/60) + ":" + (tlevel.timeLimit%60).ToString("00");
+			timeText.text = (levelInfo.timeLimit/60) + ":" + (levelInfo.timeLimit%60).ToString("00");
 		}else{
 			titleText.text = "move";
 			timeText.gameObject.SetActive(false);
 			moveText.gameObject.SetActive(true);
-			moveText.text = tlevel.movesLimit + "";
+			moveText.text = levelInfo.movesLimit + "";
 		}
 		
 		// Runs after the texts are filled so the show animation starts with final content.
@@ -91,7 +91,7 @@ public class TipsUIManagerStartGame : TipsUIManager
 		CollectItem item = items[index];
 		if(item!=null){
 			// panel
-			GameObject panelGo = Instantiate(panelPrefab) as GameObject;
+			GameObject panelGo = Instantiate(panelPrefab);
 			panelGo.transform.SetParent(collectionTransform);
 			panelGo.transform.localPosition = Vector3.zero;
 			panelGo.transform.localScale = Vector3.one;
