@@ -20,7 +20,7 @@ public class TipsUIManagerEndgame : TipsUIManager
 		okButton.onClick.RemoveAllListeners ();
 		// Cleared before anything else so the shared confirm action cannot run a second time after
 		// this click.
-		fn = null;
+		closeCallback = null;
 		DataCenter.Instance.CurrentProfile.UpdateHeartAndTime ();
 		if (DataCenter.Instance.CurrentProfile.CurrentHeart > 0)
 		{
@@ -64,8 +64,8 @@ public class TipsUIManagerEndgame : TipsUIManager
 
 	public static void CreateHeartReducedTips(System.Action closeAction)
 	{
-		GameObject go = Resources.Load ("Prefab/UI/tips_endgame") as GameObject;
-		GameObject objTips = GameObject.Instantiate (go) as GameObject;
+		GameObject prefab = Resources.Load ("Prefab/UI/tips_endgame") as GameObject;
+		GameObject objTips = GameObject.Instantiate (prefab);
 
 		TipsUIManager manager = objTips.GetComponent<TipsUIManager> ();
 			manager.transform.localScale = Vector3.zero;
