@@ -22,10 +22,10 @@ public class TipsUIManagerQiandao : TipsUIManager
 
     public static void CreateQiandao()
     {
-        string keyTemp = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastContinueDay;
+        string continueDayKey = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastContinueDay;
         if (IsContinousLogin())
         {
-            int continueDay = PlayerPrefs.GetInt(keyTemp);
+            int continueDay = PlayerPrefs.GetInt(continueDayKey);
             // The strip shows at most seven days, so the streak wraps weekly; a streak of 9 gives
             // index 2.
             int showIndex = continueDay % 7;
@@ -48,26 +48,26 @@ public class TipsUIManagerQiandao : TipsUIManager
 
     private static bool IsContinousLogin()
     {
-        string keyTemp1 = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastStampTime;
-        string keyTemp2 = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastContinueDay;
+        string stampTimeKey = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastStampTime;
+        string continueDayKey = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastContinueDay;
 
-        if (PlayerPrefs.HasKey(keyTemp1))
+        if (PlayerPrefs.HasKey(stampTimeKey))
         {
-            int stamp = PlayerPrefs.GetInt(keyTemp1);
+            int stamp = PlayerPrefs.GetInt(stampTimeKey);
             // Integer division turns seconds into a whole-day index; a stamp of 172800 gives day
             // 2.
             int lastDay = stamp / SecondsOfDay;
             int currentDay = DataCenter.Instance.TimeStamp / SecondsOfDay;
-            int differ = currentDay - lastDay;
+            int dayGap = currentDay - lastDay;
             // The panel shows when the last check-in was the previous day; after a longer gap the
             // streak starts over at 0. The same day gives no panel.
-            if (differ == 1)
+            if (dayGap == 1)
             {
                 return true;
             }
-            else if (differ > 1)
+            else if (dayGap > 1)
             {
-                PlayerPrefs.SetInt(keyTemp2, 0);
+                PlayerPrefs.SetInt(continueDayKey, 0);
                 return true;
             }
             else
@@ -79,8 +79,8 @@ public class TipsUIManagerQiandao : TipsUIManager
         {
             // First run for this user: stamp now with a streak of 0, so the panel opens on index
             // 0.
-            PlayerPrefs.SetInt(keyTemp1, DataCenter.Instance.TimeStamp);
-            PlayerPrefs.SetInt(keyTemp2, 0);
+            PlayerPrefs.SetInt(stampTimeKey, DataCenter.Instance.TimeStamp);
+            PlayerPrefs.SetInt(continueDayKey, 0);
             return true;
         }
     }
@@ -91,15 +91,15 @@ public class TipsUIManagerQiandao : TipsUIManager
         dayRootTransform = transform.Find("day");
         for (int i = 0; i < dayRootTransform.childCount; i++)
         {
-            Transform temp = dayRootTransform.GetChild(i);
+            Transform dayTransform = dayRootTransform.GetChild(i);
             if (i < continueDay)//已经登录
             {
                 GameObject doneGo = GameObject.Instantiate(donePrefab) as GameObject;
-                doneGo.transform.SetParent(temp);
+                doneGo.transform.SetParent(dayTransform);
                 doneGo.transform.localScale = Vector3.one;
                 doneGo.transform.localPosition = Vector3.zero;
             }
-            temp.Find("Text").GetComponent<Text>().text = "Day " + (i + 1);
+            dayTransform.Find("Text").GetComponent<Text>().text = "Day " + (i + 1);
         }
 
         // continueDay must be below the number of day children, or GetChild throws.
@@ -142,10 +142,10 @@ public class TipsUIManagerQiandao : TipsUIManager
         // Coins are saved at once, before any fly animation runs, and the stamp and streak with
         // them, so a quit before the animation ends can't give the day's reward twice.
         DataCenter.Instance.CurrentProfile.SaveCoinCount(rewardCoin + DataCenter.Instance.CurrentProfile.goldCount);
-        string keyTemp1 = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastStampTime;
-        string keyTemp2 = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastContinueDay;
-        PlayerPrefs.SetInt(keyTemp1, DataCenter.Instance.TimeStamp);
-        PlayerPrefs.SetInt(keyTemp2, PlayerPrefs.GetInt(keyTemp2) + 1);
+        string stampTimeKey = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastStampTime;
+        string continueDayKey = DataCenter.Instance.CurrentProfile.userid + "/" + KeyLastContinueDay;
+        PlayerPrefs.SetInt(stampTimeKey, DataCenter.Instance.TimeStamp);
+        PlayerPrefs.SetInt(continueDayKey, PlayerPrefs.GetInt(continueDayKey) + 1);
 
         // One flying coin plus one per full 1000; a reward of 2500 flies 3 coins.
         int flyCoinCount = 1 + rewardCoin / 1000;
@@ -162,11 +162,11 @@ public class TipsUIManagerQiandao : TipsUIManager
 
     private void GetRewardOver()
     {
-        GameObject todayDonGo = GameObject.Instantiate(donePrefab) as GameObject;
-        todayDonGo.transform.SetParent(dayRootTransform);
-        todayDonGo.transform.localScale = Vector3.one * 3;
-        todayDonGo.transform.localPosition = todayRewardTransfrom.localPosition;
-        todayDonGo.transform.DOScale(1f, 0.2f).OnComplete(delegate ()
+        GameObject todayDoneGo = GameObject.Instantiate(donePrefab) as GameObject;
+        todayDoneGo.transform.SetParent(dayRootTransform);
+        todayDoneGo.transform.localScale = Vector3.one * 3;
+        todayDoneGo.transform.localPosition = todayRewardTransfrom.localPosition;
+        todayDoneGo.transform.DOScale(1f, 0.2f).OnComplete(delegate ()
         {
             transform.Find("collect").gameObject.SetActive(true);
             canClose = true;
@@ -195,20 +195,20 @@ public class TipsUIManagerQiandao : TipsUIManager
         //金币飞行时间和距离正相关
         float time = distance / CoinFlySpeed + (1f - (distance / 20f));
 
-        GameObject tCoin = GameObject.Instantiate(coinPrefab) as GameObject;
-        tCoin.transform.SetParent(transform);
-        tCoin.transform.position = start;
-        tCoin.transform.localScale = Vector3.one;
+        GameObject coin = GameObject.Instantiate(coinPrefab) as GameObject;
+        coin.transform.SetParent(transform);
+        coin.transform.position = start;
+        coin.transform.localScale = Vector3.one;
 
         Vector3[] path = new Vector3[] { start, waypoint, end };
         Sequence seq = DOTween.Sequence();
-        seq.Append(tCoin.transform.DOPath(path, time, PathType.CatmullRom, PathMode.TopDown2D, 10)
+        seq.Append(coin.transform.DOPath(path, time, PathType.CatmullRom, PathMode.TopDown2D, 10)
             .SetEase(Ease.InSine)).OnComplete(delegate ()
             {
                 // The counter update starts when each coin lands, after the total was already
                 // saved.
                 CoinUIManager.Instance.StartIncreaseCoinCount();
-                Destroy(tCoin);
+                Destroy(coin);
             });
     }
 
