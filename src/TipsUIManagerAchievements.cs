@@ -12,7 +12,7 @@ public class TipsUIManagerAchievements : TipsUIManager
 
     private Achievements achievements;
     private Achievements.AchievementCell[] cellArray;
-    private Achievements.AchievementOfUser[] userAchievementDictionary;
+    private Achievements.AchievementOfUser[] userAchievements;
 
     public GameObject achievementItemPrefab;
 
@@ -39,7 +39,7 @@ public class TipsUIManagerAchievements : TipsUIManager
             achievements.ReloadUserAchievement();
 
             cellArray = achievements.AchievementCellArray;
-            userAchievementDictionary = achievements.UserAchievements;
+            userAchievements = achievements.UserAchievements;
 
             Transform rootTransform = transform.Find("scrollrect/list");
 
@@ -84,8 +84,8 @@ public class TipsUIManagerAchievements : TipsUIManager
 
         //get limit and whether archieved
         float progress = 0f;
-        userValue = userAchievementDictionary[(int)achievementId].score;
-        userGrade = (int)userAchievementDictionary[(int)achievementId].grade;
+        userValue = userAchievements[(int)achievementId].score;
+        userGrade = (int)userAchievements[(int)achievementId].grade;
         // Grade 9 is the top grade. Below it the row shows the next grade's target and reward; at
         // the top it keeps showing the last cell (id * 9 + 8) and the row is never claimable.
         if (userGrade < 9)
@@ -230,63 +230,63 @@ public class TipsUIManagerAchievements : TipsUIManager
 
     }
 
-    void SetText(Achievements.AchievementId id, Text pText1, Text pText2, int limit)
+    void SetText(Achievements.AchievementId id, Text titleText, Text descriptionText, int limit)
     {
         switch (id)
         {
             case Achievements.AchievementId.ShellCollector:
 
-                pText2.text = "collect " + limit + " shells";
-                pText1.text = "Shell Collector";
+                descriptionText.text = "collect " + limit + " shells";
+                titleText.text = "Shell Collector";
                 break;
             case Achievements.AchievementId.DiamondMinner:
-                pText2.text = "collect " + limit + " diamonds";
-                pText1.text = "Diamond Minner";
+                descriptionText.text = "collect " + limit + " diamonds";
+                titleText.text = "Diamond Minner";
                 break;
 
             case Achievements.AchievementId.GoldenMinner:
-                pText2.text = "collect " + limit + " golden coins";
-                pText1.text = "Golden Minner";
+                descriptionText.text = "collect " + limit + " golden coins";
+                titleText.text = "Golden Minner";
                 break;
 
             case Achievements.AchievementId.BigWinner:
-                pText2.text = "pass " + limit + " levels";
-                pText1.text = "Big Winner";
+                descriptionText.text = "pass " + limit + " levels";
+                titleText.text = "Big Winner";
                 break;
 
             case Achievements.AchievementId.SuperBomberman:
-                pText2.text = "explode " + limit + " bombs";
-                pText1.text = "Super Bomberman";
+                descriptionText.text = "explode " + limit + " bombs";
+                titleText.text = "Super Bomberman";
                 break;
 
             case Achievements.AchievementId.TheArtist:
-                pText2.text = "unlock " + limit + " art items";
-                pText1.text = "The Artist";
+                descriptionText.text = "unlock " + limit + " art items";
+                titleText.text = "The Artist";
                 break;
 
             case Achievements.AchievementId.OceanAdventurer:
-                pText2.text = "get through " + limit + " diffrent scenes";
-                pText1.text = "Ocean Adventurer";
+                descriptionText.text = "get through " + limit + " diffrent scenes";
+                titleText.text = "Ocean Adventurer";
                 break;
 
             case Achievements.AchievementId.SocialExpert:
-                pText2.text = "invite " + limit + " friends to the game";
-                pText1.text = "Social Expert";
+                descriptionText.text = "invite " + limit + " friends to the game";
+                titleText.text = "Social Expert";
                 break;
 
             case Achievements.AchievementId.Philanthropist:
-                pText2.text = "send " + limit + " hearts to your friend";
-                pText1.text = "Philanthropist";
+                descriptionText.text = "send " + limit + " hearts to your friend";
+                titleText.text = "Philanthropist";
                 break;
 
             case Achievements.AchievementId.TopPlayer:
-                pText2.text = "beat your " + limit + " friends";
-                pText1.text = "Top Player";
+                descriptionText.text = "beat your " + limit + " friends";
+                titleText.text = "Top Player";
                 break;
 
             case Achievements.AchievementId.SignInEveryDay:
-                pText2.text = "sign in " + limit + " days";
-                pText1.text = "Sign In Every Day";
+                descriptionText.text = "sign in " + limit + " days";
+                titleText.text = "Sign In Every Day";
                 break;
         }
 
