@@ -16,25 +16,25 @@ public class TipsUIManagerSetting : TipsUIManager {
     public Button rateButton;
     public Button emailButton;
     public Button autoUpdateButton;
-    private string facebookText1 = "logout";
-    private string facebookText2 = "logout facebook";
-    private string facebookText3 = "login";
-    private string facebookText4 = "login facebook";
+    private string logoutText = "logout";
+    private string logoutFacebookText = "logout facebook";
+    private string loginText = "login";
+    private string loginFacebookText = "login facebook";
 
     protected override void Start()
     {
         if (Facebook.Unity.FB.IsLoggedIn)
         {
-            fbText1.text = facebookText1;
-            fbText2.text = facebookText2;
+            fbText1.text = logoutText;
+            fbText2.text = logoutFacebookText;
             // fbText3 gets the short label, fbText2 the long one.
-            fbText3.text = facebookText1;
+            fbText3.text = logoutText;
         }
         else
         {
-            fbText1.text = facebookText3;
-            fbText2.text = facebookText4;
-            fbText3.text = facebookText3;
+            fbText1.text = loginText;
+            fbText2.text = loginFacebookText;
+            fbText3.text = loginText;
         }
         RefreshUpdateSwitch();
         fbLoginButton.onClick.AddListener(delegate () {
@@ -95,12 +95,12 @@ public class TipsUIManagerSetting : TipsUIManager {
     private void SendEmail()
     {
         string email = "feedback@studio.example";
-        string subject = MyEscapeURL("Suggestion of Deep In Ocean-Match3 ");
-        string body = MyEscapeURL("Say something to the developer team!");
+        string subject = EscapeForMailto("Suggestion of Deep In Ocean-Match3 ");
+        string body = EscapeForMailto("Say something to the developer team!");
         Application.OpenURL("mailto:" + email + "?subject=" + subject + "&body=" + body);
     }
 
-    string MyEscapeURL(string url)
+    string EscapeForMailto(string url)
     {
         // EscapeURL turns spaces into '+', which mailto does not read as spaces, so '+' becomes
         // %20.
