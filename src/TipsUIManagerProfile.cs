@@ -80,24 +80,24 @@ public class TipsUIManagerProfile : TipsUIManager {
         }
         
 
-        List<ArtworkInfo> tLstArtworkInfo = LevelInfoWrapper.Instance.ArtworkInfoList;
+        List<ArtworkInfo> artworkInfoList = LevelInfoWrapper.Instance.ArtworkInfoList;
         GameObject[] artworkPrefArray = LevelInfoWrapper.Instance.stageArtworkArray;
         // Assumes ArtworkInfoList and stageArtworkArray share indexes and are ordered by unlock
         // level, so the first match is the nearest goal.
-        for (int i = 0; i < tLstArtworkInfo.Count; i++)
+        for (int i = 0; i < artworkInfoList.Count; i++)
         {
-            int tUnLockLvlNumber = tLstArtworkInfo[i].unlock_level;
+            int artworkUnlockLevel = artworkInfoList[i].unlock_level;
             // Shows nothing, keeping the default, when the level is past the last artwork or below
             // the map's start level.
-            if (currentUnlockLevelNumber <= tUnLockLvlNumber && currentUnlockLevelNumber >= MapRootManager.Instance.StartLevel)
+            if (currentUnlockLevelNumber <= artworkUnlockLevel && currentUnlockLevelNumber >= MapRootManager.Instance.StartLevel)
             {
-                GameObject tClone = Instantiate(artworkPrefArray[i]);
+                GameObject artworkClone = Instantiate(artworkPrefArray[i]);
                 nextGoalDefault.SetActive(false);
-                tClone.transform.SetParent(nextGoalRootTransform);
-                tClone.transform.Find("qipao").gameObject.SetActive(false);
-                tClone.transform.localPosition = Vector3.zero;
-                tClone.transform.localScale = Vector3.one;
-                tClone.transform.Find("artwork").GetComponent<Image>().color = Color.white;
+                artworkClone.transform.SetParent(nextGoalRootTransform);
+                artworkClone.transform.Find("qipao").gameObject.SetActive(false);
+                artworkClone.transform.localPosition = Vector3.zero;
+                artworkClone.transform.localScale = Vector3.one;
+                artworkClone.transform.Find("artwork").GetComponent<Image>().color = Color.white;
                 break;
             }
         }
@@ -130,17 +130,17 @@ public class TipsUIManagerProfile : TipsUIManager {
     }
 
     public static TipsUIManagerProfile CreateProfile(Profile userProfile,Friend friend = null,bool showUIAnimation =true){
-		GameObject noHeartObject = Resources.Load ("Prefab/UI/tips_profile") as GameObject;
-		GameObject noHeartClone = Instantiate(noHeartObject);
-		TipsUIManagerProfile noHeart = noHeartClone.GetComponent<TipsUIManagerProfile> ();
-		noHeart.transform.SetParent (UnityEngine.GameObject.FindGameObjectWithTag ("UIRoot").transform);
-		noHeart.transform.localScale = Vector3.zero;
-		noHeart.transform.localPosition = Vector3.zero;
-        noHeart.showUIAnimation = showUIAnimation;
+		GameObject prefab = Resources.Load ("Prefab/UI/tips_profile") as GameObject;
+		GameObject go = Instantiate(prefab);
+		TipsUIManagerProfile profileTips = go.GetComponent<TipsUIManagerProfile> ();
+		profileTips.transform.SetParent (UnityEngine.GameObject.FindGameObjectWithTag ("UIRoot").transform);
+		profileTips.transform.localScale = Vector3.zero;
+		profileTips.transform.localPosition = Vector3.zero;
+        profileTips.showUIAnimation = showUIAnimation;
         if (showUIAnimation) {
-            noHeart.Init(userProfile, friend);
+            profileTips.Init(userProfile, friend);
         }
 
-		return noHeart;
+		return profileTips;
 	}
 }
