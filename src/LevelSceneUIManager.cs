@@ -60,7 +60,7 @@ public class LevelSceneUIManager : MonoBehaviour
         background.sprite = LevelInfoWrapper.Instance.levelSceneBg;
 
         FacebookManager.Instance.LoadAllMessage();
-        GameObject playButtonText_ = transform.Find("play/number").gameObject;
+        GameObject playButtonNumberObject = transform.Find("play/number").gameObject;
 
         int unlockLevelNumber = DataCenter.Instance.CurrentProfile.currentLevelNumber;
         // Only levels within the current map's range get a play button; otherwise it is hidden.
@@ -74,7 +74,7 @@ public class LevelSceneUIManager : MonoBehaviour
             PlayButtonObject.SetActive(false);
         }
 
-        Utility.SetPlayButtonLevelTextSize(playButtonText_.GetComponent<RectTransform>(), playButtonText);
+        Utility.SetPlayButtonLevelTextSize(playButtonNumberObject.GetComponent<RectTransform>(), playButtonText);
 
         coinPosition = transform.Find("coin/Image").position;
 
@@ -190,19 +190,19 @@ public class LevelSceneUIManager : MonoBehaviour
     /// </summary>
     IEnumerator Preloading()
     {
-        TipsUIManagerAchievements tips = TipsUIManagerAchievements.CreateAchievements(false);
-        TipsUIManagerAskFriendHelp tips1 = TipsUIManagerAskFriendHelp.CreateAskFriendsForHelp(false);
-        TipsUIManagerProfile tips2 = TipsUIManagerProfile.CreateProfile(null, null, false);
-        TipsUIManagerShop tips3 = TipsUIManagerShop.CreatShopDiamond(null, false);
-        TipsUIManagerMessageBox tip4 = TipsUIManagerMessageBox.CreateMessageBox(false);
+        TipsUIManagerAchievements achievementsTips = TipsUIManagerAchievements.CreateAchievements(false);
+        TipsUIManagerAskFriendHelp askFriendHelpTips = TipsUIManagerAskFriendHelp.CreateAskFriendsForHelp(false);
+        TipsUIManagerProfile profileTips = TipsUIManagerProfile.CreateProfile(null, null, false);
+        TipsUIManagerShop shopTips = TipsUIManagerShop.CreatShopDiamond(null, false);
+        TipsUIManagerMessageBox messageBoxTips = TipsUIManagerMessageBox.CreateMessageBox(false);
 
         yield return new WaitForEndOfFrame();
         
-        tips.OnOutStage();
-        tips1.OnOutStage();
-        tips2.OnOutStage();
-        tips3.OnOutStage();
-        tip4.OnOutStage();
+        achievementsTips.OnOutStage();
+        askFriendHelpTips.OnOutStage();
+        profileTips.OnOutStage();
+        shopTips.OnOutStage();
+        messageBoxTips.OnOutStage();
 
         Destroy(loadingMask);
 
