@@ -29,7 +29,7 @@ public class SimpleAi : MonoBehaviour
 		AfterChase,
 	}
 
-	private static float speed1 = 0.8f;
+	private static float StandStillSwimSpeed = 0.8f;
 
 	private static float StandStillTimeMin = 4f;
 	private static float StandStillTimeMax = 6f;
@@ -139,20 +139,20 @@ public class SimpleAi : MonoBehaviour
 		}
 		//头像
 		fishHeadPicUIManager = GameObject.Instantiate<FishHeadPicUIManager>(FishHome.Instance.fishUserPic);
-		Profile p = null;
-		Friend f = null;
+		Profile profile = null;
+		Friend friend = null;
 		//set position
 		fishHeadPicUIManager.transform.localPosition = transform.position;
 		fishHeadPicUIManager.transform.localScale = Vector3.one;
 
-		DataCenter.Instance.FriendDictionary.TryGetValue(userid, out f);
+		DataCenter.Instance.FriendDictionary.TryGetValue(userid, out friend);
 		// Profile is passed only for the current user; friends get only the Friend entry, which
 		// may be null if not in the dictionary.
 		if (userid == DataCenter.Instance.CurrentProfile.userid)
 		{
-			p = DataCenter.Instance.CurrentProfile;
+			profile = DataCenter.Instance.CurrentProfile;
 		}
-		fishHeadPicUIManager.AsginValue(p, f, texture);
+		fishHeadPicUIManager.AsginValue(profile, friend, texture);
 	}
 
 	private Vector3 GetRandomPosition()
@@ -184,8 +184,8 @@ public class SimpleAi : MonoBehaviour
 	{
 		actionType = FishActionType.StandStill;
 		Vector3 distination = GetRandomPosition();
-		// Tween time keeps the target at a constant speed of speed1 units per second.
-		float time = Vector3.Distance(distination, targetObject.transform.position) / speed1;
+		// Tween time keeps the target at a constant speed of StandStillSwimSpeed units per second.
+		float time = Vector3.Distance(distination, targetObject.transform.position) / StandStillSwimSpeed;
 
 		targetObject.transform.DOMove(distination, time).OnComplete(() =>
 		{
