@@ -91,12 +91,12 @@ public class FishHome : MonoBehaviour {
     private SimpleAi CreateFish(string userid, Vector3 position, int fishId, int fishIndex, Texture2D texture) {
         // fishId is 1-based, so 3 picks fishPrefabs[2]. A value of 0, a negative value or one
         // above the array length falls back to the first prefab, so the array must not be empty.
-        SimpleAi mPrefab = fishPrefabs[0];
+        SimpleAi prefab = fishPrefabs[0];
         if (fishId > 0 && fishId <= fishPrefabs.Length) {
-            mPrefab = fishPrefabs[fishId - 1];
+            prefab = fishPrefabs[fishId - 1];
         }
         // No parent is given, so localPosition here is the world position.
-        SimpleAi simpleAi = Instantiate(mPrefab) as SimpleAi;
+        SimpleAi simpleAi = Instantiate(prefab) as SimpleAi;
         simpleAi.transform.localScale = Vector3.one;
         simpleAi.transform.localPosition = position;
         simpleAi.Init(userid, position, texture, fishIndex);
