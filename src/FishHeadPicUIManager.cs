@@ -10,10 +10,10 @@ public class FishHeadPicUIManager : MonoBehaviour
     /// <summary>
     /// With no texture yet, retries from the friend's picture every 3 s until it arrives.
     /// </summary>
-    public void AsginValue(Profile up, Friend fp, Texture2D texture)
+    public void AsginValue(Profile profile, Friend friend, Texture2D texture)
     {
-        userProfile = up;
-        friendProfile = fp; 
+        userProfile = profile;
+        friendProfile = friend; 
 
         // 设置图片
         if (texture != null)
