@@ -26,10 +26,10 @@ public class TipsUIManagerChooseFishConfirm : TipsUIManager
         swimFish.transform.localScale = Vector3.one * 150f;
         // The AI is turned off so the preview fish stays in place inside the dialog.
         swimFish.enabled = false;
-        SpriteRenderer sp = swimFish.transform.Find("root").GetComponent<SpriteRenderer>();
+        SpriteRenderer spriteRenderer = swimFish.transform.Find("root").GetComponent<SpriteRenderer>();
         // Raises the sprite onto the front UI layer so it draws over the dialog.
-        sp.sortingLayerName = "FrontUI";
-        sp.sortingOrder = 1;
+        spriteRenderer.sortingLayerName = "FrontUI";
+        spriteRenderer.sortingOrder = 1;
 
         buttonOk.onClick.AddListener(OnOkClick);
     }
@@ -44,7 +44,7 @@ public class TipsUIManagerChooseFishConfirm : TipsUIManager
         base.OnOkClick();
     }
 
-    public static void CreateChooseFishConfirm(int id, string name, SimpleAi fishPrefab, TipsUIManagerChooseFish ow)
+    public static void CreateChooseFishConfirm(int id, string name, SimpleAi fishPrefab, TipsUIManagerChooseFish owner)
     {
 
         GameObject prefab = Resources.Load("Prefab/UI/tips_choosefish_confirm") as GameObject;
@@ -56,6 +56,6 @@ public class TipsUIManagerChooseFishConfirm : TipsUIManager
         t.fishId = id;
         t.txtName.text = name;
         t.swimFishPrefab = fishPrefab;
-        t.owner = ow;
+        t.owner = owner;
     }
 }
