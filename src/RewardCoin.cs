@@ -40,10 +40,10 @@ public class RewardCoin : MonoBehaviour
 		Vector3 targetPosition = LevelSceneUIManager.Instance.GetCoinTargetPosition () + new Vector3 (0, -20, 0);
 		// The control point is far above and to the side of the coin, so the Catmull-Rom path arcs
 		// toward the counter.
-		Vector3 QPoint = startPosition + new Vector3 (2000, 3000, 1000);
-		Vector3[] path = new Vector3[]{ startPosition, QPoint, targetPosition };
+		Vector3 controlPoint = startPosition + new Vector3 (2000, 3000, 1000);
+		Vector3[] path = new Vector3[]{ startPosition, controlPoint, targetPosition };
 		// Duration is the path length divided by 10000; a 30000-unit path takes 3 seconds.
-		float time = (Vector3.Distance (startPosition, QPoint) + Vector3.Distance (QPoint, targetPosition)) / (1000 * speed);
+		float time = (Vector3.Distance (startPosition, controlPoint) + Vector3.Distance (controlPoint, targetPosition)) / (1000 * speed);
 
 		Sequence seq = DOTween.Sequence ();
 		seq.Append (transform.DOLocalPath (path, time, PathType.CatmullRom, PathMode.Full3D, 10).SetEase (Ease.InOutSine));
