@@ -7,10 +7,10 @@ public class ArtworkInfo {
     public string description;
     public int unlock_level;
 
-    public ArtworkInfo(int pid, string pdescription, int ul) {
+    public ArtworkInfo(int pid, string pdescription, int unlockLevel) {
         id = pid;
         description = pdescription;
-        unlock_level = ul;
+        unlock_level = unlockLevel;
     }
 }
 
