@@ -111,15 +111,15 @@ public class SettingUIManager : MonoBehaviour {
                 AudioManager.Instance.PlayTone(ToneType.ButtonClick);
             });
 
-		Button end = settingPanel.Find ("button6").GetComponent<Button> ();
-		end.onClick.AddListener (
+		Button endButton = settingPanel.Find ("button6").GetComponent<Button> ();
+		endButton.onClick.AddListener (
 			() => {
 			// During a match the player is asked to confirm first; otherwise the listeners are
 			// removed before loading so a second tap cannot start the load twice.
 			if (GameRoot.Instance.MatchStart) {
 				TipsUIManagerEndOrContinue.CreateEndOrContinueTips ();
 			} else {
-					end.onClick.RemoveAllListeners();
+					endButton.onClick.RemoveAllListeners();
 				SceneLoader.Instance.LoadLevelScene ();
 			}
 
@@ -214,8 +214,8 @@ public class SettingUIManager : MonoBehaviour {
     public static void CreateSettingButton(Transform parent)
     {
         Object res = Resources.Load("Prefab/UI/setting");
-        GameObject settingButton = GameObject.Instantiate(res) as GameObject;
-        SettingUIManager settingUIManager = settingButton.GetComponent<SettingUIManager>();
+        GameObject settingObject = GameObject.Instantiate(res) as GameObject;
+        SettingUIManager settingUIManager = settingObject.GetComponent<SettingUIManager>();
         settingUIManager.transform.SetParent(parent);
         settingUIManager.transform.localScale = Vector3.one;
     }
