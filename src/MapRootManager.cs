@@ -329,8 +329,8 @@ public class MapRootManager : MonoBehaviour
 			// The artwork tied to the level now open is animated. Earlier artworks get their full
 			// colour; later ones stay as they are, still locked.
 			if (artworkInfoList [i].unlock_level == unlockLevelNumber) {
-				Animator tempAniamtor= tempArtwork.gameObject.AddComponent<Animator>();
-				tempAniamtor.runtimeAnimatorController = artworkAnimator;
+				Animator tempAnimator= tempArtwork.gameObject.AddComponent<Animator>();
+				tempAnimator.runtimeAnimatorController = artworkAnimator;
 
 			} else if (artworkInfoList [i].unlock_level < unlockLevelNumber) {
 				tempArtwork.Find ("root/artwork").GetComponent<Image> ().color = Color.white;
