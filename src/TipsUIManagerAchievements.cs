@@ -45,7 +45,7 @@ public class TipsUIManagerAchievements : TipsUIManager
 
             // Eleven rows, one per AchievementId value from 0 to 10, matching the cases in SetText
             // and the indexes used into achievementSpriteList.
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < (int)Achievements.AchievementId.Max; i++)
             {
                 GameObject go = Instantiate<GameObject>(achievementItemPrefab);
                 go.transform.SetParent(rootTransform);
@@ -88,9 +88,9 @@ public class TipsUIManagerAchievements : TipsUIManager
         userGrade = (int)userAchievements[(int)achievementId].grade;
         // Grade 9 is the top grade. Below it the row shows the next grade's target and reward; at
         // the top it keeps showing the last cell (id * 9 + 8) and the row is never claimable.
-        if (userGrade < 9)
+        if (userGrade < (int)Achievements.AchievementGrade.Max)
         {
-            int pos = (int)achievementId * 9 + userGrade;
+            int pos = (int)achievementId * (int)Achievements.AchievementGrade.Max + userGrade;
             nextLimit = cellArray[pos].limit;
             reward = cellArray[pos].reward;
 
@@ -106,7 +106,7 @@ public class TipsUIManagerAchievements : TipsUIManager
         }
         else
         {
-            int pos = (int)achievementId * 9 + 9 - 1;
+            int pos = (int)achievementId * (int)Achievements.AchievementGrade.Max + (int)Achievements.AchievementGrade.Max - 1;
             nextLimit = cellArray[pos].limit;
             reward = cellArray[pos].reward;
         }
