@@ -96,7 +96,7 @@ public class FishHome : MonoBehaviour {
             prefab = fishPrefabs[fishId - 1];
         }
         // No parent is given, so localPosition here is the world position.
-        SimpleAi simpleAi = Instantiate(prefab) as SimpleAi;
+        SimpleAi simpleAi = Instantiate(prefab);
         simpleAi.transform.localScale = Vector3.one;
         simpleAi.transform.localPosition = position;
         simpleAi.Init(userid, position, texture, fishIndex);

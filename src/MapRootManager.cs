@@ -170,7 +170,7 @@ public class MapRootManager : MonoBehaviour
 		int tempCount = rewardCoinCount / 100 + 1;
 
 		for (int i = 0; i < tempCount; i++) {
-			GameObject tempCoin = Instantiate (coinPrefab) as GameObject;
+			GameObject tempCoin = Instantiate (coinPrefab);
 			tempCoin.transform.position = new Vector3 (UnityEngine.Random.Range (-coinPositionRange.x + entryPosition.x, 
 				coinPositionRange.x + entryPosition.x),
 			                                           UnityEngine.Random.Range (-coinPositionRange.y + coinPositionY, 
@@ -248,7 +248,7 @@ public class MapRootManager : MonoBehaviour
 		}
 			
 
-		GameObject rootObject = Instantiate (LevelInfoWrapper.Instance.mapRootGameObject) as GameObject;
+		GameObject rootObject = Instantiate (LevelInfoWrapper.Instance.mapRootGameObject);
 		rootObject.transform.SetParent (this.transform);
 		rootObject.transform.localPosition = Vector3.zero;
 		rootObject.transform.localScale = Vector3.one;		
@@ -276,7 +276,7 @@ public class MapRootManager : MonoBehaviour
 			// The level being unlocked gets no number because the active portal prefab replaces
 			// its entry further down.
 			if (i != unlockLevelNumber) {
-				GameObject number = Instantiate (levelNumberTextPrefab) as GameObject;
+				GameObject number = Instantiate (levelNumberTextPrefab);
 				number.transform.SetParent (numberRoot);
 				number.transform.localPosition = tempLevelEntry.transform.localPosition;
 				Transform numberTextTransform = number.transform.Find ("Text");
@@ -289,7 +289,7 @@ public class MapRootManager : MonoBehaviour
 			if (starsDic.ContainsKey (i)) {
 				Stars tempStars = starsDic [i];
 
-				GameObject stars = Instantiate (starRoot) as GameObject;
+				GameObject stars = Instantiate (starRoot);
 				switch (tempStars.star) {
 				case 0:
 					stars.transform.Find ("star1").gameObject.SetActive (false);
@@ -367,7 +367,7 @@ public class MapRootManager : MonoBehaviour
 		if (unlockLevelNumber >= startLevel && unlockLevelNumber <= endLevel) {
 			
 			Transform tempEntryNew = levelRoot.GetChild (unlockLevelNumber - startLevel);
-			currentActiveLevelPortal = Instantiate (activeLevelEntryPrefab) as GameObject;
+			currentActiveLevelPortal = Instantiate (activeLevelEntryPrefab);
 			// The portal replaces the entry in the same parent and at the same local position, and
 			// the original entry is hidden.
 			currentActiveLevelPortal.transform.SetParent (tempEntryNew.parent, false);
@@ -375,7 +375,7 @@ public class MapRootManager : MonoBehaviour
 
 			tempEntryNew.gameObject.SetActive (false);
 
-			GameObject particleObject = Instantiate (activeLevelEntryParticlePrefab) as GameObject;
+			GameObject particleObject = Instantiate (activeLevelEntryParticlePrefab);
 			particleObject.transform.SetParent (currentActiveLevelPortal.transform);
 			particleObject.transform.localScale = Vector3.one;
 			particleObject.transform.localPosition = new Vector3 (0, 0.2f, 0);
@@ -397,7 +397,7 @@ public class MapRootManager : MonoBehaviour
 			if (ud.type == DaojuTypeNew.FireWork) {
 				TipsUIManagerGetDaoju.CreateTips (ud, di, di.daojuSprite);
 			} else {
-				BoxManager bm = Instantiate (boxInScene) as BoxManager;
+				BoxManager bm = Instantiate (boxInScene);
 				bm.transform.SetParent (artworkRootTransform, false);
 				// The box is placed at the entry after its unlock level (at the stage's last entry when
 				// the unlock level is the last), at a fixed height of -3.
@@ -430,7 +430,7 @@ public class MapRootManager : MonoBehaviour
 		Transform rootTransform = levelRoot.GetChild (levelNumber - startLevel);
 
 		GameObject prefab = Resources.Load ("Prefab/UI/hammer") as GameObject;
-		GameObject hammerObject = Instantiate (prefab) as GameObject;
+		GameObject hammerObject = Instantiate (prefab);
 		hammerObject.transform.SetParent (rootTransform.parent);
 		hammerObject.transform.localScale = Vector3.one;
 		hammerObject.transform.position = rootTransform.position;
@@ -453,7 +453,7 @@ public class MapRootManager : MonoBehaviour
 		yield return new WaitForSeconds (3f);
 		rootTransform.gameObject.SetActive (true);
 		Destroy (hammerObject);
-		GameObject number = Instantiate (levelNumberTextPrefab) as GameObject;
+		GameObject number = Instantiate (levelNumberTextPrefab);
 		number.transform.SetParent (numberRoot);
 		// The Transform is still read here because Destroy only takes effect at the end of the
 		// frame.

@@ -30,7 +30,7 @@ public class TipsUIManagerQiandao : TipsUIManager
             // index 2.
             int showIndex = continueDay % 7;
             GameObject prefab = Resources.Load("Prefab/UI/tips_qiandao") as GameObject;
-            GameObject go = GameObject.Instantiate(prefab) as GameObject;
+            GameObject go = GameObject.Instantiate(prefab);
             TipsUIManagerQiandao t = go.GetComponent<TipsUIManagerQiandao>();
             t.transform.SetParent(GameObject.FindGameObjectWithTag("UIRoot").transform);
             t.transform.localScale = Vector3.zero;
@@ -94,7 +94,7 @@ public class TipsUIManagerQiandao : TipsUIManager
             Transform dayTransform = dayRootTransform.GetChild(i);
             if (i < continueDay)//已经登录
             {
-                GameObject doneGo = GameObject.Instantiate(donePrefab) as GameObject;
+                GameObject doneGo = GameObject.Instantiate(donePrefab);
                 doneGo.transform.SetParent(dayTransform);
                 doneGo.transform.localScale = Vector3.one;
                 doneGo.transform.localPosition = Vector3.zero;
@@ -162,7 +162,7 @@ public class TipsUIManagerQiandao : TipsUIManager
 
     private void GetRewardOver()
     {
-        GameObject todayDoneGo = GameObject.Instantiate(donePrefab) as GameObject;
+        GameObject todayDoneGo = GameObject.Instantiate(donePrefab);
         todayDoneGo.transform.SetParent(dayRootTransform);
         todayDoneGo.transform.localScale = Vector3.one * 3;
         todayDoneGo.transform.localPosition = todayRewardTransfrom.localPosition;
@@ -195,7 +195,7 @@ public class TipsUIManagerQiandao : TipsUIManager
         //金币飞行时间和距离正相关
         float time = distance / CoinFlySpeed + (1f - (distance / 20f));
 
-        GameObject coin = GameObject.Instantiate(coinPrefab) as GameObject;
+        GameObject coin = GameObject.Instantiate(coinPrefab);
         coin.transform.SetParent(transform);
         coin.transform.position = start;
         coin.transform.localScale = Vector3.one;

@@ -124,7 +124,7 @@ public class TipsUIManagerSetting : TipsUIManager {
 
     public static void CreateTipsSetting() {
 		GameObject prefab=Resources.Load("Prefab/UI/tips_setting") as GameObject;
-		GameObject go=GameObject.Instantiate(prefab) as GameObject;
+		GameObject go=GameObject.Instantiate(prefab);
 		TipsUIManagerSetting t=go.GetComponent<TipsUIManagerSetting>();
 		t.transform.SetParent (GameObject.FindGameObjectWithTag("UIRoot").transform);
 		// Like the other panels, it starts at zero scale.
