@@ -272,13 +272,11 @@ public class LevelSceneUIManager : MonoBehaviour
     IEnumerator UpdateUserProfile()
     {
         ProfileModel pm = DataCenter.Instance.GenerateProfileModel();
-        WWW www = ServerWrapper.Instance.UpdateProfile(pm);
-        yield return www;
+        yield return ServerWrapper.Instance.UpdateProfile(pm);
     }
 
     public void RefreshPlayButtonText()
     {
-        GameObject playButtonText_ = transform.Find("play/number").gameObject;
         playButtonText.text = DataCenter.Instance.CurrentProfile.currentLevelNumber + "";
     }
 }

@@ -90,7 +90,6 @@ public class MapRootManager : MonoBehaviour
 			DataCenter.Instance.CurrentProfile.SaveRewardToCoin (500);
 		}
 			
-		int tempStage = LevelInfoWrapper.Instance.currentStage;
 		startLevel = LevelInfoWrapper.Instance.startLevelNumber;
 		endLevel = LevelInfoWrapper.Instance.endLevelNumber;
 

@@ -268,8 +268,7 @@ public class StageSelectorUIManager : MonoBehaviour
                 {
                     // Only after the slide ends does each card learn whether it is now focused and
                     // update the stage text.
-                    var focused = (index == i) ? true : false;
-                    stageItemUIList[i].BackToPosition(focused);
+                    stageItemUIList[i].BackToPosition(index == i);
                 }
             }
         });
