@@ -115,10 +115,10 @@ public class SimpleAi : MonoBehaviour
 	/// <summary>
 	/// Must run before the first Update, which reads targetObject without a null check.
 	/// </summary>
-	public void Init(string userid, Vector3 cp, Texture2D texture, int fishIndex)
+	public void Init(string userid, Vector3 center, Texture2D texture, int fishIndex)
 	{
 		fId = userid;
-		centerPosition = cp;
+		centerPosition = center;
 		targetObject = new GameObject("target");
 		targetObject.transform.SetParent(transform.parent);
 		targetObject.transform.localPosition = centerPosition + fishSwimRange;
@@ -195,15 +195,15 @@ public class SimpleAi : MonoBehaviour
 		});
 	}
 
-	public void ToLevelPortal(Vector3 cp, System.Action callback)
+	public void ToLevelPortal(Vector3 portalPosition, System.Action callback)
 	{
 		// Also kills the target tween here, before centerPosition changes, and the pending return to
 		// WaitForCommand of a stand-still, which would stop the swim to the portal.
 		targetObject.transform.DOKill(false);
 		CancelInvoke("DoWaitForCommand");
-		centerPosition = cp;
+		centerPosition = portalPosition;
 		actionType = FishActionType.ToLevelPortal;
-		DoSwimTo(cp, callback);
+		DoSwimTo(portalPosition, callback);
 	}
 
 	public void DoIdleSwim()
