@@ -14,10 +14,9 @@ public class FishChooseItem : MonoBehaviour
     {
         // Opens a confirm dialog for this fish; the fields must be set before Start runs, since
         // the lambda reads them at click time.
-        System.Action action = () => {
+        selectButton.onClick.AddListener(() => {
             TipsUIManagerChooseFishConfirm.CreateChooseFishConfirm(fishId, fishName, swimFishPrefab, owner); 
             AudioManager.Instance.PlayTone(ToneType.ButtonClick);
-        };
-        selectButton.onClick.AddListener(new UnityEngine.Events.UnityAction(action));
+        });
     }
 }
