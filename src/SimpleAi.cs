@@ -29,7 +29,7 @@ public class SimpleAi : MonoBehaviour
 		AfterChase,
 	}
 
-	private static float speed1 = 0.8f;
+	private static float StandStillSwimSpeed = 0.8f;
 
 	private static float StandStillTimeMin = 4f;
 	private static float StandStillTimeMax = 6f;
@@ -115,10 +115,10 @@ public class SimpleAi : MonoBehaviour
 	/// <summary>
 	/// Must run before the first Update, which reads targetObject without a null check.
 	/// </summary>
-	public void Init(string userid, Vector3 cp, Texture2D texture, int fishIndex)
+	public void Init(string userid, Vector3 center, Texture2D texture, int fishIndex)
 	{
 		fId = userid;
-		centerPosition = cp;
+		centerPosition = center;
 		targetObject = new GameObject("target");
 		targetObject.transform.SetParent(transform.parent);
 		targetObject.transform.localPosition = centerPosition + fishSwimRange;
@@ -139,20 +139,20 @@ public class SimpleAi : MonoBehaviour
 		}
 		//头像
 		fishHeadPicUIManager = GameObject.Instantiate<FishHeadPicUIManager>(FishHome.Instance.fishUserPic);
-		Profile p = null;
-		Friend f = null;
+		Profile profile = null;
+		Friend friend = null;
 		//set position
 		fishHeadPicUIManager.transform.localPosition = transform.position;
 		fishHeadPicUIManager.transform.localScale = Vector3.one;
 
-		DataCenter.Instance.FriendDictionary.TryGetValue(userid, out f);
+		DataCenter.Instance.FriendDictionary.TryGetValue(userid, out friend);
 		// Profile is passed only for the current user; friends get only the Friend entry, which
 		// may be null if not in the dictionary.
 		if (userid == DataCenter.Instance.CurrentProfile.userid)
 		{
-			p = DataCenter.Instance.CurrentProfile;
+			profile = DataCenter.Instance.CurrentProfile;
 		}
-		fishHeadPicUIManager.AsginValue(p, f, texture);
+		fishHeadPicUIManager.AsginValue(profile, friend, texture);
 	}
 
 	private Vector3 GetRandomPosition()
@@ -184,8 +184,8 @@ public class SimpleAi : MonoBehaviour
 	{
 		actionType = FishActionType.StandStill;
 		Vector3 distination = GetRandomPosition();
-		// Tween time keeps the target at a constant speed of speed1 units per second.
-		float time = Vector3.Distance(distination, targetObject.transform.position) / speed1;
+		// Tween time keeps the target at a constant speed of StandStillSwimSpeed units per second.
+		float time = Vector3.Distance(distination, targetObject.transform.position) / StandStillSwimSpeed;
 
 		targetObject.transform.DOMove(distination, time).OnComplete(() =>
 		{
@@ -195,15 +195,15 @@ public class SimpleAi : MonoBehaviour
 		});
 	}
 
-	public void ToLevelPortal(Vector3 cp, System.Action callback)
+	public void ToLevelPortal(Vector3 portalPosition, System.Action callback)
 	{
 		// Also kills the target tween here, before centerPosition changes, and the pending return to
 		// WaitForCommand of a stand-still, which would stop the swim to the portal.
 		targetObject.transform.DOKill(false);
 		CancelInvoke("DoWaitForCommand");
-		centerPosition = cp;
+		centerPosition = portalPosition;
 		actionType = FishActionType.ToLevelPortal;
-		DoSwimTo(cp, callback);
+		DoSwimTo(portalPosition, callback);
 	}
 
 	public void DoIdleSwim()
