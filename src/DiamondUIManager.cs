@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 public class DiamondUIManager : MonoBehaviour
 {
 	public static DiamondUIManager Instance;
-	bool startIncreaseCoin = false;
+	bool startIncreaseDiamond = false;
 	public Text diamondCount;
 	public RectTransform textRt;
 	public Button buyDiamondButton;
@@ -39,12 +39,12 @@ public class DiamondUIManager : MonoBehaviour
 	public void StartIncreaseDiamondCount()
 	{
 		// Ignores calls while a count-up is running or outside the level scene.
-		if ( startIncreaseCoin || SceneManager.GetActiveScene().name != Utility.LevelSceneName )
+		if ( startIncreaseDiamond || SceneManager.GetActiveScene().name != Utility.LevelSceneName )
 		{
 			return;
 		}
 		AudioManager.Instance.PlayTone(ToneType.ui_reward_add);
-		startIncreaseCoin = true;
+		startIncreaseDiamond = true;
 
 		// Starts from the number currently displayed, so the label must hold a plain integer when
 		// this runs.
@@ -58,7 +58,7 @@ public class DiamondUIManager : MonoBehaviour
 			if( x == to)
 			{
 				diamondCount.text = DataCenter.Instance.CurrentProfile.diamondCount + "";
-				startIncreaseCoin = false;
+				startIncreaseDiamond = false;
 			}
 		}, from, to, 2);
 	}
