@@ -50,19 +50,19 @@ public class TipsUIManagerPurchaseConfirm : TipsUIManager {
         base.OnOkClick();
     }
 
-    public static void CreatPurchaseConfirm(GameObject content,ShopObjectType type,Action okback)
+    public static void CreatPurchaseConfirm(GameObject content,ShopObjectType type,Action okAction)
     {
-        GameObject noHeartObject = Resources.Load("Prefab/UI/tips_purchaseconfirm") as GameObject;
-        GameObject noHeartClone = Instantiate(noHeartObject);
-        TipsUIManagerPurchaseConfirm noHeart = noHeartClone.GetComponent<TipsUIManagerPurchaseConfirm>();
-        noHeart.transform.SetParent(UnityEngine.GameObject.FindGameObjectWithTag("UIRoot").transform);
-        noHeart.transform.localScale = Vector3.zero;
-        noHeart.transform.localPosition = Vector3.zero;
+        GameObject prefab = Resources.Load("Prefab/UI/tips_purchaseconfirm") as GameObject;
+        GameObject clone = Instantiate(prefab);
+        TipsUIManagerPurchaseConfirm confirm = clone.GetComponent<TipsUIManagerPurchaseConfirm>();
+        confirm.transform.SetParent(UnityEngine.GameObject.FindGameObjectWithTag("UIRoot").transform);
+        confirm.transform.localScale = Vector3.zero;
+        confirm.transform.localPosition = Vector3.zero;
         // A copy is shown so the shop's own item stays in place.
-        noHeart.content = Instantiate(content);
-        noHeart.content.transform.SetParent(noHeart.transform.Find("content"));
-        noHeart.content.transform.localScale = Vector3.one*1.5f;
-        noHeart.type = type;
-        noHeart.okCallback = okback;
+        confirm.content = Instantiate(content);
+        confirm.content.transform.SetParent(confirm.transform.Find("content"));
+        confirm.content.transform.localScale = Vector3.one*1.5f;
+        confirm.type = type;
+        confirm.okCallback = okAction;
     }
 }
