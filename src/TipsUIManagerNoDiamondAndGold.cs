@@ -27,23 +27,23 @@ public class TipsUIManagerNoDiamondAndGold : TipsUIManager {
     /// </summary>
     public static void CreateNoDiamondTips(Action okAction)
     {
-        GameObject noHeartObject = Resources.Load("Prefab/UI/tips_nodiamond") as GameObject;
-        GameObject noHeartClone = Instantiate(noHeartObject);
-        TipsUIManager noHeart = noHeartClone.GetComponent<TipsUIManager>();
-        noHeart.transform.SetParent(UnityEngine.GameObject.FindGameObjectWithTag("UIRoot").transform);
-        noHeart.transform.localScale = Vector3.zero;
-        noHeart.transform.localPosition = Vector3.zero;
-        noHeart.OkCallback = okAction;
+        GameObject prefab = Resources.Load("Prefab/UI/tips_nodiamond") as GameObject;
+        GameObject clone = Instantiate(prefab);
+        TipsUIManager tips = clone.GetComponent<TipsUIManager>();
+        tips.transform.SetParent(UnityEngine.GameObject.FindGameObjectWithTag("UIRoot").transform);
+        tips.transform.localScale = Vector3.zero;
+        tips.transform.localPosition = Vector3.zero;
+        tips.OkCallback = okAction;
     }
 
     public static void CreateNoCoinTips(Action okAction)
     {
-        GameObject noHeartObject = Resources.Load("Prefab/UI/tips_nogold") as GameObject;
-        GameObject noHeartClone = Instantiate(noHeartObject);
-        TipsUIManager noHeart = noHeartClone.GetComponent<TipsUIManager>();
-        noHeart.transform.SetParent(UnityEngine.GameObject.FindGameObjectWithTag("UIRoot").transform);
-        noHeart.transform.localScale = Vector3.zero;
-        noHeart.transform.localPosition = Vector3.zero;
-        noHeart.OkCallback = okAction;
+        GameObject prefab = Resources.Load("Prefab/UI/tips_nogold") as GameObject;
+        GameObject clone = Instantiate(prefab);
+        TipsUIManager tips = clone.GetComponent<TipsUIManager>();
+        tips.transform.SetParent(UnityEngine.GameObject.FindGameObjectWithTag("UIRoot").transform);
+        tips.transform.localScale = Vector3.zero;
+        tips.transform.localPosition = Vector3.zero;
+        tips.OkCallback = okAction;
     }
 }
