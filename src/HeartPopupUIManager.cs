@@ -95,35 +95,35 @@ public class HeartPopupUIManager : MonoBehaviour
         // full, slots 3-4 are empty, and slots 5 and above are empty with a lock.
         for (int i = 0; i < heartslot.childCount; i++)
         {
-            GameObject temp = heartslot.GetChild(i).gameObject;
-            GameObject temp_lock = temp.transform.Find("lock").gameObject;
+            GameObject slot = heartslot.GetChild(i).gameObject;
+            GameObject slotLock = slot.transform.Find("lock").gameObject;
             if (i < currentHeart)
             {
-                Image img = temp.GetComponent<Image>();
+                Image img = slot.GetComponent<Image>();
                 img.sprite = heartFull;
                 img.SetNativeSize();
 
-                temp_lock.SetActive(false);
+                slotLock.SetActive(false);
             }
 
             if (i >= currentHeart && i < maxHeart)
             {
-                Image img = temp.GetComponent<Image>();
+                Image img = slot.GetComponent<Image>();
                 img.sprite = heartVoid;
                 img.SetNativeSize();
 
-                temp_lock.SetActive(false);
+                slotLock.SetActive(false);
             }
 
             if (i >= maxHeart)
             {
-                Image img = temp.GetComponent<Image>();
+                Image img = slot.GetComponent<Image>();
                 img.sprite = heartVoid;
                 img.SetNativeSize();
 
-                temp_lock.SetActive(true);
+                slotLock.SetActive(true);
 
-                Image lockImg = temp_lock.GetComponent<Image>();
+                Image lockImg = slotLock.GetComponent<Image>();
                 lockImg.sprite = heartLock;
                 lockImg.SetNativeSize();
             }
