@@ -90,7 +90,6 @@ public class HeartPopupUIManager : MonoBehaviour
 
 
         Transform heartslot = transform.Find("heartslot");
-        int count = heartslot.childCount;
         // Each slot shows one of three states. With currentHeart 3 and maxHeart 5, slots 0-2 are
         // full, slots 3-4 are empty, and slots 5 and above are empty with a lock.
         for (int i = 0; i < heartslot.childCount; i++)
