@@ -206,8 +206,8 @@ public class DaojuItem : MonoBehaviour
 		case DaojuTypeNew.Add5Moves:
 
 			// Extra moves apply only to move-limited levels; a positive time limit locks it.
-			Level p = LevelInfoWrapper.Instance.GetLevelInfo (currentLevel);
-			if (p.timeLimit > 0)
+			Level movesLevelInfo = LevelInfoWrapper.Instance.GetLevelInfo (currentLevel);
+			if (movesLevelInfo.timeLimit > 0)
 			{
 				lockObject.SetActive (true);
 				countRoot.SetActive(false);
@@ -237,8 +237,8 @@ public class DaojuItem : MonoBehaviour
 		case DaojuTypeNew.Add30s:
 			
 			// The inverse of extra moves: only levels with a positive time limit allow it.
-			Level t = LevelInfoWrapper.Instance.GetLevelInfo (currentLevel);
-			if (t.timeLimit <= 0)
+			Level timeLevelInfo = LevelInfoWrapper.Instance.GetLevelInfo (currentLevel);
+			if (timeLevelInfo.timeLimit <= 0)
 			{
 			lockObject.SetActive (true);
 			countRoot.SetActive(false);
