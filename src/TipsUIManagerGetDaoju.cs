@@ -51,7 +51,7 @@ public class TipsUIManagerGetDaoju : TipsUIManager
 	public static void CreateTips(UserDaoju ud,DaojuInfo di,Sprite sp)
 	{
 		GameObject go = Resources.Load ("Prefab/UI/tips_getdaoju") as GameObject;
-		GameObject objTips = GameObject.Instantiate (go) as GameObject;
+		GameObject objTips = GameObject.Instantiate (go);
 		TipsUIManagerGetDaoju manager = objTips.GetComponent<TipsUIManagerGetDaoju>();
 		manager.transform.SetParent (GameObject.FindGameObjectWithTag ("UIRoot").transform);
 		manager.transform.localScale = Vector3.zero;
