@@ -17,7 +17,7 @@ public class ShopObjectInfo
     /// </summary>
     public int coinCost;
 
-    public int unlocLevel;
+    public int unlockLevel;
 
     public int count;
 
@@ -33,7 +33,7 @@ public class ShopObjectInfo
         count = pcount;
         cashType = pcashtype;
         coinCost = pCoinCost;
-        unlocLevel = level;
+        unlockLevel = level;
     }
 
     /// <summary>
