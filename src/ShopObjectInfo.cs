@@ -69,7 +69,7 @@ public class ShopObjectInfo
         Dictionary<string, ShopObjectInfo> info = new Dictionary<string, ShopObjectInfo>();
         // Loads every row whose numeric type is 2 or less in one dictionary; names must be unique
         // across those types.
-        using (SqliteDataReader reader = DataCenter.Instance.MapdataDbAccess.ReadFullTable("shop_object_info", "where " + "type" + "<=" + 2))
+        using (SqliteDataReader reader = DataCenter.Instance.MapdataDbAccess.ReadFullTable("shop_object_info", "where " + "type" + "<=" + (int)ShopObjectType.CoinPack))
         {
             while (reader.Read())
             {
