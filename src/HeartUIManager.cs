@@ -83,18 +83,18 @@ public class HeartUIManager : MonoBehaviour
     {
         // Decrements the stored profile time itself, so the countdown survives this component
         // being destroyed. For example, 61 seconds displays as "1:01".
-        int currentSeconds = --currentProfile.currentHeartTime;
-        int currentSec = currentSeconds%60;
-        if (currentSec < 10)
+        int secondsLeft = --currentProfile.currentHeartTime;
+        int seconds = secondsLeft%60;
+        if (seconds < 10)
         {
-            timeText.text = currentSeconds/60+":0"+currentSec;
+            timeText.text = secondsLeft/60+":0"+seconds;
         }
         else
         {
-            timeText.text = currentSeconds/60+":"+currentSec;
+            timeText.text = secondsLeft/60+":"+seconds;
         }
 
-        if (currentSeconds > 0)
+        if (secondsLeft > 0)
         {
             Invoke("TimerTick", 1f);
         }
