@@ -253,7 +253,7 @@ public class TipsUIManagerShop : TipsUIManager
 		float dollarPer = 0;
 		if(dic.ContainsKey("diamondpack1")){
 			ShopObjectInfo info = dic["diamondpack1"];
-			dollarPer = (float)info.cost/(float)info.count;
+			dollarPer = (float)info.cost/info.count;
 		}
 
 		 for(int index=0; index<go.transform.childCount; index++){
@@ -364,7 +364,7 @@ public class TipsUIManagerShop : TipsUIManager
 		// Same base-rate rule as diamonds, anchored on coinpack1.
 		if(dic.ContainsKey("coinpack1")){
 			ShopObjectInfo info = dic["coinpack1"];
-			dollarPer = (float)info.cost/(float)info.count;
+			dollarPer = (float)info.cost/info.count;
 		}
 
 		 for(int index=0; index<go.transform.childCount; index++){
