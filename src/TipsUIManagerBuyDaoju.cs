@@ -133,9 +133,9 @@ public class TipsUIManagerBuyDaoju : TipsUIManager
         GameObject prefab = Resources.Load("Prefab/UI/tips_buydaoju") as GameObject;
         GameObject go = Instantiate<GameObject>(prefab);
         go.transform.SetParent(GameObject.FindWithTag("UIRoot").transform);
-        TipsUIManagerBuyDaoju tu = go.GetComponent<TipsUIManagerBuyDaoju>();
-        tu.transform.localScale = Vector3.zero;
-        tu.transform.localPosition = Vector3.zero;
-        tu.Init(ud, di, callback);
+        TipsUIManagerBuyDaoju tips = go.GetComponent<TipsUIManagerBuyDaoju>();
+        tips.transform.localScale = Vector3.zero;
+        tips.transform.localPosition = Vector3.zero;
+        tips.Init(ud, di, callback);
     }
 }
