@@ -17,7 +17,7 @@ public class ShopObjectInfo
     /// </summary>
     public int coinCost;
 
-    public int unlocLevel;
+    public int unlockLevel;
 
     public int count;
 
@@ -33,7 +33,7 @@ public class ShopObjectInfo
         count = pcount;
         cashType = pcashtype;
         coinCost = pCoinCost;
-        unlocLevel = level;
+        unlockLevel = level;
     }
 
     /// <summary>
@@ -69,7 +69,7 @@ public class ShopObjectInfo
         Dictionary<string, ShopObjectInfo> info = new Dictionary<string, ShopObjectInfo>();
         // Loads every row whose numeric type is 2 or less in one dictionary; names must be unique
         // across those types.
-        using (SqliteDataReader reader = DataCenter.Instance.MapdataDbAccess.ReadFullTable("shop_object_info", "where " + "type" + "<=" + 2))
+        using (SqliteDataReader reader = DataCenter.Instance.MapdataDbAccess.ReadFullTable("shop_object_info", "where " + "type" + "<=" + (int)ShopObjectType.CoinPack))
         {
             while (reader.Read())
             {
