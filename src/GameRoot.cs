@@ -853,8 +853,8 @@ public class GameRoot : MonoBehaviour
                         ((ChipWhirlpool)box).Init(cellMatrix[i, j].whirlPoolDirection);
                     }else if(type != ChipType.Haixing && type!= ChipType.Haizao){
                         
-                        int horseRace = cellMatrix[i, j].nestedBoxes;
-                        box.AddBox(boxPrefab,horseRace == Utility.DATANULL ? 0 : horseRace);
+                        int nestedBoxes = cellMatrix[i, j].nestedBoxes;
+                        box.AddBox(boxPrefab,nestedBoxes == Utility.DATANULL ? 0 : nestedBoxes);
                     }
 
                     if (type == ChipType.Haixing)
