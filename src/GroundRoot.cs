@@ -45,8 +45,8 @@ public class GroundRoot : MonoBehaviour {
 
     /// <summary>
     /// Both grids have a one-cell border, so lookups at i-1 and i+1 stay inside the array. Frames
-    /// are indexed by tile corners: corner (a,b) is shared by tm cells (a,b), (a+1,b), (a,b+1) and
-    /// (a+1,b+1).
+    /// are indexed by tile corners: corner (a,b) is shared by tileMatrix cells (a,b), (a+1,b),
+    /// (a,b+1) and (a+1,b+1).
     /// </summary>
     private GroundFrame[,] groundFrameMatrix = new GroundFrame[Utility.MapWidth+2, Utility.MapHeight+2];
 
@@ -54,7 +54,7 @@ public class GroundRoot : MonoBehaviour {
     /// 1 marks a tile that gets a frame. The border ring is never written and stays 0, which is
     /// what ends every run scan below.
     /// </summary>
-    private int[,] tm = new int[Utility.MapWidth+2, Utility.MapHeight+2];
+    private int[,] tileMatrix = new int[Utility.MapWidth+2, Utility.MapHeight+2];
 
     public enum GroundFramePosition {
         UpLeft, UpRight, DownLeft, DownRight
@@ -152,29 +152,29 @@ public class GroundRoot : MonoBehaviour {
                 // Granite, empty and moving chips count as gaps. A chip that is still moving gets
                 // its frame on a later call, once it stands still.
                 if (pChipMatrix[i, j] != null && pChipMatrix[i, j].type == ChipType.Ground && ((ChipGround)pChipMatrix[i, j]).GroundType != GroundType.GROUND_WITH_GRANITE && ((ChipGround)pChipMatrix[i, j]).GroundType != GroundType.GROUND_EMPTY && pChipMatrix[i, j].CurrentActionFlow == Chip.ChipActionFlow.StandStill) {
-                    tm[i+1, j+1] = 1;
+                    tileMatrix[i+1, j+1] = 1;
                 } else {
-                    tm[i+1, j+1] = 0;
+                    tileMatrix[i+1, j+1] = 0;
                 }
             }
         }
 
-        // Corner pass. For tm cell (i,j), frame indices i-1 or i and j-1 or j are its four
+        // Corner pass. For tileMatrix cell (i,j), frame indices i-1 or i and j-1 or j are its four
         // corners.
         for (int i = 1; i < Utility.MapWidth + 1; ++i ) {
             for (int j = 1; j < Utility.MapHeight + 1; ++j) {
-                if (tm[i, j] == 1) {
+                if (tileMatrix[i, j] == 1) {
                     // Outer corner where both orthogonal neighbours are gaps. If the diagonal is a
                     // tile, the two tiles meet only at this corner and share a back2x sprite.
-                    if (tm[i-1, j] != 1 && tm[i, j-1] != 1) {
-                        if (tm[i-1 ,j-1] == 1) {
+                    if (tileMatrix[i-1, j] != 1 && tileMatrix[i, j-1] != 1) {
+                        if (tileMatrix[i-1 ,j-1] == 1) {
                             AddSpriteFrame(back2x_1, i-1, j-1);
                         } else {
                             AddSpriteFrame(back1_4, i-1, j-1);
                         }
                     }
-                    if (tm[i-1, j] != 1 && tm[i, j+1] != 1) {
-                        if (tm[i-1, j+1] == 1) {
+                    if (tileMatrix[i-1, j] != 1 && tileMatrix[i, j+1] != 1) {
+                        if (tileMatrix[i-1, j+1] == 1) {
                             AddSpriteFrame(back2x_2, i-1, j);
                         } else {
                             AddSpriteFrame(back1_1, i-1, j);
@@ -183,25 +183,25 @@ public class GroundRoot : MonoBehaviour {
                     // The right-hand corners also need the diagonal to be a gap. Otherwise that
                     // diagonal tile's left-side check has already put back2x here, and a back1
                     // call would replace it.
-                    if (tm[i + 1, j] != 1 && tm[i, j - 1] != 1 && tm[i+1, j-1] != 1) {
+                    if (tileMatrix[i + 1, j] != 1 && tileMatrix[i, j - 1] != 1 && tileMatrix[i+1, j-1] != 1) {
                         AddSpriteFrame(back1_3, i, j - 1);
                     }
-                    if (tm[i + 1, j] != 1 && tm[i, j + 1] != 1 && tm[i+1, j+1] != 1) {
+                    if (tileMatrix[i + 1, j] != 1 && tileMatrix[i, j + 1] != 1 && tileMatrix[i+1, j+1] != 1) {
                         AddSpriteFrame(back1_2, i, j);
                     }
                 } else {
                     // A gap that has tiles on both sides of one of its corners and on the diagonal
                     // is an inner corner.
-                    if (tm[i - 1, j] == 1 && tm[i, j - 1] == 1 && tm[i - 1, j - 1] == 1 ) {
+                    if (tileMatrix[i - 1, j] == 1 && tileMatrix[i, j - 1] == 1 && tileMatrix[i - 1, j - 1] == 1 ) {
                         AddSpriteFrame(back3_2, i - 1, j - 1);
                     }
-                    if (tm[i - 1, j] == 1 && tm[i, j + 1] == 1 && tm[i - 1, j + 1] == 1) {
+                    if (tileMatrix[i - 1, j] == 1 && tileMatrix[i, j + 1] == 1 && tileMatrix[i - 1, j + 1] == 1) {
                         AddSpriteFrame(back3_3, i - 1, j);
                     }
-                    if (tm[i + 1, j] == 1 && tm[i, j - 1] == 1 && tm[i + 1, j - 1] == 1) {
+                    if (tileMatrix[i + 1, j] == 1 && tileMatrix[i, j - 1] == 1 && tileMatrix[i + 1, j - 1] == 1) {
                         AddSpriteFrame(back3_1, i, j - 1);
                     }
-                    if (tm[i + 1, j] == 1 && tm[i, j + 1] == 1 && tm[i + 1, j + 1] == 1) {
+                    if (tileMatrix[i + 1, j] == 1 && tileMatrix[i, j + 1] == 1 && tileMatrix[i + 1, j + 1] == 1) {
                         AddSpriteFrame(back3_4, i, j);
                     }
                 }
@@ -209,15 +209,15 @@ public class GroundRoot : MonoBehaviour {
         }
 
         // Edge passes. A run of n tiles with a gap on one side has n-1 corners inside it; the
-        // corners at its ends were set above. A run over tm rows 2 to 4 gives frames at rows 2 and
-        // 3. Jumping j to k skips the run, and the zero border makes sure the while stops.
+        // corners at its ends were set above. A run over tileMatrix rows 2 to 4 gives frames at rows
+        // 2 and 3. Jumping j to k skips the run, and the zero border makes sure the while stops.
         for (int i = 1; i <= Utility.MapWidth + 1; ++i) {
             // The bounds reach MapWidth+1 so that the i-1 side also covers the last column against
             // the border.
             for (int j = 1; j <= Utility.MapHeight+1; ++j) {
                 int k = j;
                 int counter = 0;
-                while (tm[i, k] == 1 && tm[i-1, k] != 1) {
+                while (tileMatrix[i, k] == 1 && tileMatrix[i-1, k] != 1) {
                     k = k + 1;
                     counter = counter + 1;
                 }
@@ -236,7 +236,7 @@ public class GroundRoot : MonoBehaviour {
             for (int j = 1; j <= Utility.MapHeight + 1; ++j) {
                 int k = j;
                 int counter = 0;
-                while (tm[i, k] != 1 && tm[i-1, k] == 1) {
+                while (tileMatrix[i, k] != 1 && tileMatrix[i-1, k] == 1) {
                     k = k + 1;
                     counter = counter + 1;
                 }
@@ -254,7 +254,7 @@ public class GroundRoot : MonoBehaviour {
             for (int i = 1; i <= Utility.MapWidth + 1; ++i) {
                 int k = i;
                 int counter = 0;
-                while (tm[k, j] == 1 && tm[k, j-1] != 1) {
+                while (tileMatrix[k, j] == 1 && tileMatrix[k, j-1] != 1) {
                     k = k + 1;
                     counter = counter + 1;
                 }
@@ -272,7 +272,7 @@ public class GroundRoot : MonoBehaviour {
             for (int i = 1; i <= Utility.MapWidth + 1; ++i) {
                 int k = i;
                 int counter = 0;
-                while (tm[k, j] !=  1 && tm[k, j-1] == 1) {
+                while (tileMatrix[k, j] !=  1 && tileMatrix[k, j-1] == 1) {
                     k = k + 1;
                     counter = counter + 1;
                 }
