@@ -295,7 +295,7 @@ public class GroundRoot : MonoBehaviour {
                     if (gf.updated == true) {
                         gf.updated = false;
                     } else {
-                        ChipPoolManager.Instance.AddToGarbagePool(gf.gridFame);
+                        ChipPoolManager.Instance.AddToGarbagePool(gf.gridFrame);
                         groundFrameMatrix[i, j] = null;
                     }
                 }
@@ -311,14 +311,14 @@ public class GroundRoot : MonoBehaviour {
         GroundFrame gf = groundFrameMatrix[pIndexi, pIndexj];
 
         if (gf != null) {
-            if (gf.spr == pSprite) {
+            if (gf.sprite == pSprite) {
                 gf.updated = true;
             } else {
-                ChipPoolManager.Instance.AddToGarbagePool(gf.gridFame);
+                ChipPoolManager.Instance.AddToGarbagePool(gf.gridFrame);
                 GameObject go = CreateSprite(pSprite, pIndexi, pIndexj);
-                gf.spr = pSprite;
+                gf.sprite = pSprite;
                 gf.updated = true;
-                gf.gridFame = go;
+                gf.gridFrame = go;
             }
         } else {
             GameObject go = CreateSprite(pSprite, pIndexi, pIndexj);
@@ -353,13 +353,13 @@ public class GroundRoot : MonoBehaviour {
     }
 
     public class GroundFrame {
-        public Sprite spr;
+        public Sprite sprite;
         public bool updated;
-        public GameObject gridFame;
+        public GameObject gridFrame;
 
-        public GroundFrame(Sprite pSpr, GameObject pGF, bool pUpdated) {
-            spr = pSpr;
-            gridFame = pGF;
+        public GroundFrame(Sprite pSprite, GameObject pGridFrame, bool pUpdated) {
+            sprite = pSprite;
+            gridFrame = pGridFrame;
             updated = pUpdated;
         }
     }
