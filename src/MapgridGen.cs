@@ -43,15 +43,15 @@ public class MapgridGen : MonoBehaviour {
         int i, j;
         // Padded by one empty cell on every side, so neighbour reads at i±1 and j±1 and the edge
         // scans below stay inside the array. The padding stays 0.
-        int[,] cellMatrix2 = new int[Utility.MapWidth + 2, Utility.MapHeight + 2];
-        // initial cellMatrix2
+        int[,] paddedMatrix = new int[Utility.MapWidth + 2, Utility.MapHeight + 2];
+        // initial paddedMatrix
         for (i = 0; i < Utility.MapWidth; i++) {
             for (j = 0; j < Utility.MapHeight; j++) {
                 // A null cell counts as empty.
                 if (cellMatrix[i, j] == null || !cellMatrix[i, j].existence) {
-                    cellMatrix2[i + 1, j + 1] = 0;
+                    paddedMatrix[i + 1, j + 1] = 0;
                 } else {
-                    cellMatrix2[i + 1, j + 1] = 1;
+                    paddedMatrix[i + 1, j + 1] = 1;
                 }
             }
         }
@@ -62,7 +62,7 @@ public class MapgridGen : MonoBehaviour {
             for (j = 1; j < Utility.MapHeight + 1; j++) {
                 // Checkerboard pattern: indices of equal parity get gridBlock2 and mixed parity
                 // gets gridBlock1. For example, (1,1) gives gridBlock2 and (1,2) gives gridBlock1.
-                if (cellMatrix2[i, j] == 1) {
+                if (paddedMatrix[i, j] == 1) {
                     if (i % 2 == 0) {
                         if (j % 2 == 0) {
                             sprite = gridBlock2;
@@ -86,45 +86,45 @@ public class MapgridGen : MonoBehaviour {
             for (j = 1; j < Utility.MapHeight + 1; j++) {
                 // Frame index (i, j) is the upper-right corner of block (i, j), so (i-1, j-1) is
                 // this cell's lower-left corner.
-                if (cellMatrix2[i, j] == 1) {
+                if (paddedMatrix[i, j] == 1) {
                     // left-bottom
-                    if (cellMatrix2[i - 1, j] != 1 && cellMatrix2[i, j - 1] != 1) {
-                        if (cellMatrix2[i - 1, j - 1] == 1) {
+                    if (paddedMatrix[i - 1, j] != 1 && paddedMatrix[i, j - 1] != 1) {
+                        if (paddedMatrix[i - 1, j - 1] == 1) {
                             AddSpriteFrame(back2x_1, i - 1, j - 1);
                         } else {
                             AddSpriteFrame(back1_4, i - 1, j - 1);
                         }
                     }
                     // left-up
-                    if (cellMatrix2[i - 1, j] != 1 && cellMatrix2[i, j + 1] != 1) {
-                        if (cellMatrix2[i - 1, j + 1] == 1) {
+                    if (paddedMatrix[i - 1, j] != 1 && paddedMatrix[i, j + 1] != 1) {
+                        if (paddedMatrix[i - 1, j + 1] == 1) {
                             AddSpriteFrame(back2x_2, i - 1, j);
                         } else {
                             AddSpriteFrame(back1_1, i - 1, j);
                         }
                     }
                     // right-bottom
-                    if (cellMatrix2[i + 1, j] != 1 && cellMatrix2[i, j - 1] != 1 && cellMatrix2[i + 1, j - 1] != 1) {
+                    if (paddedMatrix[i + 1, j] != 1 && paddedMatrix[i, j - 1] != 1 && paddedMatrix[i + 1, j - 1] != 1) {
                         AddSpriteFrame(back1_3, i, j - 1);
                     }
                     // right-up
-                    if (cellMatrix2[i + 1, j] != 1 && cellMatrix2[i, j + 1] != 1 && cellMatrix2[i + 1, j + 1] != 1) {
+                    if (paddedMatrix[i + 1, j] != 1 && paddedMatrix[i, j + 1] != 1 && paddedMatrix[i + 1, j + 1] != 1) {
                         AddSpriteFrame(back1_2, i, j);
                     }
                 } else {
                     // An inner corner is an empty cell whose two neighbours and diagonal in one
                     // quadrant are all filled. Padding cells can never meet this, so only indices
                     // 1..size are checked.
-                    if (cellMatrix2[i - 1, j] == 1 && cellMatrix2[i, j - 1] == 1 && cellMatrix2[i - 1, j - 1] == 1) {
+                    if (paddedMatrix[i - 1, j] == 1 && paddedMatrix[i, j - 1] == 1 && paddedMatrix[i - 1, j - 1] == 1) {
                         AddSpriteFrame(back3_2, i - 1, j - 1);
                     }
-                    if (cellMatrix2[i - 1, j] == 1 && cellMatrix2[i, j + 1] == 1 && cellMatrix2[i - 1, j + 1] == 1) {
+                    if (paddedMatrix[i - 1, j] == 1 && paddedMatrix[i, j + 1] == 1 && paddedMatrix[i - 1, j + 1] == 1) {
                         AddSpriteFrame(back3_3, i - 1, j);
                     }
-                    if (cellMatrix2[i + 1, j] == 1 && cellMatrix2[i, j - 1] == 1 && cellMatrix2[i + 1, j - 1] == 1) {
+                    if (paddedMatrix[i + 1, j] == 1 && paddedMatrix[i, j - 1] == 1 && paddedMatrix[i + 1, j - 1] == 1) {
                         AddSpriteFrame(back3_1, i, j - 1);
                     }
-                    if (cellMatrix2[i + 1, j] == 1 && cellMatrix2[i, j + 1] == 1 && cellMatrix2[i + 1, j + 1] == 1) {
+                    if (paddedMatrix[i + 1, j] == 1 && paddedMatrix[i, j + 1] == 1 && paddedMatrix[i + 1, j + 1] == 1) {
                         AddSpriteFrame(back3_4, i, j);
                     }
                 }
@@ -142,7 +142,7 @@ public class MapgridGen : MonoBehaviour {
             for (j = 1; j <= Utility.MapHeight + 1; j++) {
                 tempj = j;
                 count = 0;
-                while (cellMatrix2[i, tempj] == 1 && cellMatrix2[i - 1, tempj] != 1) { // 当前块为黑块且左边为白块
+                while (paddedMatrix[i, tempj] == 1 && paddedMatrix[i - 1, tempj] != 1) { // 当前块为黑块且左边为白块
                     tempj++;
                     count++;
                 }
@@ -166,7 +166,7 @@ public class MapgridGen : MonoBehaviour {
             for (j = 1; j <= Utility.MapHeight + 1; j++) {
                 tempj = j;
                 count = 0;
-                while (cellMatrix2[i, tempj] != 1 && cellMatrix2[i - 1, tempj] == 1) { // 当前块为白块且左边为黑块
+                while (paddedMatrix[i, tempj] != 1 && paddedMatrix[i - 1, tempj] == 1) { // 当前块为白块且左边为黑块
                     tempj++;
                     count++;
                 }
@@ -188,7 +188,7 @@ public class MapgridGen : MonoBehaviour {
             for (i = 1; i <= Utility.MapWidth + 1; i++) {
                 tempi = i;
                 count = 0;
-                while (cellMatrix2[tempi, j] == 1 && cellMatrix2[tempi, j - 1] != 1) {
+                while (paddedMatrix[tempi, j] == 1 && paddedMatrix[tempi, j - 1] != 1) {
                     tempi++;
                     count++;
                 }
@@ -209,7 +209,7 @@ public class MapgridGen : MonoBehaviour {
             for (i = 1; i <= Utility.MapWidth + 1; i++) {
                 tempi = i;
                 count = 0;
-                while (cellMatrix2[tempi, j] != 1 && cellMatrix2[tempi, j - 1] == 1) {
+                while (paddedMatrix[tempi, j] != 1 && paddedMatrix[tempi, j - 1] == 1) {
                     tempi++;
                     count++;
                 }
