@@ -127,13 +127,13 @@ public class LightningManager : MonoBehaviour
             // If no cell qualifies, the charge is still spent and no bomb is placed.
             if (replaceAbleList.Count > 0)
             {
-                int v = replaceAbleList[UnityEngine.Random.Range(0, replaceAbleList.Count)];
-                int a = v / Utility.MapHeight;
-                int b = v % Utility.MapHeight;
-                replaceChip = GameRoot.Instance.ChipsMatrixForShow[a, b];
+                int packedIndex = replaceAbleList[UnityEngine.Random.Range(0, replaceAbleList.Count)];
+                int indexi = packedIndex / Utility.MapHeight;
+                int indexj = packedIndex % Utility.MapHeight;
+                replaceChip = GameRoot.Instance.ChipsMatrixForShow[indexi, indexj];
                 
                 tempLightningChip = this._lightningChip;
-                tempLightningChip.CoordinateInShowMatrix.Set(a, b);
+                tempLightningChip.CoordinateInShowMatrix.Set(indexi, indexj);
                 // An occupied cell keeps its chip in the matrix until the flight lands. An empty
                 // cell is claimed at once so nothing else fills it during the flight.
                 if (replaceChip != null)
@@ -142,12 +142,12 @@ public class LightningManager : MonoBehaviour
                 }
                 else
                 {   
-                    GameRoot.Instance.ChipsMatrixForShow[a, b] = tempLightningChip;
+                    GameRoot.Instance.ChipsMatrixForShow[indexi, indexj] = tempLightningChip;
                     tempLightningChip.Status = Chip.ChipStatus.BombGenerate;
                 }
 
                 Vector3 startPos = tempLightningChip.transform.position;
-                Vector3 endPos = GameRoot.Instance.transform.TransformPoint(DataCenter.Instance.ChipPositionMatrix[a, b]);
+                Vector3 endPos = GameRoot.Instance.transform.TransformPoint(DataCenter.Instance.ChipPositionMatrix[indexi, indexj]);
                 Vector3 midPos = startPos + LightningManager.Delta1 * UnityEngine.Random.Range(0f, 3f);
 
                 Vector3[] path = {startPos, midPos, endPos};
