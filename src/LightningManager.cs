@@ -96,7 +96,7 @@ public class LightningManager : MonoBehaviour
             ProgressBar.ProgressRadialBehaviour.Instance.Value = newValue - 100;
 
             Chip replaceChip = null;
-            Chip tempLightningChip = null;
+            Chip flyingChip = null;
             for (int j = 0; j < Utility.MapWidth; j++)
             {
                 for (int i = 0; i < Utility.MapHeight; i++)
@@ -132,8 +132,8 @@ public class LightningManager : MonoBehaviour
                 int indexj = packedIndex % Utility.MapHeight;
                 replaceChip = GameRoot.Instance.ChipsMatrixForShow[indexi, indexj];
                 
-                tempLightningChip = this._lightningChip;
-                tempLightningChip.CoordinateInShowMatrix.Set(indexi, indexj);
+                flyingChip = this._lightningChip;
+                flyingChip.CoordinateInShowMatrix.Set(indexi, indexj);
                 // An occupied cell keeps its chip in the matrix until the flight lands. An empty
                 // cell is claimed at once so nothing else fills it during the flight.
                 if (replaceChip != null)
@@ -142,20 +142,20 @@ public class LightningManager : MonoBehaviour
                 }
                 else
                 {   
-                    GameRoot.Instance.ChipsMatrixForShow[indexi, indexj] = tempLightningChip;
-                    tempLightningChip.Status = Chip.ChipStatus.BombGenerate;
+                    GameRoot.Instance.ChipsMatrixForShow[indexi, indexj] = flyingChip;
+                    flyingChip.Status = Chip.ChipStatus.BombGenerate;
                 }
 
-                Vector3 startPos = tempLightningChip.transform.position;
+                Vector3 startPos = flyingChip.transform.position;
                 Vector3 endPos = GameRoot.Instance.transform.TransformPoint(DataCenter.Instance.ChipPositionMatrix[indexi, indexj]);
                 Vector3 midPos = startPos + LightningManager.Delta1 * UnityEngine.Random.Range(0f, 3f);
 
                 Vector3[] path = {startPos, midPos, endPos};
-                ((ChipBomb)tempLightningChip).LightningFlyStart();
+                ((ChipBomb)flyingChip).LightningFlyStart();
                 this._isLightningFlying = true;
 
                 Sequence seq = DOTween.Sequence();
-                seq.Append(tempLightningChip.transform.DOPath(path, 1f, PathType.CatmullRom, PathMode.TopDown2D)).OnComplete(
+                seq.Append(flyingChip.transform.DOPath(path, 1f, PathType.CatmullRom, PathMode.TopDown2D)).OnComplete(
                     () =>
                     {
                         this._isLightningFlying = false;
@@ -165,20 +165,20 @@ public class LightningManager : MonoBehaviour
 
                             // The target coordinates are read from the flying chip, which was set
                             // before the flight started.
-                            GameRoot.Instance.ChipsMatrixForShow[tempLightningChip.CoordinateInShowMatrix.x, tempLightningChip.CoordinateInShowMatrix.y] = tempLightningChip;
-                            tempLightningChip.Status = Chip.ChipStatus.Normal;
+                            GameRoot.Instance.ChipsMatrixForShow[flyingChip.CoordinateInShowMatrix.x, flyingChip.CoordinateInShowMatrix.y] = flyingChip;
+                            flyingChip.Status = Chip.ChipStatus.Normal;
                             
                         }
                         else
                         {   
-                            tempLightningChip.Status = Chip.ChipStatus.Normal;
+                            flyingChip.Status = Chip.ChipStatus.Normal;
                         }
 
-                        tempLightningChip.StandStill();
+                        flyingChip.StandStill();
 
-                        tempLightningChip.transform.SetParent(GameRoot.Instance.transform);
-                        tempLightningChip.transform.localScale = Vector3.one;
-                        ((ChipBomb)tempLightningChip).LightningFlyEnd();
+                        flyingChip.transform.SetParent(GameRoot.Instance.transform);
+                        flyingChip.transform.localScale = Vector3.one;
+                        ((ChipBomb)flyingChip).LightningFlyEnd();
                     });
 
                 // The next bomb is created right away, so LightningChip already refers to the new
