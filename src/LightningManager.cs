@@ -96,7 +96,7 @@ public class LightningManager : MonoBehaviour
             ProgressBar.ProgressRadialBehaviour.Instance.Value = newValue - 100;
 
             Chip replaceChip = null;
-            Chip flyingChip = null;
+            ChipBomb flyingChip = null;
             for (int j = 0; j < Utility.MapWidth; j++)
             {
                 for (int i = 0; i < Utility.MapHeight; i++)
@@ -151,7 +151,7 @@ public class LightningManager : MonoBehaviour
                 Vector3 midPos = startPos + LightningManager.Delta1 * UnityEngine.Random.Range(0f, 3f);
 
                 Vector3[] path = {startPos, midPos, endPos};
-                ((ChipBomb)flyingChip).LightningFlyStart();
+                flyingChip.LightningFlyStart();
                 this._isLightningFlying = true;
 
                 Sequence seq = DOTween.Sequence();
@@ -178,7 +178,7 @@ public class LightningManager : MonoBehaviour
 
                         flyingChip.transform.SetParent(GameRoot.Instance.transform);
                         flyingChip.transform.localScale = Vector3.one;
-                        ((ChipBomb)flyingChip).LightningFlyEnd();
+                        flyingChip.LightningFlyEnd();
                     });
 
                 // The next bomb is created right away, so LightningChip already refers to the new
