@@ -710,12 +710,12 @@ public class GameRoot : MonoBehaviour
                         hasBomb = true;
                     }else if(!hasBomb && !lightingFlag){
                         
-                        // The offset tmp is -1 or +1. The four checks then try the left and right
+                        // The offset is -1 or +1. The four checks then try the left and right
                         // neighbours and the lower and upper neighbours in a random order.
-                        int tmp = UnityEngine.Random.Range(0,2);
-                        tmp = tmp == 0? -1 : 1;
-                        if(i - tmp >= 0 && i- tmp < Utility.MapWidth){
-                            Chip pChip = chipsMatrixForShow[i-tmp,j];
+                        int offset = UnityEngine.Random.Range(0,2);
+                        offset = offset == 0? -1 : 1;
+                        if(i - offset >= 0 && i- offset < Utility.MapWidth){
+                            Chip pChip = chipsMatrixForShow[i-offset,j];
                             if(pChip != null && pChip.Swapable() && pChip.AtFinalPosition)
                             {
                                 c.MarkExplode(pChip);
@@ -723,8 +723,8 @@ public class GameRoot : MonoBehaviour
                                 continue;
                             }
                         }
-                        if(i + tmp >= 0 && i + tmp < Utility.MapWidth){
-                            Chip pChip = chipsMatrixForShow[i + tmp,j];
+                        if(i + offset >= 0 && i + offset < Utility.MapWidth){
+                            Chip pChip = chipsMatrixForShow[i + offset,j];
                             if(pChip != null && pChip.Swapable() && pChip.AtFinalPosition)
                             {
                                 c.MarkExplode(pChip);
@@ -732,8 +732,8 @@ public class GameRoot : MonoBehaviour
                                 continue;
                             }
                         }
-                        if(j - tmp >= 0 && j - tmp < Utility.MapHeight){
-                            Chip pChip = chipsMatrixForShow[i, j-tmp];
+                        if(j - offset >= 0 && j - offset < Utility.MapHeight){
+                            Chip pChip = chipsMatrixForShow[i, j-offset];
                             if(pChip != null && pChip.Swapable() && pChip.AtFinalPosition)
                             {
                                 c.MarkExplode(pChip);
@@ -741,8 +741,8 @@ public class GameRoot : MonoBehaviour
                                 continue;
                             }
                         }
-                        if(j + tmp >= 0 && j + tmp < Utility.MapHeight){
-                            Chip pChip = chipsMatrixForShow[i, j+tmp];
+                        if(j + offset >= 0 && j + offset < Utility.MapHeight){
+                            Chip pChip = chipsMatrixForShow[i, j+offset];
                             if(pChip != null && pChip.Swapable() && pChip.AtFinalPosition)
                             {
                                 c.MarkExplode(pChip);
