@@ -2562,7 +2562,7 @@ public class GameRoot : MonoBehaviour
     private void ShuffleAdjustConnection()
     {
         Chip cache;
-        List<Chip> tmp;
+        List<Chip> matches;
         for (int k = 0; k < connectionAreaList.Count; k++)
         {
             ConnectionArea pConnectionArea = connectionAreaList[k];
@@ -2583,8 +2583,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i - 1, j] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i - 1, j);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i - 1, j);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i - 1, j];
                             chipsMatrixForShow[i - 1, j] = cache;
@@ -2602,8 +2602,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i + 1, j] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i + 1, j);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i + 1, j);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i + 1, j];
                             chipsMatrixForShow[i + 1, j] = cache;
@@ -2621,8 +2621,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i, j - 1] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i, j - 1);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i, j - 1);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i, j - 1];
                             chipsMatrixForShow[i, j - 1] = cache;
@@ -2641,8 +2641,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i, j + 1] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i, j + 1);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i, j + 1);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i, j + 1];
                             chipsMatrixForShow[i, j + 1] = cache;
@@ -2669,8 +2669,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i, j - 1] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i, j - 1);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i, j - 1);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i, j - 1];
                             chipsMatrixForShow[i, j - 1] = cache;
@@ -2688,8 +2688,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i, j + 1] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i, j + 1);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i, j + 1);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i, j + 1];
                             chipsMatrixForShow[i, j + 1] = cache;
@@ -2707,8 +2707,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i - 1, j] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i - 1, j);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i - 1, j);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i - 1, j];
                             chipsMatrixForShow[i - 1, j] = cache;
@@ -2727,8 +2727,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i + 1, j] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i + 1, j);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i + 1, j);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i + 1, j];
                             chipsMatrixForShow[i + 1, j] = cache;
@@ -2967,7 +2967,7 @@ public class GameRoot : MonoBehaviour
     public bool TrySwitchForPotential(int targeti, int targetj, Chip pChip1, Chip pChip2, 
         Dictionary<ChipType, List<Chip>> pDic, Dictionary<int,int> pIndexDic)
     {
-        List<Chip> tmp = pDic[pChip1.type];
+        List<Chip> sameTypeChips = pDic[pChip1.type];
         if (targeti < 0 || targeti >= Utility.MapWidth || targetj < 0 || targetj >= Utility.MapHeight
             || chipsMatrixForShow[targeti, targetj] == null
             || chipsMatrixForShow[targeti, targetj].Status == Chip.ChipStatus.Shuffle)
@@ -2982,9 +2982,9 @@ public class GameRoot : MonoBehaviour
                 pChip2.Status = Chip.ChipStatus.Shuffle;
                 return true;
             }
-            for (int j = 0; j < tmp.Count; j++)
+            for (int j = 0; j < sameTypeChips.Count; j++)
             {
-                Chip pChip3 = tmp[j];
+                Chip pChip3 = sameTypeChips[j];
                 if (pChip3 == pChip1 || pChip3 == pChip2 || pChip3.Status == Chip.ChipStatus.Shuffle)
                     continue;
                 // rs gives the matrix cell a chip now sits in. The key is x*MapHeight+y, so for
@@ -2995,9 +2995,9 @@ public class GameRoot : MonoBehaviour
 
                 chipsMatrixForShow[formeri, formerj] = chipsMatrixForShow[targeti, targetj];
                 chipsMatrixForShow[targeti, targetj] = pChip3;
-                List<Chip> tmp1 = FindConnectionAroundPoint(targeti, targetj);
-                List<Chip> tmp2 = FindConnectionAroundPoint(formeri, formerj);
-                if (tmp1.Count > 0 || tmp2.Count > 0)
+                List<Chip> targetMatches = FindConnectionAroundPoint(targeti, targetj);
+                List<Chip> formerMatches = FindConnectionAroundPoint(formeri, formerj);
+                if (targetMatches.Count > 0 || formerMatches.Count > 0)
                 {
                     chipsMatrixForShow[targeti, targetj] = chipsMatrixForShow[formeri, formerj];
                     chipsMatrixForShow[formeri, formerj] = pChip3;
