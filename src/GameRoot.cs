@@ -2743,14 +2743,14 @@ public class GameRoot : MonoBehaviour
 
     /// <summary>
     /// This tries to create a possible move by bringing a third equal chip next to a pair or into a
-    /// gap. rs maps each chip's old coordinate to its cell in the shuffled matrix. Chips used in a
-    /// placed pattern are marked Shuffle so later areas leave them alone; the marks are cleared at
-    /// the end, since FindPotential only sees Normal chips.
+    /// gap. cellOfChip maps each chip's old coordinate to its cell in the shuffled matrix. Chips
+    /// used in a placed pattern are marked Shuffle so later areas leave them alone; the marks are
+    /// cleared at the end, since FindPotential only sees Normal chips.
     /// </summary>
     private void ShuffleAdjustPotential()
     {
         Dictionary<ChipType, List<Chip>> dic = new Dictionary<ChipType, List<Chip>>();
-        Dictionary<int, int> rs = new Dictionary<int, int>();
+        Dictionary<int, int> cellOfChip = new Dictionary<int, int>();
         for (int i = 0; i < Utility.MapWidth; i++)
         {
             for (int j = 0; j < Utility.MapHeight; j++)
@@ -2758,7 +2758,7 @@ public class GameRoot : MonoBehaviour
                 Chip pChip = chipsMatrixForShow[i, j];
                 if (pChip != null && pChip.Category == ChipCategory.ChipBasic && pChip.Swapable() && pChip.Reshufflable)
                 {
-                    rs.Add(pChip.CoordinateInShowMatrix.x * Utility.MapHeight + pChip.CoordinateInShowMatrix.y,
+                    cellOfChip.Add(pChip.CoordinateInShowMatrix.x * Utility.MapHeight + pChip.CoordinateInShowMatrix.y,
                         i * Utility.MapHeight + j);
                     if (dic.ContainsKey(pChip.type))
                     {
@@ -2791,25 +2791,25 @@ public class GameRoot : MonoBehaviour
                     if (indexj - 1 >= 0 && chipsMatrixForShow[indexi, indexj - 1] != null &&
                         chipsMatrixForShow[indexi, indexj - 1].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi, indexj - 2, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi - 1, indexj - 1, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi + 1, indexj - 1, pChip1, pChip2, dic, rs)) continue;
+                        if (TrySwitchForPotential(indexi, indexj - 2, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj - 1, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj - 1, pChip1, pChip2, dic, cellOfChip)) continue;
                     }
 
                     if (indexj + 2 < Utility.MapHeight && chipsMatrixForShow[indexi, indexj + 2] != null &&
                         chipsMatrixForShow[indexi, indexj + 2].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi - 1, indexj + 2, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi, indexj + 3, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi + 1, indexj + 2, pChip1, pChip2, dic, rs)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj + 2, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi, indexj + 3, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj + 2, pChip1, pChip2, dic, cellOfChip)) continue;
                     }
                 }
                 else
                 {
                     if (chipsMatrixForShow[indexi, indexj + 1] != null && chipsMatrixForShow[indexi, indexj + 1].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi - 1, indexj + 1, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi + 1, indexj + 1, pChip1, pChip2, dic, rs)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj + 1, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj + 1, pChip1, pChip2, dic, cellOfChip)) continue;
                     }
                 }
             }
@@ -2820,25 +2820,25 @@ public class GameRoot : MonoBehaviour
                     if (indexi - 1 >= 0 && chipsMatrixForShow[indexi - 1, indexj] != null &&
                         chipsMatrixForShow[indexi - 1, indexj].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi - 2, indexj, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi - 1, indexj - 1, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi - 1, indexj + 1, pChip1, pChip2, dic, rs)) continue;
+                        if (TrySwitchForPotential(indexi - 2, indexj, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj - 1, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj + 1, pChip1, pChip2, dic, cellOfChip)) continue;
                     }
 
                     if (indexi + 2 < Utility.MapWidth && chipsMatrixForShow[indexi + 2, indexj] != null &&
                         chipsMatrixForShow[indexi + 2, indexj].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi + 2, indexj + 1, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi + 3, indexj, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi + 2, indexj - 1, pChip1, pChip2, dic, rs)) continue;
+                        if (TrySwitchForPotential(indexi + 2, indexj + 1, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 3, indexj, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 2, indexj - 1, pChip1, pChip2, dic, cellOfChip)) continue;
                     }
                 }
                 else
                 {
                     if (chipsMatrixForShow[indexi + 1, indexj] != null && chipsMatrixForShow[indexi + 1, indexj].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi + 1, indexj + 1, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi + 1, indexj - 1, pChip1, pChip2, dic, rs)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj + 1, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj - 1, pChip1, pChip2, dic, cellOfChip)) continue;
                     }
                 }
             }
@@ -2965,7 +2965,7 @@ public class GameRoot : MonoBehaviour
     /// exchange is rolled back if it makes a match at either end.
     /// </summary>
     public bool TrySwitchForPotential(int targeti, int targetj, Chip pChip1, Chip pChip2, 
-        Dictionary<ChipType, List<Chip>> pDic, Dictionary<int,int> pIndexDic)
+        Dictionary<ChipType, List<Chip>> pDic, Dictionary<int,int> pCellOfChip)
     {
         List<Chip> sameTypeChips = pDic[pChip1.type];
         if (targeti < 0 || targeti >= Utility.MapWidth || targetj < 0 || targetj >= Utility.MapHeight
@@ -2987,9 +2987,9 @@ public class GameRoot : MonoBehaviour
                 Chip pChip3 = sameTypeChips[j];
                 if (pChip3 == pChip1 || pChip3 == pChip2 || pChip3.Status == Chip.ChipStatus.Shuffle)
                     continue;
-                // rs gives the matrix cell a chip now sits in. The key is x*MapHeight+y, so for
-                // example key 23 with MapHeight 10 means cell (2, 3).
-                int Index = pIndexDic[pChip3.CoordinateInShowMatrix.x * Utility.MapHeight + pChip3.CoordinateInShowMatrix.y];
+                // pCellOfChip gives the matrix cell a chip now sits in. The key is x*MapHeight+y,
+                // so for example key 23 with MapHeight 10 means cell (2, 3).
+                int Index = pCellOfChip[pChip3.CoordinateInShowMatrix.x * Utility.MapHeight + pChip3.CoordinateInShowMatrix.y];
                 int formeri = Index / Utility.MapHeight;
                 int formerj = Index % Utility.MapHeight;
 
@@ -3003,9 +3003,10 @@ public class GameRoot : MonoBehaviour
                     chipsMatrixForShow[formeri, formerj] = pChip3;
                     continue;
                 }
-                // The chip that left the target now sits in pChip3's old cell, so rs follows it.
+                // The chip that left the target now sits in pChip3's old cell, so pCellOfChip
+                // follows it.
                 Chip moved = chipsMatrixForShow[formeri, formerj];
-                pIndexDic[moved.CoordinateInShowMatrix.x * Utility.MapHeight + moved.CoordinateInShowMatrix.y] = Index;
+                pCellOfChip[moved.CoordinateInShowMatrix.x * Utility.MapHeight + moved.CoordinateInShowMatrix.y] = Index;
                 chipsMatrixForShow[targeti, targetj].Status = Chip.ChipStatus.Shuffle;
                 pChip3.Status = Chip.ChipStatus.Shuffle;
                 pChip1.Status = Chip.ChipStatus.Shuffle;
