@@ -2467,7 +2467,7 @@ public class GameRoot : MonoBehaviour
     /// </summary>
     private void ShufflePredeal()
     {
-        Dictionary<ChipType, List<Chip>> dic = new Dictionary<ChipType, List<Chip>>();
+        Dictionary<ChipType, List<Chip>> chipsByType = new Dictionary<ChipType, List<Chip>>();
         ChipType max_symbol = ChipType.Random;
         int max_value = 0;
         for (int i = 0; i < Utility.MapWidth; i++)
@@ -2477,19 +2477,19 @@ public class GameRoot : MonoBehaviour
                 Chip pChip = chipsMatrixForShow[i, j];
                 if (pChip != null && pChip.Category == ChipCategory.ChipBasic && pChip.Swapable())
                 {
-                    if (dic.ContainsKey(pChip.type))
+                    if (chipsByType.ContainsKey(pChip.type))
                     {
-                        dic[pChip.type].Add(pChip);
+                        chipsByType[pChip.type].Add(pChip);
                     }
                     else
                     {
-                        dic.Add(pChip.type,new List<Chip>());
-                        dic[pChip.type].Add(pChip);
+                        chipsByType.Add(pChip.type,new List<Chip>());
+                        chipsByType[pChip.type].Add(pChip);
                     }
 
-                    if (max_value < dic[pChip.type].Count)
+                    if (max_value < chipsByType[pChip.type].Count)
                     {
-                        max_value = dic[pChip.type].Count;
+                        max_value = chipsByType[pChip.type].Count;
                         max_symbol = pChip.type;
                     }
                 }
@@ -2499,7 +2499,7 @@ public class GameRoot : MonoBehaviour
         int replace_number_left = 3 - max_value;
         if (max_value <= 2 )
         {
-            foreach (KeyValuePair<ChipType, List<Chip>> kv in dic)
+            foreach (KeyValuePair<ChipType, List<Chip>> kv in chipsByType)
             {
                 if (kv.Key != max_symbol)
                 {
@@ -2749,7 +2749,7 @@ public class GameRoot : MonoBehaviour
     /// </summary>
     private void ShuffleAdjustPotential()
     {
-        Dictionary<ChipType, List<Chip>> dic = new Dictionary<ChipType, List<Chip>>();
+        Dictionary<ChipType, List<Chip>> chipsByType = new Dictionary<ChipType, List<Chip>>();
         Dictionary<int, int> cellOfChip = new Dictionary<int, int>();
         for (int i = 0; i < Utility.MapWidth; i++)
         {
@@ -2760,14 +2760,14 @@ public class GameRoot : MonoBehaviour
                 {
                     cellOfChip.Add(pChip.CoordinateInShowMatrix.x * Utility.MapHeight + pChip.CoordinateInShowMatrix.y,
                         i * Utility.MapHeight + j);
-                    if (dic.ContainsKey(pChip.type))
+                    if (chipsByType.ContainsKey(pChip.type))
                     {
-                        dic[pChip.type].Add(pChip);
+                        chipsByType[pChip.type].Add(pChip);
                     }
                     else
                     {
-                        dic.Add(pChip.type,new List<Chip>());
-                        dic[pChip.type].Add(pChip);
+                        chipsByType.Add(pChip.type,new List<Chip>());
+                        chipsByType[pChip.type].Add(pChip);
                     }
                 }
             }
@@ -2791,25 +2791,25 @@ public class GameRoot : MonoBehaviour
                     if (indexj - 1 >= 0 && chipsMatrixForShow[indexi, indexj - 1] != null &&
                         chipsMatrixForShow[indexi, indexj - 1].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi, indexj - 2, pChip1, pChip2, dic, cellOfChip)) continue;
-                        if (TrySwitchForPotential(indexi - 1, indexj - 1, pChip1, pChip2, dic, cellOfChip)) continue;
-                        if (TrySwitchForPotential(indexi + 1, indexj - 1, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi, indexj - 2, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj - 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj - 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
                     }
 
                     if (indexj + 2 < Utility.MapHeight && chipsMatrixForShow[indexi, indexj + 2] != null &&
                         chipsMatrixForShow[indexi, indexj + 2].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi - 1, indexj + 2, pChip1, pChip2, dic, cellOfChip)) continue;
-                        if (TrySwitchForPotential(indexi, indexj + 3, pChip1, pChip2, dic, cellOfChip)) continue;
-                        if (TrySwitchForPotential(indexi + 1, indexj + 2, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj + 2, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi, indexj + 3, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj + 2, pChip1, pChip2, chipsByType, cellOfChip)) continue;
                     }
                 }
                 else
                 {
                     if (chipsMatrixForShow[indexi, indexj + 1] != null && chipsMatrixForShow[indexi, indexj + 1].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi - 1, indexj + 1, pChip1, pChip2, dic, cellOfChip)) continue;
-                        if (TrySwitchForPotential(indexi + 1, indexj + 1, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj + 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj + 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
                     }
                 }
             }
@@ -2820,25 +2820,25 @@ public class GameRoot : MonoBehaviour
                     if (indexi - 1 >= 0 && chipsMatrixForShow[indexi - 1, indexj] != null &&
                         chipsMatrixForShow[indexi - 1, indexj].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi - 2, indexj, pChip1, pChip2, dic, cellOfChip)) continue;
-                        if (TrySwitchForPotential(indexi - 1, indexj - 1, pChip1, pChip2, dic, cellOfChip)) continue;
-                        if (TrySwitchForPotential(indexi - 1, indexj + 1, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi - 2, indexj, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj - 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj + 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
                     }
 
                     if (indexi + 2 < Utility.MapWidth && chipsMatrixForShow[indexi + 2, indexj] != null &&
                         chipsMatrixForShow[indexi + 2, indexj].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi + 2, indexj + 1, pChip1, pChip2, dic, cellOfChip)) continue;
-                        if (TrySwitchForPotential(indexi + 3, indexj, pChip1, pChip2, dic, cellOfChip)) continue;
-                        if (TrySwitchForPotential(indexi + 2, indexj - 1, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 2, indexj + 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 3, indexj, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 2, indexj - 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
                     }
                 }
                 else
                 {
                     if (chipsMatrixForShow[indexi + 1, indexj] != null && chipsMatrixForShow[indexi + 1, indexj].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi + 1, indexj + 1, pChip1, pChip2, dic, cellOfChip)) continue;
-                        if (TrySwitchForPotential(indexi + 1, indexj - 1, pChip1, pChip2, dic, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj + 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj - 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
                     }
                 }
             }
@@ -2965,9 +2965,9 @@ public class GameRoot : MonoBehaviour
     /// exchange is rolled back if it makes a match at either end.
     /// </summary>
     public bool TrySwitchForPotential(int targeti, int targetj, Chip pChip1, Chip pChip2, 
-        Dictionary<ChipType, List<Chip>> pDic, Dictionary<int,int> pCellOfChip)
+        Dictionary<ChipType, List<Chip>> pChipsByType, Dictionary<int,int> pCellOfChip)
     {
-        List<Chip> sameTypeChips = pDic[pChip1.type];
+        List<Chip> sameTypeChips = pChipsByType[pChip1.type];
         if (targeti < 0 || targeti >= Utility.MapWidth || targetj < 0 || targetj >= Utility.MapHeight
             || chipsMatrixForShow[targeti, targetj] == null
             || chipsMatrixForShow[targeti, targetj].Status == Chip.ChipStatus.Shuffle)
