@@ -2861,53 +2861,53 @@ public class GameRoot : MonoBehaviour
         //Search z
         for (int i = 0; i < Utility.MapWidth; i++)
         {
-            for (int j2 = 0; j2 < Utility.MapHeight; j2++)
+            for (int j = 0; j < Utility.MapHeight; j++)
             {
-                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.ChipBasic)
+                if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
 
-                jChip = chipsMatrixForShow[i, j2];
+                jChip = chipsMatrixForShow[i, j];
                 int counter = 0;
                 do
                 {
-                    j2++;
+                    j++;
                     counter++;
-                } while (j2 < Utility.MapHeight && chipsMatrixForShow[i, j2] != null && jChip.Equals(chipsMatrixForShow[i, j2]) &&
-                         chipsMatrixForShow[i, j2].Status == Chip.ChipStatus.Normal && chipsMatrixForShow[i,j2].Box < 0);
+                } while (j < Utility.MapHeight && chipsMatrixForShow[i, j] != null && jChip.Equals(chipsMatrixForShow[i, j]) &&
+                         chipsMatrixForShow[i, j].Status == Chip.ChipStatus.Normal && chipsMatrixForShow[i,j].Box < 0);
 
                 if (counter == 2)
                 {
-                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i, j2 - counter, i, j2 - counter + 1,
+                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i, j - counter, i, j - counter + 1,
                         ShuffleAdjustMode.Connect, MoveDirection.Up);
                     returnList.Add(pArea);
                 }
 
-                if (j2 + 1 >= Utility.MapHeight)
+                if (j + 1 >= Utility.MapHeight)
                     break;
                 else
-                    j2--;
+                    j--;
             }
         }
 
         //Search heng
-        for (int j2 = 0; j2 < Utility.MapHeight; j2++)
+        for (int j = 0; j < Utility.MapHeight; j++)
         {
             for (int i = 0; i < Utility.MapWidth; i++)
             {
-                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.ChipBasic)
+                if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
-                jChip = chipsMatrixForShow[i, j2];
+                jChip = chipsMatrixForShow[i, j];
                 int counter = 0;
                 do
                 {
                     i++;
                     counter++;
 
-                } while (i < Utility.MapWidth && chipsMatrixForShow[i, j2] != null && jChip.Equals(chipsMatrixForShow[i, j2]) &&
-                         chipsMatrixForShow[i, j2].Status == Chip.ChipStatus.Normal  && chipsMatrixForShow[i,j2].Box < 0);
+                } while (i < Utility.MapWidth && chipsMatrixForShow[i, j] != null && jChip.Equals(chipsMatrixForShow[i, j]) &&
+                         chipsMatrixForShow[i, j].Status == Chip.ChipStatus.Normal  && chipsMatrixForShow[i,j].Box < 0);
                 if (counter == 2)
                 {
-                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i - counter, j2, i - counter + 1, j2,
+                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i - counter, j, i - counter + 1, j,
                         ShuffleAdjustMode.Connect, MoveDirection.Right);
                     returnList.Add(pArea);
                 }
@@ -2922,34 +2922,34 @@ public class GameRoot : MonoBehaviour
         //Search kong
         for (int i = 0; i < Utility.MapWidth; i++)
         {
-            for (int j2 = 0; j2 < Utility.MapHeight; j2++)
+            for (int j = 0; j < Utility.MapHeight; j++)
             {
-                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.ChipBasic)
+                if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
-                jChip = chipsMatrixForShow[i, j2];
-                if (j2 + 2 < Utility.MapHeight && chipsMatrixForShow[i, j2 + 2] != null &&
-                    jChip.Equals(chipsMatrixForShow[i, j2 + 2])
-                    && chipsMatrixForShow[i, j2 + 2].Status == Chip.ChipStatus.Normal && chipsMatrixForShow[i,j2+2].Box < 0)
+                jChip = chipsMatrixForShow[i, j];
+                if (j + 2 < Utility.MapHeight && chipsMatrixForShow[i, j + 2] != null &&
+                    jChip.Equals(chipsMatrixForShow[i, j + 2])
+                    && chipsMatrixForShow[i, j + 2].Status == Chip.ChipStatus.Normal && chipsMatrixForShow[i,j+2].Box < 0)
                 {
-                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i, j2, i, j2 + 2, ShuffleAdjustMode.Seperate,
+                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i, j, i, j + 2, ShuffleAdjustMode.Seperate,
                         MoveDirection.Up);
                     returnList.Add(pArea);
                 }
             }
         }
 
-        for (int j2 = 0; j2 < Utility.MapHeight; j2++)
+        for (int j = 0; j < Utility.MapHeight; j++)
         {
             for (int i = 0; i < Utility.MapWidth; i++)
             {
-                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.ChipBasic)
+                if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
-                jChip = chipsMatrixForShow[i, j2];
-                if (i + 2 < Utility.MapWidth && chipsMatrixForShow[i + 2, j2] != null &&
-                    jChip.Equals(chipsMatrixForShow[i + 2, j2])
-                    && chipsMatrixForShow[i + 2, j2].Status == Chip.ChipStatus.Normal && chipsMatrixForShow[i+2,j2].Box < 0)
+                jChip = chipsMatrixForShow[i, j];
+                if (i + 2 < Utility.MapWidth && chipsMatrixForShow[i + 2, j] != null &&
+                    jChip.Equals(chipsMatrixForShow[i + 2, j])
+                    && chipsMatrixForShow[i + 2, j].Status == Chip.ChipStatus.Normal && chipsMatrixForShow[i+2,j].Box < 0)
                 {
-                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i, j2, i + 2, j2, ShuffleAdjustMode.Seperate,
+                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i, j, i + 2, j, ShuffleAdjustMode.Seperate,
                         MoveDirection.Right);
                     returnList.Add(pArea);
                 }
