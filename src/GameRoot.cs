@@ -29,7 +29,7 @@ public class GameRoot : MonoBehaviour
     private GameObject selectedFrame;
     private bool matchStart;
 
-    private int[,] flashChipArray1={
+    private int[,] flashDiagonal={
         {0,0},
         {1,1},
         {2,2},
@@ -40,7 +40,7 @@ public class GameRoot : MonoBehaviour
         {7,7},
         {8,8}
     };
-    private int[,] flashChipArray2={
+    private int[,] flashAntiDiagonal={
         {0,8},
         {1,7},
         {2,6},
@@ -52,14 +52,14 @@ public class GameRoot : MonoBehaviour
         {8,0}
     };
 
-    private int[,] flashChipArray3={
+    private int[,] flashChevronRight={
         {1,0},{1,1},{1,7},{1,8},
         {2,1},{2,2},{2,6},{2,7},
         {3,2},{3,3},{3,5},{3,6},
         {4,3},{4,4},{4,5},
         {5,4}
     };
-    private int[,] flashChipArray4={
+    private int[,] flashChevronLeft={
         {10,0},{10,1},{10,7},{10,8},
         {9,1},{9,2},{9,6},{9,7},
         {8,2},{8,3},{8,5},{8,6},
@@ -1977,9 +1977,9 @@ public class GameRoot : MonoBehaviour
                 for(int i = -Utility.MapHeight + 1;i < Utility.MapWidth ; i++){
                     counter++;
                     // Length/2 is the number of pairs in the table.
-                    for(int j = 0; j < flashChipArray1.Length / 2;j++){
-                        int tmpi = flashChipArray1[j,0] + i;
-                        int tmpj = flashChipArray1[j,1];
+                    for(int j = 0; j < flashDiagonal.Length / 2;j++){
+                        int tmpi = flashDiagonal[j,0] + i;
+                        int tmpj = flashDiagonal[j,1];
                         if(tmpi >= 0 && tmpi < Utility.MapWidth && tmpj >= 0 && tmpj < Utility.MapHeight){
                             if(chipsMatrixForShow[tmpi,tmpj] != null){
                                     chipsMatrixForShow[tmpi,tmpj].FlashCasually(counter * baseDelay);
@@ -1991,9 +1991,9 @@ public class GameRoot : MonoBehaviour
             case 1:
                 for(int i = -Utility.MapHeight + 1;i < Utility.MapWidth ; i++){
                     counter++;
-                    for(int j = 0; j < flashChipArray2.Length / 2;j++){
-                        int tmpi = flashChipArray2[j,0] + i;
-                        int tmpj = flashChipArray2[j,1];
+                    for(int j = 0; j < flashAntiDiagonal.Length / 2;j++){
+                        int tmpi = flashAntiDiagonal[j,0] + i;
+                        int tmpj = flashAntiDiagonal[j,1];
                         if(tmpi >= 0 && tmpi < Utility.MapWidth && tmpj >= 0 && tmpj < Utility.MapHeight){
                             if(chipsMatrixForShow[tmpi,tmpj] != null){
                                 chipsMatrixForShow[tmpi,tmpj].FlashCasually(counter * baseDelay);
@@ -2005,9 +2005,9 @@ public class GameRoot : MonoBehaviour
             case 2:
                 for(int i = -5;i <= Utility.MapWidth - 1 + 5 ; i++){
                     counter++;
-                    for(int j = 0; j < flashChipArray3.Length / 2;j++){
-                        int tmpi = flashChipArray3[j,0] + i;
-                        int tmpj = flashChipArray3[j,1];
+                    for(int j = 0; j < flashChevronRight.Length / 2;j++){
+                        int tmpi = flashChevronRight[j,0] + i;
+                        int tmpj = flashChevronRight[j,1];
                         if(tmpi >= 0 && tmpi < Utility.MapWidth && tmpj >= 0 && tmpj < Utility.MapHeight){
                             if(chipsMatrixForShow[tmpi,tmpj] != null){
                                     chipsMatrixForShow[tmpi,tmpj].FlashCasually(counter * baseDelay);
@@ -2019,9 +2019,9 @@ public class GameRoot : MonoBehaviour
             case 3:
                 for(int i = 5;i >= -Utility.MapWidth + 1 ; i--){
                     counter++;
-                    for(int j = 0; j < flashChipArray4.Length / 2;j++){
-                        int tmpi = flashChipArray4[j,0] + i;
-                        int tmpj = flashChipArray4[j,1];
+                    for(int j = 0; j < flashChevronLeft.Length / 2;j++){
+                        int tmpi = flashChevronLeft[j,0] + i;
+                        int tmpj = flashChevronLeft[j,1];
                         if(tmpi >= 0 && tmpi < Utility.MapWidth && tmpj >= 0 && tmpj < Utility.MapHeight){
                             if(chipsMatrixForShow[tmpi,tmpj] != null){
                                     chipsMatrixForShow[tmpi,tmpj].FlashCasually(counter * baseDelay);
@@ -2033,9 +2033,9 @@ public class GameRoot : MonoBehaviour
             case 4:
             for(int i = -5;i <= Utility.MapWidth - 1 + 5 ; i++){
                     counter++;
-                    for(int j = 0; j < flashChipArray3.Length / 2;j++){
-                        int tmpi = flashChipArray3[j,0] + i;
-                        int tmpj = flashChipArray3[j,1];
+                    for(int j = 0; j < flashChevronRight.Length / 2;j++){
+                        int tmpi = flashChevronRight[j,0] + i;
+                        int tmpj = flashChevronRight[j,1];
                         if(tmpi >= 0 && tmpi < Utility.MapWidth && tmpj >= 0 && tmpj < Utility.MapHeight){
                             if(chipsMatrixForShow[tmpi,tmpj] != null){
                                     chipsMatrixForShow[tmpi,tmpj].FlashCasually(counter * baseDelay);
@@ -2048,9 +2048,9 @@ public class GameRoot : MonoBehaviour
             counter = 0;
             for(int i = 5;i >= -Utility.MapWidth + 1 ; i--){
                     counter++;
-                    for(int j = 0; j < flashChipArray4.Length / 2;j++){
-                        int tmpi = flashChipArray4[j,0] + i;
-                        int tmpj = flashChipArray4[j,1];
+                    for(int j = 0; j < flashChevronLeft.Length / 2;j++){
+                        int tmpi = flashChevronLeft[j,0] + i;
+                        int tmpj = flashChevronLeft[j,1];
                         if(tmpi >= 0 && tmpi < Utility.MapWidth && tmpj >= 0 && tmpj < Utility.MapHeight){
                             if(chipsMatrixForShow[tmpi,tmpj] != null){
                                     chipsMatrixForShow[tmpi,tmpj].FlashCasually(counter * baseDelay);
