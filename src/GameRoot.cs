@@ -1967,10 +1967,10 @@ public class GameRoot : MonoBehaviour
     private void FlashChips()
     {
         float baseDelay = 0.1f;
-        int rd = UnityEngine.Random.Range(0,5);
+        int pattern = UnityEngine.Random.Range(0,5);
 
         int counter = 0;
-        switch(rd){
+        switch(pattern){
             case 0:
                 // The offset runs from -MapHeight+1 so the diagonal enters the board from the left
                 // edge and leaves it on the right.
