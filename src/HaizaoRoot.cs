@@ -90,11 +90,11 @@ public class HaizaoRoot : MonoBehaviour {
                 active = false;
                 return;
             }
-            int r = ExpandArray[Random.Range(0, ExpandArraySize)];
+            int packedMove = ExpandArray[Random.Range(0, ExpandArraySize)];
             // 211/10 = 21, 21/9 = 2 and 21%9 = 3 give back cell (2,3).
-            int si = r / 10 / Utility.MapHeight;
-            int sj = (r / 10) % Utility.MapHeight;
-            MoveDirection dir = (MoveDirection)(r % 10);
+            int si = packedMove / 10 / Utility.MapHeight;
+            int sj = (packedMove / 10) % Utility.MapHeight;
+            MoveDirection dir = (MoveDirection)(packedMove % 10);
             ((ChipHaizao)GameRoot.Instance.ChipsMatrixForShow[si, sj]).Expand(dir);
             ExpandCounter = 0;
         } else {
