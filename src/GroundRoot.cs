@@ -331,11 +331,11 @@ public class GroundRoot : MonoBehaviour {
         go.transform.SetParent(gameObject.transform);
         Level level = DataCenter.Instance.CurrentLevel;
         // Centres the corner grid on the level's used area. For example, minWidth 0 and maxWidth 8
-        // give ma 4.5, so corner 0 sits 4.5 chip widths left of centre.
-        float ma = (level.maxWidth + level.minWidth + 1) / 2.0f;
-        float mb = (level.maxHeight + level.minHeight + 1) / 2.0f;
-        float x = (pIndexi - ma) * Utility.ChipWidthInWorldSpace;
-        float y = (pIndexj - mb) * Utility.ChipWidthInWorldSpace;
+        // give centerX 4.5, so corner 0 sits 4.5 chip widths left of centre.
+        float centerX = (level.maxWidth + level.minWidth + 1) / 2.0f;
+        float centerY = (level.maxHeight + level.minHeight + 1) / 2.0f;
+        float x = (pIndexi - centerX) * Utility.ChipWidthInWorldSpace;
+        float y = (pIndexj - centerY) * Utility.ChipWidthInWorldSpace;
         go.transform.localPosition = new Vector3(x, y);
         go.transform.localScale = Vector3.one;
         go.GetComponent<SpriteRenderer>().sprite = pSprite;
