@@ -1094,7 +1094,7 @@ public class GameRoot : MonoBehaviour
     private void FindConnection()
     {
         connectionAreaList.Clear();
-        Vector2Int tmpCrossPoint = new Vector2Int(-1,-1);
+        Vector2Int crossPoint = new Vector2Int(-1,-1);
         //Search vertical connection
         for (int i = 0; i < Utility.MapWidth; i++)
         {
@@ -1103,7 +1103,7 @@ public class GameRoot : MonoBehaviour
                 if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
 
-                tmpCrossPoint.Reset();
+                crossPoint.Reset();
                 Chip pChip = chipsMatrixForShow[i, j];
                 
                 bool available = true;
@@ -1117,7 +1117,7 @@ public class GameRoot : MonoBehaviour
                         available = false;
                     else{
                         if(chipsMatrixForShow[i, j].IsSwapChip){
-                            tmpCrossPoint.Set(i,j);
+                            crossPoint.Set(i,j);
                         }
                     }
                     // j is advanced inside the run, so the outer for-loop would skip past the run.
@@ -1138,7 +1138,7 @@ public class GameRoot : MonoBehaviour
                     pConnectionArea.available = available;
                     // centerPoint holds the last swapped chip seen in the run. If there is none it
                     // stays reset, and it falls back to startPoint further down.
-                    pConnectionArea.centerPoint.Copy(ref tmpCrossPoint);                    
+                    pConnectionArea.centerPoint.Copy(ref crossPoint);                    
                     pConnectionArea.chipType = chipsMatrixForShow[i, j - counter].type;
                     connectionAreaList.Add(pConnectionArea);
                 }
@@ -1159,7 +1159,7 @@ public class GameRoot : MonoBehaviour
                 if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
                 Chip pChip = chipsMatrixForShow[i, j];
-                tmpCrossPoint.Reset();
+                crossPoint.Reset();
                 bool available = true;
                 int counter = 0;
                 do
@@ -1168,7 +1168,7 @@ public class GameRoot : MonoBehaviour
                         available = false;
                     else{
                         if(chipsMatrixForShow[i, j].IsSwapChip){
-                            tmpCrossPoint.Set(i,j);
+                            crossPoint.Set(i,j);
                         }
                     }
                     i++;
@@ -1182,7 +1182,7 @@ public class GameRoot : MonoBehaviour
                 {
                     ConnectionArea pConnectionArea = new ConnectionArea(i - counter, j, MoveDirection.Right, counter);
                     pConnectionArea.available = available;
-                    pConnectionArea.centerPoint.Copy(ref tmpCrossPoint);
+                    pConnectionArea.centerPoint.Copy(ref crossPoint);
                     pConnectionArea.chipType = chipsMatrixForShow[i - counter, j].type;
                     connectionAreaList.Add(pConnectionArea);
                 }
@@ -1204,18 +1204,18 @@ public class GameRoot : MonoBehaviour
             if (pConnectionArea.isInCross == false)
             {
                 ChipType pChipType = pConnectionArea.chipType;
-                tmpCrossPoint.Reset();
+                crossPoint.Reset();
                 for (int j = i + 1; j < connectionAreaList.Count; j++)
                 {
                     ConnectionArea pConnectionArea2 = connectionAreaList[j];
                     if (pChipType == pConnectionArea2.chipType &&
-                       pConnectionArea.IsCross(ref pConnectionArea2, ref tmpCrossPoint))
+                       pConnectionArea.IsCross(ref pConnectionArea2, ref crossPoint))
                     {
                         pConnectionArea.isInCross = true;
                         pConnectionArea2.isInCross = true;
                         pConnectionArea.crossBrother = pConnectionArea2;
                         // The bomb for a cross spawns where the two runs meet.
-                        pConnectionArea.centerPoint.Copy(ref tmpCrossPoint);
+                        pConnectionArea.centerPoint.Copy(ref crossPoint);
                         pConnectionArea2.crossBrother = null;
                         // A cross is only actionable when both of its runs are settled. If either
                         // run is unavailable, both are blocked together.
