@@ -2989,9 +2989,9 @@ public class GameRoot : MonoBehaviour
                     continue;
                 // pCellOfChip gives the matrix cell a chip now sits in. The key is x*MapHeight+y,
                 // so for example key 23 with MapHeight 10 means cell (2, 3).
-                int Index = pCellOfChip[pChip3.CoordinateInShowMatrix.x * Utility.MapHeight + pChip3.CoordinateInShowMatrix.y];
-                int formeri = Index / Utility.MapHeight;
-                int formerj = Index % Utility.MapHeight;
+                int formerIndex = pCellOfChip[pChip3.CoordinateInShowMatrix.x * Utility.MapHeight + pChip3.CoordinateInShowMatrix.y];
+                int formeri = formerIndex / Utility.MapHeight;
+                int formerj = formerIndex % Utility.MapHeight;
 
                 chipsMatrixForShow[formeri, formerj] = chipsMatrixForShow[targeti, targetj];
                 chipsMatrixForShow[targeti, targetj] = pChip3;
@@ -3006,7 +3006,7 @@ public class GameRoot : MonoBehaviour
                 // The chip that left the target now sits in pChip3's old cell, so pCellOfChip
                 // follows it.
                 Chip moved = chipsMatrixForShow[formeri, formerj];
-                pCellOfChip[moved.CoordinateInShowMatrix.x * Utility.MapHeight + moved.CoordinateInShowMatrix.y] = Index;
+                pCellOfChip[moved.CoordinateInShowMatrix.x * Utility.MapHeight + moved.CoordinateInShowMatrix.y] = formerIndex;
                 chipsMatrixForShow[targeti, targetj].Status = Chip.ChipStatus.Shuffle;
                 pChip3.Status = Chip.ChipStatus.Shuffle;
                 pChip1.Status = Chip.ChipStatus.Shuffle;
