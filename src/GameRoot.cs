@@ -29,7 +29,7 @@ public class GameRoot : MonoBehaviour
     private GameObject selectedFrame;
     private bool matchStart;
 
-    private int[,] flashChipArray1={
+    private int[,] flashDiagonal={
         {0,0},
         {1,1},
         {2,2},
@@ -40,7 +40,7 @@ public class GameRoot : MonoBehaviour
         {7,7},
         {8,8}
     };
-    private int[,] flashChipArray2={
+    private int[,] flashAntiDiagonal={
         {0,8},
         {1,7},
         {2,6},
@@ -52,14 +52,14 @@ public class GameRoot : MonoBehaviour
         {8,0}
     };
 
-    private int[,] flashChipArray3={
+    private int[,] flashChevronRight={
         {1,0},{1,1},{1,7},{1,8},
         {2,1},{2,2},{2,6},{2,7},
         {3,2},{3,3},{3,5},{3,6},
         {4,3},{4,4},{4,5},
         {5,4}
     };
-    private int[,] flashChipArray4={
+    private int[,] flashChevronLeft={
         {10,0},{10,1},{10,7},{10,8},
         {9,1},{9,2},{9,6},{9,7},
         {8,2},{8,3},{8,5},{8,6},
@@ -710,12 +710,12 @@ public class GameRoot : MonoBehaviour
                         hasBomb = true;
                     }else if(!hasBomb && !lightingFlag){
                         
-                        // The offset tmp is -1 or +1. The four checks then try the left and right
+                        // The offset is -1 or +1. The four checks then try the left and right
                         // neighbours and the lower and upper neighbours in a random order.
-                        int tmp = UnityEngine.Random.Range(0,2);
-                        tmp = tmp == 0? -1 : 1;
-                        if(i - tmp >= 0 && i- tmp < Utility.MapWidth){
-                            Chip pChip = chipsMatrixForShow[i-tmp,j];
+                        int offset = UnityEngine.Random.Range(0,2);
+                        offset = offset == 0? -1 : 1;
+                        if(i - offset >= 0 && i- offset < Utility.MapWidth){
+                            Chip pChip = chipsMatrixForShow[i-offset,j];
                             if(pChip != null && pChip.Swapable() && pChip.AtFinalPosition)
                             {
                                 c.MarkExplode(pChip);
@@ -723,8 +723,8 @@ public class GameRoot : MonoBehaviour
                                 continue;
                             }
                         }
-                        if(i + tmp >= 0 && i + tmp < Utility.MapWidth){
-                            Chip pChip = chipsMatrixForShow[i + tmp,j];
+                        if(i + offset >= 0 && i + offset < Utility.MapWidth){
+                            Chip pChip = chipsMatrixForShow[i + offset,j];
                             if(pChip != null && pChip.Swapable() && pChip.AtFinalPosition)
                             {
                                 c.MarkExplode(pChip);
@@ -732,8 +732,8 @@ public class GameRoot : MonoBehaviour
                                 continue;
                             }
                         }
-                        if(j - tmp >= 0 && j - tmp < Utility.MapHeight){
-                            Chip pChip = chipsMatrixForShow[i, j-tmp];
+                        if(j - offset >= 0 && j - offset < Utility.MapHeight){
+                            Chip pChip = chipsMatrixForShow[i, j-offset];
                             if(pChip != null && pChip.Swapable() && pChip.AtFinalPosition)
                             {
                                 c.MarkExplode(pChip);
@@ -741,8 +741,8 @@ public class GameRoot : MonoBehaviour
                                 continue;
                             }
                         }
-                        if(j + tmp >= 0 && j + tmp < Utility.MapHeight){
-                            Chip pChip = chipsMatrixForShow[i, j+tmp];
+                        if(j + offset >= 0 && j + offset < Utility.MapHeight){
+                            Chip pChip = chipsMatrixForShow[i, j+offset];
                             if(pChip != null && pChip.Swapable() && pChip.AtFinalPosition)
                             {
                                 c.MarkExplode(pChip);
@@ -853,8 +853,8 @@ public class GameRoot : MonoBehaviour
                         ((ChipWhirlpool)box).Init(cellMatrix[i, j].whirlPoolDirection);
                     }else if(type != ChipType.Haixing && type!= ChipType.Haizao){
                         
-                        int horseRace = cellMatrix[i, j].nestedBoxes;
-                        box.AddBox(boxPrefab,horseRace == Utility.DATANULL ? 0 : horseRace);
+                        int nestedBoxes = cellMatrix[i, j].nestedBoxes;
+                        box.AddBox(boxPrefab,nestedBoxes == Utility.DATANULL ? 0 : nestedBoxes);
                     }
 
                     if (type == ChipType.Haixing)
@@ -1094,7 +1094,7 @@ public class GameRoot : MonoBehaviour
     private void FindConnection()
     {
         connectionAreaList.Clear();
-        Vector2Int tmpCrossPoint = new Vector2Int(-1,-1);
+        Vector2Int crossPoint = new Vector2Int(-1,-1);
         //Search vertical connection
         for (int i = 0; i < Utility.MapWidth; i++)
         {
@@ -1103,7 +1103,7 @@ public class GameRoot : MonoBehaviour
                 if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
 
-                tmpCrossPoint.Reset();
+                crossPoint.Reset();
                 Chip pChip = chipsMatrixForShow[i, j];
                 
                 bool available = true;
@@ -1117,7 +1117,7 @@ public class GameRoot : MonoBehaviour
                         available = false;
                     else{
                         if(chipsMatrixForShow[i, j].IsSwapChip){
-                            tmpCrossPoint.Set(i,j);
+                            crossPoint.Set(i,j);
                         }
                     }
                     // j is advanced inside the run, so the outer for-loop would skip past the run.
@@ -1138,7 +1138,7 @@ public class GameRoot : MonoBehaviour
                     pConnectionArea.available = available;
                     // centerPoint holds the last swapped chip seen in the run. If there is none it
                     // stays reset, and it falls back to startPoint further down.
-                    pConnectionArea.centerPoint.Copy(ref tmpCrossPoint);                    
+                    pConnectionArea.centerPoint.Copy(ref crossPoint);                    
                     pConnectionArea.chipType = chipsMatrixForShow[i, j - counter].type;
                     connectionAreaList.Add(pConnectionArea);
                 }
@@ -1159,7 +1159,7 @@ public class GameRoot : MonoBehaviour
                 if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
                 Chip pChip = chipsMatrixForShow[i, j];
-                tmpCrossPoint.Reset();
+                crossPoint.Reset();
                 bool available = true;
                 int counter = 0;
                 do
@@ -1168,7 +1168,7 @@ public class GameRoot : MonoBehaviour
                         available = false;
                     else{
                         if(chipsMatrixForShow[i, j].IsSwapChip){
-                            tmpCrossPoint.Set(i,j);
+                            crossPoint.Set(i,j);
                         }
                     }
                     i++;
@@ -1182,7 +1182,7 @@ public class GameRoot : MonoBehaviour
                 {
                     ConnectionArea pConnectionArea = new ConnectionArea(i - counter, j, MoveDirection.Right, counter);
                     pConnectionArea.available = available;
-                    pConnectionArea.centerPoint.Copy(ref tmpCrossPoint);
+                    pConnectionArea.centerPoint.Copy(ref crossPoint);
                     pConnectionArea.chipType = chipsMatrixForShow[i - counter, j].type;
                     connectionAreaList.Add(pConnectionArea);
                 }
@@ -1204,18 +1204,18 @@ public class GameRoot : MonoBehaviour
             if (pConnectionArea.isInCross == false)
             {
                 ChipType pChipType = pConnectionArea.chipType;
-                tmpCrossPoint.Reset();
+                crossPoint.Reset();
                 for (int j = i + 1; j < connectionAreaList.Count; j++)
                 {
                     ConnectionArea pConnectionArea2 = connectionAreaList[j];
                     if (pChipType == pConnectionArea2.chipType &&
-                       pConnectionArea.IsCross(ref pConnectionArea2, ref tmpCrossPoint))
+                       pConnectionArea.IsCross(ref pConnectionArea2, ref crossPoint))
                     {
                         pConnectionArea.isInCross = true;
                         pConnectionArea2.isInCross = true;
                         pConnectionArea.crossBrother = pConnectionArea2;
                         // The bomb for a cross spawns where the two runs meet.
-                        pConnectionArea.centerPoint.Copy(ref tmpCrossPoint);
+                        pConnectionArea.centerPoint.Copy(ref crossPoint);
                         pConnectionArea2.crossBrother = null;
                         // A cross is only actionable when both of its runs are settled. If either
                         // run is unavailable, both are blocked together.
@@ -1967,19 +1967,19 @@ public class GameRoot : MonoBehaviour
     private void FlashChips()
     {
         float baseDelay = 0.1f;
-        int rd = UnityEngine.Random.Range(0,5);
+        int pattern = UnityEngine.Random.Range(0,5);
 
         int counter = 0;
-        switch(rd){
+        switch(pattern){
             case 0:
                 // The offset runs from -MapHeight+1 so the diagonal enters the board from the left
                 // edge and leaves it on the right.
                 for(int i = -Utility.MapHeight + 1;i < Utility.MapWidth ; i++){
                     counter++;
                     // Length/2 is the number of pairs in the table.
-                    for(int j = 0; j < flashChipArray1.Length / 2;j++){
-                        int tmpi = flashChipArray1[j,0] + i;
-                        int tmpj = flashChipArray1[j,1];
+                    for(int j = 0; j < flashDiagonal.Length / 2;j++){
+                        int tmpi = flashDiagonal[j,0] + i;
+                        int tmpj = flashDiagonal[j,1];
                         if(tmpi >= 0 && tmpi < Utility.MapWidth && tmpj >= 0 && tmpj < Utility.MapHeight){
                             if(chipsMatrixForShow[tmpi,tmpj] != null){
                                     chipsMatrixForShow[tmpi,tmpj].FlashCasually(counter * baseDelay);
@@ -1991,9 +1991,9 @@ public class GameRoot : MonoBehaviour
             case 1:
                 for(int i = -Utility.MapHeight + 1;i < Utility.MapWidth ; i++){
                     counter++;
-                    for(int j = 0; j < flashChipArray2.Length / 2;j++){
-                        int tmpi = flashChipArray2[j,0] + i;
-                        int tmpj = flashChipArray2[j,1];
+                    for(int j = 0; j < flashAntiDiagonal.Length / 2;j++){
+                        int tmpi = flashAntiDiagonal[j,0] + i;
+                        int tmpj = flashAntiDiagonal[j,1];
                         if(tmpi >= 0 && tmpi < Utility.MapWidth && tmpj >= 0 && tmpj < Utility.MapHeight){
                             if(chipsMatrixForShow[tmpi,tmpj] != null){
                                 chipsMatrixForShow[tmpi,tmpj].FlashCasually(counter * baseDelay);
@@ -2005,9 +2005,9 @@ public class GameRoot : MonoBehaviour
             case 2:
                 for(int i = -5;i <= Utility.MapWidth - 1 + 5 ; i++){
                     counter++;
-                    for(int j = 0; j < flashChipArray3.Length / 2;j++){
-                        int tmpi = flashChipArray3[j,0] + i;
-                        int tmpj = flashChipArray3[j,1];
+                    for(int j = 0; j < flashChevronRight.Length / 2;j++){
+                        int tmpi = flashChevronRight[j,0] + i;
+                        int tmpj = flashChevronRight[j,1];
                         if(tmpi >= 0 && tmpi < Utility.MapWidth && tmpj >= 0 && tmpj < Utility.MapHeight){
                             if(chipsMatrixForShow[tmpi,tmpj] != null){
                                     chipsMatrixForShow[tmpi,tmpj].FlashCasually(counter * baseDelay);
@@ -2019,9 +2019,9 @@ public class GameRoot : MonoBehaviour
             case 3:
                 for(int i = 5;i >= -Utility.MapWidth + 1 ; i--){
                     counter++;
-                    for(int j = 0; j < flashChipArray4.Length / 2;j++){
-                        int tmpi = flashChipArray4[j,0] + i;
-                        int tmpj = flashChipArray4[j,1];
+                    for(int j = 0; j < flashChevronLeft.Length / 2;j++){
+                        int tmpi = flashChevronLeft[j,0] + i;
+                        int tmpj = flashChevronLeft[j,1];
                         if(tmpi >= 0 && tmpi < Utility.MapWidth && tmpj >= 0 && tmpj < Utility.MapHeight){
                             if(chipsMatrixForShow[tmpi,tmpj] != null){
                                     chipsMatrixForShow[tmpi,tmpj].FlashCasually(counter * baseDelay);
@@ -2033,9 +2033,9 @@ public class GameRoot : MonoBehaviour
             case 4:
             for(int i = -5;i <= Utility.MapWidth - 1 + 5 ; i++){
                     counter++;
-                    for(int j = 0; j < flashChipArray3.Length / 2;j++){
-                        int tmpi = flashChipArray3[j,0] + i;
-                        int tmpj = flashChipArray3[j,1];
+                    for(int j = 0; j < flashChevronRight.Length / 2;j++){
+                        int tmpi = flashChevronRight[j,0] + i;
+                        int tmpj = flashChevronRight[j,1];
                         if(tmpi >= 0 && tmpi < Utility.MapWidth && tmpj >= 0 && tmpj < Utility.MapHeight){
                             if(chipsMatrixForShow[tmpi,tmpj] != null){
                                     chipsMatrixForShow[tmpi,tmpj].FlashCasually(counter * baseDelay);
@@ -2048,9 +2048,9 @@ public class GameRoot : MonoBehaviour
             counter = 0;
             for(int i = 5;i >= -Utility.MapWidth + 1 ; i--){
                     counter++;
-                    for(int j = 0; j < flashChipArray4.Length / 2;j++){
-                        int tmpi = flashChipArray4[j,0] + i;
-                        int tmpj = flashChipArray4[j,1];
+                    for(int j = 0; j < flashChevronLeft.Length / 2;j++){
+                        int tmpi = flashChevronLeft[j,0] + i;
+                        int tmpj = flashChevronLeft[j,1];
                         if(tmpi >= 0 && tmpi < Utility.MapWidth && tmpj >= 0 && tmpj < Utility.MapHeight){
                             if(chipsMatrixForShow[tmpi,tmpj] != null){
                                     chipsMatrixForShow[tmpi,tmpj].FlashCasually(counter * baseDelay);
@@ -2467,7 +2467,7 @@ public class GameRoot : MonoBehaviour
     /// </summary>
     private void ShufflePredeal()
     {
-        Dictionary<ChipType, List<Chip>> dic = new Dictionary<ChipType, List<Chip>>();
+        Dictionary<ChipType, List<Chip>> chipsByType = new Dictionary<ChipType, List<Chip>>();
         ChipType max_symbol = ChipType.Random;
         int max_value = 0;
         for (int i = 0; i < Utility.MapWidth; i++)
@@ -2477,19 +2477,19 @@ public class GameRoot : MonoBehaviour
                 Chip pChip = chipsMatrixForShow[i, j];
                 if (pChip != null && pChip.Category == ChipCategory.ChipBasic && pChip.Swapable())
                 {
-                    if (dic.ContainsKey(pChip.type))
+                    if (chipsByType.ContainsKey(pChip.type))
                     {
-                        dic[pChip.type].Add(pChip);
+                        chipsByType[pChip.type].Add(pChip);
                     }
                     else
                     {
-                        dic.Add(pChip.type,new List<Chip>());
-                        dic[pChip.type].Add(pChip);
+                        chipsByType.Add(pChip.type,new List<Chip>());
+                        chipsByType[pChip.type].Add(pChip);
                     }
 
-                    if (max_value < dic[pChip.type].Count)
+                    if (max_value < chipsByType[pChip.type].Count)
                     {
-                        max_value = dic[pChip.type].Count;
+                        max_value = chipsByType[pChip.type].Count;
                         max_symbol = pChip.type;
                     }
                 }
@@ -2499,7 +2499,7 @@ public class GameRoot : MonoBehaviour
         int replace_number_left = 3 - max_value;
         if (max_value <= 2 )
         {
-            foreach (KeyValuePair<ChipType, List<Chip>> kv in dic)
+            foreach (KeyValuePair<ChipType, List<Chip>> kv in chipsByType)
             {
                 if (kv.Key != max_symbol)
                 {
@@ -2562,7 +2562,7 @@ public class GameRoot : MonoBehaviour
     private void ShuffleAdjustConnection()
     {
         Chip cache;
-        List<Chip> tmp;
+        List<Chip> matches;
         for (int k = 0; k < connectionAreaList.Count; k++)
         {
             ConnectionArea pConnectionArea = connectionAreaList[k];
@@ -2583,8 +2583,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i - 1, j] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i - 1, j);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i - 1, j);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i - 1, j];
                             chipsMatrixForShow[i - 1, j] = cache;
@@ -2602,8 +2602,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i + 1, j] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i + 1, j);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i + 1, j);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i + 1, j];
                             chipsMatrixForShow[i + 1, j] = cache;
@@ -2621,8 +2621,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i, j - 1] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i, j - 1);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i, j - 1);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i, j - 1];
                             chipsMatrixForShow[i, j - 1] = cache;
@@ -2641,8 +2641,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i, j + 1] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i, j + 1);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i, j + 1);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i, j + 1];
                             chipsMatrixForShow[i, j + 1] = cache;
@@ -2669,8 +2669,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i, j - 1] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i, j - 1);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i, j - 1);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i, j - 1];
                             chipsMatrixForShow[i, j - 1] = cache;
@@ -2688,8 +2688,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i, j + 1] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i, j + 1);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i, j + 1);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i, j + 1];
                             chipsMatrixForShow[i, j + 1] = cache;
@@ -2707,8 +2707,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i - 1, j] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i - 1, j);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i - 1, j);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i - 1, j];
                             chipsMatrixForShow[i - 1, j] = cache;
@@ -2727,8 +2727,8 @@ public class GameRoot : MonoBehaviour
                         chipsMatrixForShow[i + 1, j] = chipsMatrixForShow[i, j];
                         chipsMatrixForShow[i, j] = cache;
 
-                        tmp = FindConnectionAroundPoint(i + 1, j);
-                        if (tmp.Count > 0)
+                        matches = FindConnectionAroundPoint(i + 1, j);
+                        if (matches.Count > 0)
                         {
                             chipsMatrixForShow[i, j] = chipsMatrixForShow[i + 1, j];
                             chipsMatrixForShow[i + 1, j] = cache;
@@ -2743,14 +2743,14 @@ public class GameRoot : MonoBehaviour
 
     /// <summary>
     /// This tries to create a possible move by bringing a third equal chip next to a pair or into a
-    /// gap. rs maps each chip's old coordinate to its cell in the shuffled matrix. Chips used in a
-    /// placed pattern are marked Shuffle so later areas leave them alone; the marks are cleared at
-    /// the end, since FindPotential only sees Normal chips.
+    /// gap. cellOfChip maps each chip's old coordinate to its cell in the shuffled matrix. Chips
+    /// used in a placed pattern are marked Shuffle so later areas leave them alone; the marks are
+    /// cleared at the end, since FindPotential only sees Normal chips.
     /// </summary>
     private void ShuffleAdjustPotential()
     {
-        Dictionary<ChipType, List<Chip>> dic = new Dictionary<ChipType, List<Chip>>();
-        Dictionary<int, int> rs = new Dictionary<int, int>();
+        Dictionary<ChipType, List<Chip>> chipsByType = new Dictionary<ChipType, List<Chip>>();
+        Dictionary<int, int> cellOfChip = new Dictionary<int, int>();
         for (int i = 0; i < Utility.MapWidth; i++)
         {
             for (int j = 0; j < Utility.MapHeight; j++)
@@ -2758,16 +2758,16 @@ public class GameRoot : MonoBehaviour
                 Chip pChip = chipsMatrixForShow[i, j];
                 if (pChip != null && pChip.Category == ChipCategory.ChipBasic && pChip.Swapable() && pChip.Reshufflable)
                 {
-                    rs.Add(pChip.CoordinateInShowMatrix.x * Utility.MapHeight + pChip.CoordinateInShowMatrix.y,
+                    cellOfChip.Add(pChip.CoordinateInShowMatrix.x * Utility.MapHeight + pChip.CoordinateInShowMatrix.y,
                         i * Utility.MapHeight + j);
-                    if (dic.ContainsKey(pChip.type))
+                    if (chipsByType.ContainsKey(pChip.type))
                     {
-                        dic[pChip.type].Add(pChip);
+                        chipsByType[pChip.type].Add(pChip);
                     }
                     else
                     {
-                        dic.Add(pChip.type,new List<Chip>());
-                        dic[pChip.type].Add(pChip);
+                        chipsByType.Add(pChip.type,new List<Chip>());
+                        chipsByType[pChip.type].Add(pChip);
                     }
                 }
             }
@@ -2791,25 +2791,25 @@ public class GameRoot : MonoBehaviour
                     if (indexj - 1 >= 0 && chipsMatrixForShow[indexi, indexj - 1] != null &&
                         chipsMatrixForShow[indexi, indexj - 1].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi, indexj - 2, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi - 1, indexj - 1, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi + 1, indexj - 1, pChip1, pChip2, dic, rs)) continue;
+                        if (TrySwitchForPotential(indexi, indexj - 2, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj - 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj - 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
                     }
 
                     if (indexj + 2 < Utility.MapHeight && chipsMatrixForShow[indexi, indexj + 2] != null &&
                         chipsMatrixForShow[indexi, indexj + 2].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi - 1, indexj + 2, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi, indexj + 3, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi + 1, indexj + 2, pChip1, pChip2, dic, rs)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj + 2, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi, indexj + 3, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj + 2, pChip1, pChip2, chipsByType, cellOfChip)) continue;
                     }
                 }
                 else
                 {
                     if (chipsMatrixForShow[indexi, indexj + 1] != null && chipsMatrixForShow[indexi, indexj + 1].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi - 1, indexj + 1, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi + 1, indexj + 1, pChip1, pChip2, dic, rs)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj + 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj + 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
                     }
                 }
             }
@@ -2820,25 +2820,25 @@ public class GameRoot : MonoBehaviour
                     if (indexi - 1 >= 0 && chipsMatrixForShow[indexi - 1, indexj] != null &&
                         chipsMatrixForShow[indexi - 1, indexj].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi - 2, indexj, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi - 1, indexj - 1, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi - 1, indexj + 1, pChip1, pChip2, dic, rs)) continue;
+                        if (TrySwitchForPotential(indexi - 2, indexj, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj - 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi - 1, indexj + 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
                     }
 
                     if (indexi + 2 < Utility.MapWidth && chipsMatrixForShow[indexi + 2, indexj] != null &&
                         chipsMatrixForShow[indexi + 2, indexj].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi + 2, indexj + 1, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi + 3, indexj, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi + 2, indexj - 1, pChip1, pChip2, dic, rs)) continue;
+                        if (TrySwitchForPotential(indexi + 2, indexj + 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 3, indexj, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 2, indexj - 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
                     }
                 }
                 else
                 {
                     if (chipsMatrixForShow[indexi + 1, indexj] != null && chipsMatrixForShow[indexi + 1, indexj].Swapable())
                     {
-                        if (TrySwitchForPotential(indexi + 1, indexj + 1, pChip1, pChip2, dic, rs)) continue;
-                        if (TrySwitchForPotential(indexi + 1, indexj - 1, pChip1, pChip2, dic, rs)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj + 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
+                        if (TrySwitchForPotential(indexi + 1, indexj - 1, pChip1, pChip2, chipsByType, cellOfChip)) continue;
                     }
                 }
             }
@@ -2861,53 +2861,53 @@ public class GameRoot : MonoBehaviour
         //Search z
         for (int i = 0; i < Utility.MapWidth; i++)
         {
-            for (int j2 = 0; j2 < Utility.MapHeight; j2++)
+            for (int j = 0; j < Utility.MapHeight; j++)
             {
-                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.ChipBasic)
+                if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
 
-                jChip = chipsMatrixForShow[i, j2];
+                jChip = chipsMatrixForShow[i, j];
                 int counter = 0;
                 do
                 {
-                    j2++;
+                    j++;
                     counter++;
-                } while (j2 < Utility.MapHeight && chipsMatrixForShow[i, j2] != null && jChip.Equals(chipsMatrixForShow[i, j2]) &&
-                         chipsMatrixForShow[i, j2].Status == Chip.ChipStatus.Normal && chipsMatrixForShow[i,j2].Box < 0);
+                } while (j < Utility.MapHeight && chipsMatrixForShow[i, j] != null && jChip.Equals(chipsMatrixForShow[i, j]) &&
+                         chipsMatrixForShow[i, j].Status == Chip.ChipStatus.Normal && chipsMatrixForShow[i,j].Box < 0);
 
                 if (counter == 2)
                 {
-                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i, j2 - counter, i, j2 - counter + 1,
+                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i, j - counter, i, j - counter + 1,
                         ShuffleAdjustMode.Connect, MoveDirection.Up);
                     returnList.Add(pArea);
                 }
 
-                if (j2 + 1 >= Utility.MapHeight)
+                if (j + 1 >= Utility.MapHeight)
                     break;
                 else
-                    j2--;
+                    j--;
             }
         }
 
         //Search heng
-        for (int j2 = 0; j2 < Utility.MapHeight; j2++)
+        for (int j = 0; j < Utility.MapHeight; j++)
         {
             for (int i = 0; i < Utility.MapWidth; i++)
             {
-                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.ChipBasic)
+                if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
-                jChip = chipsMatrixForShow[i, j2];
+                jChip = chipsMatrixForShow[i, j];
                 int counter = 0;
                 do
                 {
                     i++;
                     counter++;
 
-                } while (i < Utility.MapWidth && chipsMatrixForShow[i, j2] != null && jChip.Equals(chipsMatrixForShow[i, j2]) &&
-                         chipsMatrixForShow[i, j2].Status == Chip.ChipStatus.Normal  && chipsMatrixForShow[i,j2].Box < 0);
+                } while (i < Utility.MapWidth && chipsMatrixForShow[i, j] != null && jChip.Equals(chipsMatrixForShow[i, j]) &&
+                         chipsMatrixForShow[i, j].Status == Chip.ChipStatus.Normal  && chipsMatrixForShow[i,j].Box < 0);
                 if (counter == 2)
                 {
-                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i - counter, j2, i - counter + 1, j2,
+                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i - counter, j, i - counter + 1, j,
                         ShuffleAdjustMode.Connect, MoveDirection.Right);
                     returnList.Add(pArea);
                 }
@@ -2922,34 +2922,34 @@ public class GameRoot : MonoBehaviour
         //Search kong
         for (int i = 0; i < Utility.MapWidth; i++)
         {
-            for (int j2 = 0; j2 < Utility.MapHeight; j2++)
+            for (int j = 0; j < Utility.MapHeight; j++)
             {
-                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.ChipBasic)
+                if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
-                jChip = chipsMatrixForShow[i, j2];
-                if (j2 + 2 < Utility.MapHeight && chipsMatrixForShow[i, j2 + 2] != null &&
-                    jChip.Equals(chipsMatrixForShow[i, j2 + 2])
-                    && chipsMatrixForShow[i, j2 + 2].Status == Chip.ChipStatus.Normal && chipsMatrixForShow[i,j2+2].Box < 0)
+                jChip = chipsMatrixForShow[i, j];
+                if (j + 2 < Utility.MapHeight && chipsMatrixForShow[i, j + 2] != null &&
+                    jChip.Equals(chipsMatrixForShow[i, j + 2])
+                    && chipsMatrixForShow[i, j + 2].Status == Chip.ChipStatus.Normal && chipsMatrixForShow[i,j+2].Box < 0)
                 {
-                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i, j2, i, j2 + 2, ShuffleAdjustMode.Seperate,
+                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i, j, i, j + 2, ShuffleAdjustMode.Seperate,
                         MoveDirection.Up);
                     returnList.Add(pArea);
                 }
             }
         }
 
-        for (int j2 = 0; j2 < Utility.MapHeight; j2++)
+        for (int j = 0; j < Utility.MapHeight; j++)
         {
             for (int i = 0; i < Utility.MapWidth; i++)
             {
-                if (chipsMatrixForShow[i, j2] == null || !chipsMatrixForShow[i,j2].Matchable() || chipsMatrixForShow[i,j2].Category != ChipCategory.ChipBasic)
+                if (chipsMatrixForShow[i, j] == null || !chipsMatrixForShow[i,j].Matchable() || chipsMatrixForShow[i,j].Category != ChipCategory.ChipBasic)
                     continue;
-                jChip = chipsMatrixForShow[i, j2];
-                if (i + 2 < Utility.MapWidth && chipsMatrixForShow[i + 2, j2] != null &&
-                    jChip.Equals(chipsMatrixForShow[i + 2, j2])
-                    && chipsMatrixForShow[i + 2, j2].Status == Chip.ChipStatus.Normal && chipsMatrixForShow[i+2,j2].Box < 0)
+                jChip = chipsMatrixForShow[i, j];
+                if (i + 2 < Utility.MapWidth && chipsMatrixForShow[i + 2, j] != null &&
+                    jChip.Equals(chipsMatrixForShow[i + 2, j])
+                    && chipsMatrixForShow[i + 2, j].Status == Chip.ChipStatus.Normal && chipsMatrixForShow[i+2,j].Box < 0)
                 {
-                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i, j2, i + 2, j2, ShuffleAdjustMode.Seperate,
+                    ShuffleAdjustArea pArea = new ShuffleAdjustArea(i, j, i + 2, j, ShuffleAdjustMode.Seperate,
                         MoveDirection.Right);
                     returnList.Add(pArea);
                 }
@@ -2965,9 +2965,9 @@ public class GameRoot : MonoBehaviour
     /// exchange is rolled back if it makes a match at either end.
     /// </summary>
     public bool TrySwitchForPotential(int targeti, int targetj, Chip pChip1, Chip pChip2, 
-        Dictionary<ChipType, List<Chip>> pDic, Dictionary<int,int> pIndexDic)
+        Dictionary<ChipType, List<Chip>> pChipsByType, Dictionary<int,int> pCellOfChip)
     {
-        List<Chip> tmp = pDic[pChip1.type];
+        List<Chip> sameTypeChips = pChipsByType[pChip1.type];
         if (targeti < 0 || targeti >= Utility.MapWidth || targetj < 0 || targetj >= Utility.MapHeight
             || chipsMatrixForShow[targeti, targetj] == null
             || chipsMatrixForShow[targeti, targetj].Status == Chip.ChipStatus.Shuffle)
@@ -2982,30 +2982,31 @@ public class GameRoot : MonoBehaviour
                 pChip2.Status = Chip.ChipStatus.Shuffle;
                 return true;
             }
-            for (int j = 0; j < tmp.Count; j++)
+            for (int j = 0; j < sameTypeChips.Count; j++)
             {
-                Chip pChip3 = tmp[j];
+                Chip pChip3 = sameTypeChips[j];
                 if (pChip3 == pChip1 || pChip3 == pChip2 || pChip3.Status == Chip.ChipStatus.Shuffle)
                     continue;
-                // rs gives the matrix cell a chip now sits in. The key is x*MapHeight+y, so for
-                // example key 23 with MapHeight 10 means cell (2, 3).
-                int Index = pIndexDic[pChip3.CoordinateInShowMatrix.x * Utility.MapHeight + pChip3.CoordinateInShowMatrix.y];
-                int formeri = Index / Utility.MapHeight;
-                int formerj = Index % Utility.MapHeight;
+                // pCellOfChip gives the matrix cell a chip now sits in. The key is x*MapHeight+y,
+                // so for example key 23 with MapHeight 10 means cell (2, 3).
+                int formerIndex = pCellOfChip[pChip3.CoordinateInShowMatrix.x * Utility.MapHeight + pChip3.CoordinateInShowMatrix.y];
+                int formeri = formerIndex / Utility.MapHeight;
+                int formerj = formerIndex % Utility.MapHeight;
 
                 chipsMatrixForShow[formeri, formerj] = chipsMatrixForShow[targeti, targetj];
                 chipsMatrixForShow[targeti, targetj] = pChip3;
-                List<Chip> tmp1 = FindConnectionAroundPoint(targeti, targetj);
-                List<Chip> tmp2 = FindConnectionAroundPoint(formeri, formerj);
-                if (tmp1.Count > 0 || tmp2.Count > 0)
+                List<Chip> targetMatches = FindConnectionAroundPoint(targeti, targetj);
+                List<Chip> formerMatches = FindConnectionAroundPoint(formeri, formerj);
+                if (targetMatches.Count > 0 || formerMatches.Count > 0)
                 {
                     chipsMatrixForShow[targeti, targetj] = chipsMatrixForShow[formeri, formerj];
                     chipsMatrixForShow[formeri, formerj] = pChip3;
                     continue;
                 }
-                // The chip that left the target now sits in pChip3's old cell, so rs follows it.
+                // The chip that left the target now sits in pChip3's old cell, so pCellOfChip
+                // follows it.
                 Chip moved = chipsMatrixForShow[formeri, formerj];
-                pIndexDic[moved.CoordinateInShowMatrix.x * Utility.MapHeight + moved.CoordinateInShowMatrix.y] = Index;
+                pCellOfChip[moved.CoordinateInShowMatrix.x * Utility.MapHeight + moved.CoordinateInShowMatrix.y] = formerIndex;
                 chipsMatrixForShow[targeti, targetj].Status = Chip.ChipStatus.Shuffle;
                 pChip3.Status = Chip.ChipStatus.Shuffle;
                 pChip1.Status = Chip.ChipStatus.Shuffle;
