@@ -60,7 +60,7 @@ public class ListItemInvite : MonoBehaviour {
 	public void LoadPictureForInvitableFriend(){
 		// Retrying ends once the id leaves the dictionary, leaving the current sprite in place.
 		if (DataCenter.Instance.InvitableFriendDictionary.ContainsKey(fId)) {
-			InvitableFriend person = (InvitableFriend)DataCenter.Instance.InvitableFriendDictionary [fId];
+			InvitableFriend person = DataCenter.Instance.InvitableFriendDictionary [fId];
 			if (person.picture != null) {
 				imgPic.sprite = Sprite.Create (person.picture, new Rect (0, 0, person.picture.width, person.picture.height), new Vector2 (0.5f, 0.5f)); 
 			} else {
@@ -74,7 +74,7 @@ public class ListItemInvite : MonoBehaviour {
 	/// </summary>
 	public void LoadPictureForFriend(){
 		if (DataCenter.Instance.FriendDictionary.ContainsKey(fId)) {
-			Friend person = (Friend)DataCenter.Instance.FriendDictionary [fId];
+			Friend person = DataCenter.Instance.FriendDictionary [fId];
 			if (person.picture != null) {
 				imgPic.sprite = Sprite.Create (person.picture, new Rect (0, 0, person.picture.width, person.picture.height), new Vector2 (0.5f, 0.5f)); 
 			} else {

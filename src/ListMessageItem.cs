@@ -82,7 +82,7 @@ public class ListMessageItem : MonoBehaviour {
 
 	public void LoadPictureForFriend(){
 		if (DataCenter.Instance.FriendDictionary.ContainsKey(fId)) {
-			Friend person = (Friend)DataCenter.Instance.FriendDictionary [fId];
+			Friend person = DataCenter.Instance.FriendDictionary [fId];
 			if (person.picture != null) {
 				imgPic.sprite = Sprite.Create (person.picture, new Rect (0, 0, person.picture.width, person.picture.height), new Vector2 (0.5f, 0.5f)); 
 			} else {

@@ -288,7 +288,7 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 	{
 		// The row's button sprite follows the request type, with unknown types using the life
 		// sprite.
-		ListHelpItem temp = GameObject.Instantiate (itemHelpPref) as ListHelpItem;
+		ListHelpItem temp = GameObject.Instantiate (itemHelpPref);
 		Sprite buttonSprite = null;
 		switch(type)
 		{
@@ -315,7 +315,7 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 	public static void CreateHelpFriend()
 	{		
 		GameObject go = Resources.Load ("Prefab/UI/tips_helpfriend") as GameObject;
-		GameObject objTips = GameObject.Instantiate (go) as GameObject;
+		GameObject objTips = GameObject.Instantiate (go);
 		TipsUIManagerHelpFriend manager = objTips.GetComponent<TipsUIManagerHelpFriend>();
 		manager.transform.SetParent (GameObject.FindGameObjectWithTag ("UIRoot").transform);
 		manager.transform.localScale = Vector3.zero;	

@@ -130,7 +130,7 @@ public class TipsUIManagerInviteFriend : TipsUIManager
 	public static void CreateInviteFriendWithLoading()
 	{		
 		GameObject go = Resources.Load ("Prefab/UI/tips_invitefriend") as GameObject;
-		GameObject objTips = GameObject.Instantiate (go) as GameObject;
+		GameObject objTips = GameObject.Instantiate (go);
 		TipsUIManagerInviteFriend manager = objTips.GetComponent<TipsUIManagerInviteFriend>();
 		manager.transform.SetParent (GameObject.FindGameObjectWithTag ("UIRoot").transform);
 		manager.transform.localScale = Vector3.zero;	
@@ -141,7 +141,7 @@ public class TipsUIManagerInviteFriend : TipsUIManager
 	{
 		// Rows are added in the dictionary's enumeration order, and the list keeps them for
 		// sending and the select-all toggle.
-		ListItemInvite temp = GameObject.Instantiate (itemInvitePref) as ListItemInvite;
+		ListItemInvite temp = GameObject.Instantiate (itemInvitePref);
 		temp.AssignValues (friend);
 		temp.transform.SetParent (scrollViewTransform, false);
 		listInvites.Add (temp);
