@@ -26,7 +26,7 @@ public class StartGameLoadingUIManager : MonoBehaviour {
     /// </summary>
     private static DateTime TimeZeroPoint = new DateTime(1970, 1, 1, 0, 0, 0);
     public static string GuestLoginId = "GuestLoginId";
-    public static int GusetId = 1;
+    public static int GuestId = 1;
 
 	string currentUserId;
 
@@ -102,7 +102,7 @@ public class StartGameLoadingUIManager : MonoBehaviour {
 		AudioManager.Instance.PlayTone(ToneType.ButtonClick);
 
         // All guests share the same id; the key is written only on the first guest login.
-        int tempGuestId = GusetId;
+        int tempGuestId = GuestId;
 		if (!PlayerPrefs.HasKey (GuestLoginId)) {
 			PlayerPrefs.SetInt (GuestLoginId, tempGuestId);
 		}
@@ -129,7 +129,7 @@ public class StartGameLoadingUIManager : MonoBehaviour {
                 // again.
                 if (PlayerPrefs.HasKey(GuestLoginId) && PlayerPrefs.GetInt(GuestLoginId) > 0)
                 {
-                    currentUserId = GusetId + "";
+                    currentUserId = GuestId + "";
                     StartCoroutine(NonFacebookLogin());
                 }
                 else
@@ -239,11 +239,11 @@ public class StartGameLoadingUIManager : MonoBehaviour {
 
             FacebookManager.Instance.LoadInvitableFriends();
 
-            UserIdModeLevel uiml1 = new UserIdModeLevel();
-            uiml1.userid = id;
-			uiml1.level = tempProfile == null ? 0 : tempProfile.currentLevelNumber;
+            UserIdModeLevel uiml = new UserIdModeLevel();
+            uiml.userid = id;
+			uiml.level = tempProfile == null ? 0 : tempProfile.currentLevelNumber;
 
-            WWW wwwStars = ServerWrapper.Instance.GetUserStars(uiml1);
+            WWW wwwStars = ServerWrapper.Instance.GetUserStars(uiml);
             yield return wwwStars;
 
             IncreaseProgressbar(0);
@@ -276,8 +276,8 @@ public class StartGameLoadingUIManager : MonoBehaviour {
                     scSubmit.data[i].xp = localStarsList[i].xp;
                 }
 
-                WWW wwwSubmitStarwww = ServerWrapper.Instance.SubmitStars(scSubmit);
-                yield return wwwSubmitStarwww;
+                WWW wwwSubmitStars = ServerWrapper.Instance.SubmitStars(scSubmit);
+                yield return wwwSubmitStars;
             }
 
             IncreaseProgressbar(0);
@@ -367,7 +367,7 @@ public class StartGameLoadingUIManager : MonoBehaviour {
 
             // Friend scores are fetched only after the friend list has loaded, since the request
             // is built from its keys.
-            FacebookManager.Instance.LoadFriends(delegate (bool obj)
+            FacebookManager.Instance.LoadFriends(delegate (bool isSucceed)
             {
                 StartCoroutine(LoadFriendScore(id, currentLevel));
             });

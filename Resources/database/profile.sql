@@ -57,7 +57,7 @@ CREATE TABLE daoju (
     UNIQUE (userid, id)
 );
 
--- The guest (StartGameLoadingUIManager.GusetId = 1): the guest sign-in never creates a profile row,
+-- The guest (StartGameLoadingUIManager.GuestId = 1): the guest sign-in never creates a profile row,
 -- so it must be here. The starting values are the ones the game gives a new signed-in player
 -- (3 of 4 hearts, 2000 coins, 20 diamonds), on level 1 with no fish chosen yet; heart slots can be
 -- bought up to 8.
