@@ -102,11 +102,10 @@ public class StartGameLoadingUIManager : MonoBehaviour {
 		AudioManager.Instance.PlayTone(ToneType.ButtonClick);
 
         // All guests share the same id; the key is written only on the first guest login.
-        int tempGuestId = GuestId;
 		if (!PlayerPrefs.HasKey (GuestLoginId)) {
-			PlayerPrefs.SetInt (GuestLoginId, tempGuestId);
+			PlayerPrefs.SetInt (GuestLoginId, GuestId);
 		}
-		currentUserId = tempGuestId + "";
+		currentUserId = GuestId + "";
 
         ShowLoading();
         StartCoroutine(NonFacebookLogin());
@@ -486,8 +485,7 @@ public class StartGameLoadingUIManager : MonoBehaviour {
 	void IncreaseProgressbar(int value = 0)
 	{
 		if (value == 0) {
-			int addtionalValue = UnityEngine.Random.Range (18, 25);
-			progressBar.Value += addtionalValue;
+			progressBar.Value += UnityEngine.Random.Range (18, 25);
 		} else {
 			progressBar.Value += value;
  		}
