@@ -52,7 +52,7 @@ public class FacebookManager : MonoBehaviour
     private string getInvitableFriendsUrl = "me/invitable_friends?limit=150";
     private string getFriendsUrl = "me/friends?fields=id,name,picture.height(256)";
     private string getUserProfileUrl = "me?fields=id,name,picture.height(512)";
-    private string getAllMessage = "me/apprequests";
+    private string getAllMessageUrl = "me/apprequests";
 
     private string fbFirstLoginKey = "fb/firstlogin";
     private bool isFBFirstLogin;
@@ -211,13 +211,13 @@ public class FacebookManager : MonoBehaviour
            if (string.IsNullOrEmpty(result.Error) && !result.Cancelled)
            {
                Dictionary<string, Friend> friendDictionary = DataCenter.Instance.FriendDictionary;
-               List<object> mydata = result.ResultDictionary["data"] as List<object>;
-               for (int i = 0; i < mydata.Count; i++)
+               List<object> data = result.ResultDictionary["data"] as List<object>;
+               for (int i = 0; i < data.Count; i++)
                {
-                   string fid = System.Convert.ToString(((Dictionary<string, object>)mydata[i])["id"]);
-                   string name = System.Convert.ToString(((Dictionary<string, object>)mydata[i])["name"]);
+                   string fid = System.Convert.ToString(((Dictionary<string, object>)data[i])["id"]);
+                   string name = System.Convert.ToString(((Dictionary<string, object>)data[i])["name"]);
 
-                   Dictionary<string, object> dict = ((Dictionary<string, object>)mydata[i])["picture"] as Dictionary<string, object>;
+                   Dictionary<string, object> dict = ((Dictionary<string, object>)data[i])["picture"] as Dictionary<string, object>;
                    string url = Utility.DeserializePictureURLObject(dict);
 
                    // Add throws if a friend id is already in the dictionary, so it must be emptied
@@ -269,7 +269,7 @@ public class FacebookManager : MonoBehaviour
     {
         if (FB.IsLoggedIn)
         {
-            FB.API(getAllMessage, HttpMethod.GET,
+            FB.API(getAllMessageUrl, HttpMethod.GET,
             (IGraphResult result) =>
             {
                 if (string.IsNullOrEmpty(result.Error) && !result.Cancelled)
@@ -306,21 +306,21 @@ public class FacebookManager : MonoBehaviour
     void FetchFriendMessage(IGraphResult messageResult)
     {
         Dictionary<string, FacebookMessage> messageDictionary = DataCenter.Instance.FbMessageDictionary;
-        List<object> mydata = messageResult.ResultDictionary["data"] as List<object>;
-        for (int i = 0; i < mydata.Count; i++)
+        List<object> data = messageResult.ResultDictionary["data"] as List<object>;
+        for (int i = 0; i < data.Count; i++)
         {
-            string fid = System.Convert.ToString(((Dictionary<string, object>)mydata[i])["id"]);
+            string rid = System.Convert.ToString(((Dictionary<string, object>)data[i])["id"]);
             // Requests already recorded are skipped, so repeated fetches only add new ones.
-            if (messageDictionary.ContainsKey(fid)) continue;
+            if (messageDictionary.ContainsKey(rid)) continue;
 
-            Dictionary<string, object> fromIdAndName = ((Dictionary<string, object>)mydata[i])["from"] as Dictionary<string, object>;
+            Dictionary<string, object> fromIdAndName = ((Dictionary<string, object>)data[i])["from"] as Dictionary<string, object>;
             string name = fromIdAndName["name"] as string;
 
             string userid = fromIdAndName["id"] as string;
 
             // The request data field carries the RequestType number written by SendAppRequest.
-            RequestType type = (RequestType)System.Convert.ToInt32(((Dictionary<string, object>)mydata[i])["data"]);
-            messageDictionary.Add(fid,new FacebookMessage(fid,name,userid,type));
+            RequestType type = (RequestType)System.Convert.ToInt32(((Dictionary<string, object>)data[i])["data"]);
+            messageDictionary.Add(rid,new FacebookMessage(rid,name,userid,type));
         }
     }
 
