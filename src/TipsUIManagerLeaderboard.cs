@@ -270,13 +270,13 @@ public class TipsUIManagerLeaderboard : TipsUIManager
     void LoadFriendLeaderboard(LeaderboardType type)
     {
 
-        List<Friend> TemporaryFriends = LeaderboardFriendSort(DataCenter.Instance.FriendDictionary, type);
+        List<Friend> sortedFriends = LeaderboardFriendSort(DataCenter.Instance.FriendDictionary, type);
 
         // Ranks start at 1 and follow the sorted order, so tied friends still get different ranks.
-        var k = 1;
-        foreach (var item in TemporaryFriends)
+        var rank = 1;
+        foreach (var item in sortedFriends)
         {
-            CreateFriendLeaderboard(item, k++, type);
+            CreateFriendLeaderboard(item, rank++, type);
         }
 
     }
@@ -287,10 +287,10 @@ public class TipsUIManagerLeaderboard : TipsUIManager
     /// </summary>
     List<Friend> LeaderboardFriendSort(Dictionary<string, Friend> dic, LeaderboardType type)
     {
-        List<Friend> temporaryfriends = new List<Friend>(dic.Values);
+        List<Friend> sortedFriends = new List<Friend>(dic.Values);
         if (dic.Count > 0)
         {
-            temporaryfriends.Sort((Friend x, Friend y) =>
+            sortedFriends.Sort((Friend x, Friend y) =>
             {
                 switch (type)
                 {
@@ -306,7 +306,7 @@ public class TipsUIManagerLeaderboard : TipsUIManager
                 return 0;
             });
         }
-        return temporaryfriends;
+        return sortedFriends;
     }
 
     void CreateFriendLeaderboard(Friend friend, int index, LeaderboardType type)
@@ -358,28 +358,28 @@ public class TipsUIManagerLeaderboard : TipsUIManager
     {
         globalClearCount++;
         ClearTopPlayer();
-        List<GameObject> templist = new List<GameObject>();
+        List<GameObject> rows = new List<GameObject>();
 
         for (int i = 0; i < scrollviewTransform.childCount; i++)
         {
-            templist.Add(scrollviewTransform.GetChild(i).gameObject);
+            rows.Add(scrollviewTransform.GetChild(i).gameObject);
         }
 
-        foreach (var item in templist)
+        foreach (var item in rows)
         {
             item.SetActive(false);
             item.transform.SetParent(null);
             
         }
 
-        templist.Clear();
+        rows.Clear();
     }
 
     /// <summary>
     /// These lists are static, so they survive closing the popup and are shared by every instance.
     /// Only OnDestroy destroys their items and empties them.
     /// </summary>
-    static int DataCount = 20;
+    static int PageSize = 20;
 
     static List<ListLeaderboarItem> GlobalLeaderboardLevelList = new List<ListLeaderboarItem>();
     static List<ListLeaderboarItem> GlobalLeaderboardStarsList = new List<ListLeaderboarItem>();
@@ -391,7 +391,7 @@ public class TipsUIManagerLeaderboard : TipsUIManager
     IEnumerator LoadGlobalLeaderboard(LeaderboardType type)
     {
         int clearCount = globalClearCount;
-        List<ListLeaderboarItem> tempItemList = GlobalLeaderboardLevelList;
+        List<ListLeaderboarItem> cachedItemList = GlobalLeaderboardLevelList;
         bool loadFromMem = false;
 
         switch (type)
@@ -402,16 +402,16 @@ public class TipsUIManagerLeaderboard : TipsUIManager
                 // Callers clear the list first, so childCount is 0 and the whole cache is shown.
                 // For example, with 20 cached rows, rows 0 to 19 are attached and rows 0 to 4 also
                 // fill the top-five strip.
-                if (scrollviewTransform.childCount < GlobalLeaderboardLevelList.Count) { loadFromMem = true; tempItemList = GlobalLeaderboardLevelList; }
+                if (scrollviewTransform.childCount < GlobalLeaderboardLevelList.Count) { loadFromMem = true; cachedItemList = GlobalLeaderboardLevelList; }
                 break;
             case LeaderboardType.GlobalStar:
-                if (scrollviewTransform.childCount < GlobalLeaderboardStarsList.Count) { loadFromMem = true; tempItemList = GlobalLeaderboardStarsList; }
+                if (scrollviewTransform.childCount < GlobalLeaderboardStarsList.Count) { loadFromMem = true; cachedItemList = GlobalLeaderboardStarsList; }
                 break;
             case LeaderboardType.GlobalXp:
-                if (scrollviewTransform.childCount < GlobalLeaderboardXpList.Count) { loadFromMem = true; tempItemList = GlobalLeaderboardXpList; }
+                if (scrollviewTransform.childCount < GlobalLeaderboardXpList.Count) { loadFromMem = true; cachedItemList = GlobalLeaderboardXpList; }
                 break;
             case LeaderboardType.GlobalAchievement:
-                if (scrollviewTransform.childCount < GlobalLeaderboardAchievementList.Count) { loadFromMem = true; tempItemList = GlobalLeaderboardAchievementList; }
+                if (scrollviewTransform.childCount < GlobalLeaderboardAchievementList.Count) { loadFromMem = true; cachedItemList = GlobalLeaderboardAchievementList; }
                 break;
         }
 
@@ -419,13 +419,13 @@ public class TipsUIManagerLeaderboard : TipsUIManager
         {
             // Items are attached in cache order, so their rank text, set when they were created,
             // still matches their position.
-            for (int i = scrollviewTransform.childCount; i < tempItemList.Count; i++)
+            for (int i = scrollviewTransform.childCount; i < cachedItemList.Count; i++)
             {
-                tempItemList[i].gameObject.SetActive(true);
-                tempItemList[i].transform.SetParent(scrollviewTransform);
+                cachedItemList[i].gameObject.SetActive(true);
+                cachedItemList[i].transform.SetParent(scrollviewTransform);
                 if (i < 5)
                 {
-                    CreateTopPlayer(tempItemList[i].txtName.text, tempItemList[i].score.text, tempItemList[i].picurl, tempItemList[i].texture);
+                    CreateTopPlayer(cachedItemList[i].txtName.text, cachedItemList[i].score.text, cachedItemList[i].picurl, cachedItemList[i].texture);
                 }
             }
         }
@@ -439,24 +439,24 @@ public class TipsUIManagerLeaderboard : TipsUIManager
             {
                 case LeaderboardType.GlobalLevel:
                     // Paging continues from what is already cached. With an empty cache the
-                    // request asks for 0 to 20, after one page 20 to 40, and so on. DataCount sets
-                    // the page size.
+                    // request asks for 0 to 20, after one page 20 to 40, and so on, PageSize
+                    // rows at a time.
                     lm.limitstart = GlobalLeaderboardLevelList.Count;
-                    lm.limitend = GlobalLeaderboardLevelList.Count + DataCount;
+                    lm.limitend = GlobalLeaderboardLevelList.Count + PageSize;
 
                     break;
                 case LeaderboardType.GlobalStar:
                     lm.limitstart = GlobalLeaderboardStarsList.Count;
-                    lm.limitend = GlobalLeaderboardStarsList.Count + DataCount;
+                    lm.limitend = GlobalLeaderboardStarsList.Count + PageSize;
 
                     break;
                 case LeaderboardType.GlobalXp:
                     lm.limitstart = GlobalLeaderboardXpList.Count;
-                    lm.limitend = GlobalLeaderboardXpList.Count + DataCount;
+                    lm.limitend = GlobalLeaderboardXpList.Count + PageSize;
                     break;
                 case LeaderboardType.GlobalAchievement:
                     lm.limitstart = GlobalLeaderboardAchievementList.Count;
-                    lm.limitend = GlobalLeaderboardAchievementList.Count + DataCount;
+                    lm.limitend = GlobalLeaderboardAchievementList.Count + PageSize;
                     break;
             }
 
@@ -496,7 +496,7 @@ public class TipsUIManagerLeaderboard : TipsUIManager
         }
     }
 
-    void CreateGlobalLeaderboard(GlobalPlayerCollection.GlobalPlayer player, List<ListLeaderboarItem> tempList)
+    void CreateGlobalLeaderboard(GlobalPlayerCollection.GlobalPlayer player, List<ListLeaderboarItem> cacheList)
     {
         ListLeaderboarItem newItem = Instantiate(this.leaderboardItem);
 
@@ -504,11 +504,11 @@ public class TipsUIManagerLeaderboard : TipsUIManager
         newItem.score.text = player.score;
         newItem.picurl = player.picurl;
 
-        tempList.Add(newItem);
+        cacheList.Add(newItem);
 
         // The rank is the list count after the add, so it is 1-based. The first five rows also go
         // to the top-five strip, and index - 1 is the row's slot for the picture loader.
-        var index = tempList.Count;
+        var index = cacheList.Count;
 
         if (index <= 5)
         {
@@ -522,7 +522,7 @@ public class TipsUIManagerLeaderboard : TipsUIManager
         newItem.transform.SetParent(scrollviewTransform);
         newItem.transform.localScale = Vector3.one;
         newItem.transform.localPosition = Vector3.zero;
-        StartCoroutine(LoadFPicRoutine(tempList, index - 1, player.picurl));
+        StartCoroutine(LoadFPicRoutine(cacheList, index - 1, player.picurl));
     }
 
     /// <summary>
@@ -530,7 +530,7 @@ public class TipsUIManagerLeaderboard : TipsUIManager
     /// cache can pass it to the top-five strip. If the download fails or has no texture, the row
     /// keeps its prefab image.
     /// </summary>
-    public IEnumerator LoadFPicRoutine(List<ListLeaderboarItem> tempList, int index, string url)
+    public IEnumerator LoadFPicRoutine(List<ListLeaderboarItem> cacheList, int index, string url)
     {
        
             WWW www = new WWW(url);
@@ -540,8 +540,8 @@ public class TipsUIManagerLeaderboard : TipsUIManager
             www.Dispose();
             if (texture != null)
             {
-                tempList[index].imgPic.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-                 tempList[index].texture = texture;
+                cacheList[index].imgPic.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                 cacheList[index].texture = texture;
             }
       
        
@@ -559,10 +559,10 @@ public class TipsUIManagerLeaderboard : TipsUIManager
         var prefab = Resources.Load("Prefab/UI/tips_leaderboard") as GameObject;
         var instance = GameObject.Instantiate(prefab);
 
-        var goAddSetting = instance.GetComponent<TipsUIManagerLeaderboard>();
-        goAddSetting.transform.SetParent(GameObject.FindGameObjectWithTag("UIRoot").transform);
-        goAddSetting.transform.localScale = Vector3.zero;
-        goAddSetting.transform.localPosition = Vector3.zero;
+        var leaderboard = instance.GetComponent<TipsUIManagerLeaderboard>();
+        leaderboard.transform.SetParent(GameObject.FindGameObjectWithTag("UIRoot").transform);
+        leaderboard.transform.localScale = Vector3.zero;
+        leaderboard.transform.localPosition = Vector3.zero;
     }
 
     /// <summary>
