@@ -84,13 +84,13 @@ public class TipsUIManagerAskFriendHelp : TipsUIManager
                         string toIds = result.ResultDictionary["to"] as string;
 
                         string[] toStringArray = toIds.Split(',');
-                        foreach (string prefId in toStringArray)
+                        foreach (string friendId in toStringArray)
                         {
-                            if (fd.ContainsKey(prefId))
+                            if (fd.ContainsKey(friendId))
                             {
                                 // A request id is stored per recipient as "<request>_<friendId>",
                                 // and only for recipients in the friend dictionary.
-                                fd[prefId].SetAskHeartRequestId(requestId + "_" + prefId);
+                                fd[friendId].SetAskHeartRequestId(requestId + "_" + friendId);
                             }
                         }
                     }
@@ -231,11 +231,11 @@ public class TipsUIManagerAskFriendHelp : TipsUIManager
             GridLayoutGroup grid = listTransform.GetComponent<GridLayoutGroup>();
             float oneItemHeight = grid.cellSize.y + grid.spacing.y;
 
-            double temp = (listTransform.childCount - 10) / 2.0;
+            double extraLines = (listTransform.childCount - 10) / 2.0;
 
             // The height is added to the current size, which ClearListInvite has set back to the
             // layout's own size.
-            scrollListRect.sizeDelta = new Vector2(scrollListRect.sizeDelta.x, scrollListRect.sizeDelta.y + (float)Math.Ceiling(temp) * oneItemHeight);
+            scrollListRect.sizeDelta = new Vector2(scrollListRect.sizeDelta.x, scrollListRect.sizeDelta.y + (float)Math.Ceiling(extraLines) * oneItemHeight);
             scrollListRect.localPosition = new Vector3(0, 0, 0);
         }
     }
