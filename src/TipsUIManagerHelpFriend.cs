@@ -72,8 +72,8 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 			var friendDictionary = DataCenter.Instance.FriendDictionary;
 			// Recipients are counted in batches of 50, rounded up; for example, 120 friends gives
 			// 3.
-			int toCount = (int)Mathf.Ceil(lstToSend.Count / 50f);
-			FacebookManager.Instance.SendAppRequest(new List<string>(lstToSend),toCount,currentRequestType,
+			int dialogCount = (int)Mathf.Ceil(lstToSend.Count / 50f);
+			FacebookManager.Instance.SendAppRequest(new List<string>(lstToSend),dialogCount,currentRequestType,
 				(IAppRequestResult result) => 
 				{
 					if(result.Error == null || result.Error == string.Empty)
@@ -88,12 +88,12 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 									// friend stores "requestId_friendId" to mark that a life was
 									// sent.
 									string requestId = result.ResultDictionary["request"] as string;
-									string gotIds = result.ResultDictionary["to"] as string;
-									string[] tokens = gotIds.Split (',');
-									foreach(var _id in tokens)
+									string toIds = result.ResultDictionary["to"] as string;
+									string[] tokens = toIds.Split (',');
+									foreach(var friendId in tokens)
 									{
-										if( friendDictionary.ContainsKey(_id))
-											friendDictionary[_id].SetSendHeartRequestId(requestId + "_" + _id);
+										if( friendDictionary.ContainsKey(friendId))
+											friendDictionary[friendId].SetSendHeartRequestId(requestId + "_" + friendId);
 									}
 								}
 									break;
@@ -102,11 +102,11 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 							}
 						}
 					}
-				},(bool obj) => 
+				},(bool isSucceed) => 
 				{
 					// The second callback reports overall completion: the dialog closes and the
 					// number of recipients attempted is credited to the achievement.
-					if(obj)
+					if(isSucceed)
 					{
 						OnCloseClick();
 						Achievements.AddAchievements(Achievements.AchievementId.Philanthropist,lstToSend.Count);
@@ -172,13 +172,13 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 		{
 			case FacebookManager.RequestType.SendHeart:
 			{
-				foreach(var _friend in friendDictionary.Values)
+				foreach(var friend in friendDictionary.Values)
 				{
 					// Lives are offered only to friends still allowed to receive them who are
 					// below their maximum.
-					if(_friend.canSendHeart && _friend.currentHeart < _friend.maxHeart)
+					if(friend.canSendHeart && friend.currentHeart < friend.maxHeart)
 					{
-						CreateListHelp(_friend,FacebookManager.RequestType.SendHeart);
+						CreateListHelp(friend,FacebookManager.RequestType.SendHeart);
 					}
 				}
 				currentRequestType = FacebookManager.RequestType.SendHeart;
@@ -187,12 +187,12 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 			break;
 			case FacebookManager.RequestType.SendCoin:
 			{
-				foreach(var _friend in friendDictionary.Values)
+				foreach(var friend in friendDictionary.Values)
 				{
 					// Coins are offered only to friends holding fewer than 5000.
-					if(_friend.goldCount < 5000)
+					if(friend.goldCount < 5000)
 					{
-						CreateListHelp(_friend,FacebookManager.RequestType.SendCoin);
+						CreateListHelp(friend,FacebookManager.RequestType.SendCoin);
 					}
 				}
 				currentRequestType = FacebookManager.RequestType.SendCoin;
@@ -255,12 +255,12 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 							case FacebookManager.RequestType.SendHeart:
 							{
 								string requestId = result.ResultDictionary["request"] as string;
-								string gotIds = result.ResultDictionary["to"] as string;
-								string[] tokens = gotIds.Split (',');
-								foreach(var _id in tokens)
+								string toIds = result.ResultDictionary["to"] as string;
+								string[] tokens = toIds.Split (',');
+								foreach(var friendId in tokens)
 								{
-									if( friendDictionary.ContainsKey(_id))
-										friendDictionary[_id].SetSendHeartRequestId(requestId + "_" + _id);
+									if( friendDictionary.ContainsKey(friendId))
+										friendDictionary[friendId].SetSendHeartRequestId(requestId + "_" + friendId);
 								}
 							}
 							break;
@@ -269,11 +269,11 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 						}
 					}
 				}
-		},(bool obj) => 
+		},(bool isSucceed) => 
 		{
 			// On success only this friend's row is removed, if a tab switch has not already done so;
 			// the dialog stays open.
-			if(obj && listHelpsDictionary.ContainsValue(tempItem))
+			if(isSucceed && listHelpsDictionary.ContainsValue(tempItem))
 			{
 				Destroy(tempItem.gameObject);
 				listHelpsDictionary.Remove(fId);
@@ -288,7 +288,7 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 	{
 		// The row's button sprite follows the request type, with unknown types using the life
 		// sprite.
-		ListHelpItem temp = GameObject.Instantiate (itemHelpPref);
+		ListHelpItem item = GameObject.Instantiate (itemHelpPref);
 		Sprite buttonSprite = null;
 		switch(type)
 		{
@@ -306,16 +306,16 @@ public class TipsUIManagerHelpFriend : TipsUIManager
 			break;
 		}
 
-		temp.AssignValues (friend,type,buttonSprite);
-		temp.transform.SetParent (scrollViewTransform, false);
+		item.AssignValues (friend,type,buttonSprite);
+		item.transform.SetParent (scrollViewTransform, false);
 		// Keyed by friend userid; a duplicate id would throw here.
-		listHelpsDictionary.Add (friend.userid, temp);
+		listHelpsDictionary.Add (friend.userid, item);
 	}
 		
 	public static void CreateHelpFriend()
 	{		
-		GameObject go = Resources.Load ("Prefab/UI/tips_helpfriend") as GameObject;
-		GameObject objTips = GameObject.Instantiate (go);
+		GameObject prefab = Resources.Load ("Prefab/UI/tips_helpfriend") as GameObject;
+		GameObject objTips = GameObject.Instantiate (prefab);
 		TipsUIManagerHelpFriend manager = objTips.GetComponent<TipsUIManagerHelpFriend>();
 		manager.transform.SetParent (GameObject.FindGameObjectWithTag ("UIRoot").transform);
 		manager.transform.localScale = Vector3.zero;	
