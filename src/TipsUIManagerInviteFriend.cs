@@ -50,15 +50,15 @@ public class TipsUIManagerInviteFriend : TipsUIManager
 				return;
 
 			// Batches of 50 recipients, rounded up; for example, 51 invites gives 2.
-			int toCount = (int)Mathf.Ceil(lstToSend.Count / 50f);
+			int dialogCount = (int)Mathf.Ceil(lstToSend.Count / 50f);
 			// The per-request result is ignored; only overall success closes the dialog and
 			// credits the achievement.
-			FacebookManager.Instance.SendAppRequest(new List<string>(lstToSend),toCount,FacebookManager.RequestType.Invite,
+			FacebookManager.Instance.SendAppRequest(new List<string>(lstToSend),dialogCount,FacebookManager.RequestType.Invite,
 				(IAppRequestResult result) => 
 				{
-				},(bool obj) => 
+				},(bool isSucceed) => 
 				{
-					if(obj)
+					if(isSucceed)
 					{
 						OnCloseClick();
 						Achievements.AddAchievements(Achievements.AchievementId.SocialExpert,lstToSend.Count);
@@ -129,8 +129,8 @@ public class TipsUIManagerInviteFriend : TipsUIManager
 
 	public static void CreateInviteFriendWithLoading()
 	{		
-		GameObject go = Resources.Load ("Prefab/UI/tips_invitefriend") as GameObject;
-		GameObject objTips = GameObject.Instantiate (go);
+		GameObject prefab = Resources.Load ("Prefab/UI/tips_invitefriend") as GameObject;
+		GameObject objTips = GameObject.Instantiate (prefab);
 		TipsUIManagerInviteFriend manager = objTips.GetComponent<TipsUIManagerInviteFriend>();
 		manager.transform.SetParent (GameObject.FindGameObjectWithTag ("UIRoot").transform);
 		manager.transform.localScale = Vector3.zero;	
@@ -141,9 +141,9 @@ public class TipsUIManagerInviteFriend : TipsUIManager
 	{
 		// Rows are added in the dictionary's enumeration order, and the list keeps them for
 		// sending and the select-all toggle.
-		ListItemInvite temp = GameObject.Instantiate (itemInvitePref);
-		temp.AssignValues (friend);
-		temp.transform.SetParent (scrollViewTransform, false);
-		listInvites.Add (temp);
+		ListItemInvite item = GameObject.Instantiate (itemInvitePref);
+		item.AssignValues (friend);
+		item.transform.SetParent (scrollViewTransform, false);
+		listInvites.Add (item);
 	}
 }
