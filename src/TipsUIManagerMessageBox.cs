@@ -78,7 +78,7 @@ public class TipsUIManagerMessageBox : TipsUIManager {
             {
                 AudioManager.Instance.PlayTone(ToneType.ButtonClick);
                 List<string> lstToDelete = new List<string>();
-                List<string> lstFBIdToDelete = new List<string>();
+                List<string> lstFBIdToSend = new List<string>();
 
                 foreach (ListMessageItem tItem in messageDictionary.Values)
                 {
@@ -87,7 +87,7 @@ public class TipsUIManagerMessageBox : TipsUIManager {
                         switch (tItem.requestType)
                         {
                             case FacebookManager.RequestType.AskHeart:
-                                lstFBIdToDelete.Add(tItem.fId);
+                                lstFBIdToSend.Add(tItem.fId);
                                 lstToDelete.Add(tItem.rid);
                                 break;
                         }
@@ -96,16 +96,16 @@ public class TipsUIManagerMessageBox : TipsUIManager {
 
                 // Replies with hearts to every selected ask, then deletes the asks only from the
                 // second callback.
-                if (lstFBIdToDelete.Count > 0)
+                if (lstFBIdToSend.Count > 0)
                 {
                     Dictionary<string, Friend> tFriendDictionary = DataCenter.Instance.FriendDictionary;
                     int tBlockNum = 0;
                     // Splits the recipients into blocks of up to 50, rounded up: 120 friends gives
                     // Ceil(2.4) = 3 blocks.
-                    tBlockNum = (int)Mathf.Ceil(lstFBIdToDelete.Count / 50f);
-                    FacebookManager.Instance.SendAppRequest(lstFBIdToDelete, tBlockNum, FacebookManager.RequestType.SendHeart, (IAppRequestResult result) =>
+                    tBlockNum = (int)Mathf.Ceil(lstFBIdToSend.Count / 50f);
+                    FacebookManager.Instance.SendAppRequest(lstFBIdToSend, tBlockNum, FacebookManager.RequestType.SendHeart, (IAppRequestResult result) =>
                     {
-                        string tRequestIDs = result.ResultDictionary["request"] as string;
+                        string tRequestId = result.ResultDictionary["request"] as string;
                         string tSendFriendFBIDs = result.ResultDictionary["to"] as string;
                         foreach (string tFriendFBId in tSendFriendFBIDs.Split(','))
                         {
@@ -114,10 +114,10 @@ public class TipsUIManagerMessageBox : TipsUIManager {
                                 // Stores a per-friend id made of the returned request id, an
                                 // underscore and that friend's id, such as "R_F" for request R and
                                 // friend F.
-                                tFriendDictionary[tFriendFBId].SetSendHeartRequestId(tRequestIDs + "_" + tFriendFBId);
+                                tFriendDictionary[tFriendFBId].SetSendHeartRequestId(tRequestId + "_" + tFriendFBId);
                             }
                         }
-                    }, (result) =>
+                    }, (isSucceed) =>
                     {
                         DealAllAskHeartMessage(lstToDelete, () =>
                         {
@@ -192,8 +192,8 @@ public class TipsUIManagerMessageBox : TipsUIManager {
         List<string> lstToDelete = new List<string>();
         lstToDelete.Add(tItem.rid);
 
-        List<string> lstFBIdToDelete = new List<string>();
-        lstFBIdToDelete.Add(tItem.fId);
+        List<string> lstFBIdToSend = new List<string>();
+        lstFBIdToSend.Add(tItem.fId);
 
         switch (tItem.requestType)
         {
@@ -206,18 +206,18 @@ public class TipsUIManagerMessageBox : TipsUIManager {
                 });
                 break;
             case FacebookManager.RequestType.AskHeart:
-                FacebookManager.Instance.SendAppRequest(lstFBIdToDelete, 1, FacebookManager.RequestType.SendHeart, (IAppRequestResult result) =>
+                FacebookManager.Instance.SendAppRequest(lstFBIdToSend, 1, FacebookManager.RequestType.SendHeart, (IAppRequestResult result) =>
                 {
-                    string tRequestIDs = result.ResultDictionary["request"] as string;
+                    string tRequestId = result.ResultDictionary["request"] as string;
                     string tSendFriendFBIDs = result.ResultDictionary["to"] as string;
                     foreach (string tFriendFBId in tSendFriendFBIDs.Split(','))
                     {
                         if (DataCenter.Instance.FriendDictionary.ContainsKey(tFriendFBId))
                         {
-                            DataCenter.Instance.FriendDictionary[tFriendFBId].SetSendHeartRequestId(tRequestIDs + "_" + tFriendFBId);
+                            DataCenter.Instance.FriendDictionary[tFriendFBId].SetSendHeartRequestId(tRequestId + "_" + tFriendFBId);
                         }
                     }
-                }, (result) =>
+                }, (isSucceed) =>
                 {
                     DealAllAskHeartMessage(lstToDelete, () =>
                     {
