@@ -99,10 +99,9 @@ public class TipsUIManagerMessageBox : TipsUIManager {
                 if (lstFBIdToSend.Count > 0)
                 {
                     Dictionary<string, Friend> tFriendDictionary = DataCenter.Instance.FriendDictionary;
-                    int tBlockNum = 0;
                     // Splits the recipients into blocks of up to 50, rounded up: 120 friends gives
                     // Ceil(2.4) = 3 blocks.
-                    tBlockNum = (int)Mathf.Ceil(lstFBIdToSend.Count / 50f);
+                    int tBlockNum = (int)Mathf.Ceil(lstFBIdToSend.Count / 50f);
                     FacebookManager.Instance.SendAppRequest(lstFBIdToSend, tBlockNum, FacebookManager.RequestType.SendHeart, (IAppRequestResult result) =>
                     {
                         string tRequestId = result.ResultDictionary["request"] as string;
