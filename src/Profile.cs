@@ -152,7 +152,7 @@ public class Profile
 
     public void SaveCurrentHeart()
     {
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "current_heart" }, new int[] { (int)currentHeart }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "current_heart" }, new int[] { currentHeart }, "userid", userid))
         {
         }
     }
@@ -164,7 +164,7 @@ public class Profile
     public void SaveRewardToCoin(int rewardCount)
     {
         currentRewardCoinCount = rewardCount;
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "gold" }, new long[] { goldCount + rewardCount }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "gold" }, new long[] { goldCount + rewardCount }, "userid", userid))
         {
 
         }
@@ -174,7 +174,7 @@ public class Profile
     {
         // Negative counts are clamped to zero before both the field and the database are updated.
         diamondCount = count >= 0 ? count : 0;
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "diamond" }, new long[] { diamondCount }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "diamond" }, new long[] { diamondCount }, "userid", userid))
         {
         }
     }
@@ -182,7 +182,7 @@ public class Profile
     public void SaveCoinCount(long count)
     {
         goldCount = count >= 0 ? count : 0;
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "gold" }, new long[] { goldCount }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "gold" }, new long[] { goldCount }, "userid", userid))
         {
         }
     }
@@ -190,7 +190,7 @@ public class Profile
     public void UpdateLevelNumber(int levelNumber)
     {
         currentLevelNumber = levelNumber;
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "level" }, new int[] { levelNumber }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "level" }, new int[] { levelNumber }, "userid", userid))
         {
         }
     }
@@ -204,28 +204,28 @@ public class Profile
 
     public void SaveFish()
     {
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "fish" }, new int[] { (int)fish }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "fish" }, new int[] { fish }, "userid", userid))
         {
         }
     }
 
     public void SaveStars()
     {
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "stars" }, new int[] { (int)stars }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "stars" }, new int[] { stars }, "userid", userid))
         {
         }
     }
 
     public void SaveXp()
     {
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "xp" }, new int[] { (int)xp }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "xp" }, new int[] { xp }, "userid", userid))
         {
         }
     }
 
     public void SaveAchievements()
     {
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "achievements" }, new int[] { (int)achievements }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "achievements" }, new int[] { achievements }, "userid", userid))
         {
         }
     }
