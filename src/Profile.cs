@@ -244,19 +244,19 @@ public class Profile
     public void SetNoLimitedHeart(int day)
     {
         int curTime = DataCenter.Instance.TimeStamp;
-        int nl_min_start = 0;
-        int nl_sc_last = 0;
+        int passStart = 0;
+        int passLength = 0;
         if (PlayerPrefs.HasKey("no_limited_heart_start"))
         {
-            nl_min_start = PlayerPrefs.GetInt("no_limited_heart_start");
+            passStart = PlayerPrefs.GetInt("no_limited_heart_start");
         }
         if (PlayerPrefs.HasKey("no_limited_heart_last"))
         {
-            nl_sc_last = PlayerPrefs.GetInt("no_limited_heart_last");
+            passLength = PlayerPrefs.GetInt("no_limited_heart_last");
         }
         // An expired or never-started pass gives a negative value, so it is clamped to zero and
         // expired time is not subtracted from the new pass.
-        int timeLeft = nl_min_start + nl_sc_last - curTime;
+        int timeLeft = passStart + passLength - curTime;
         timeLeft = timeLeft < 0 ? 0 : timeLeft;
         PlayerPrefs.SetInt("no_limited_heart_start", curTime);
         PlayerPrefs.SetInt("no_limited_heart_last", timeLeft + day * 24 * 60 * 60);
@@ -270,18 +270,17 @@ public class Profile
     public int GetNoLimitedHeartTimeLeft()
     {
         int curTime = DataCenter.Instance.TimeStamp;
-        int nl_min_start = 0;
-        int nl_sc_last = 0;
+        int passStart = 0;
+        int passLength = 0;
         if (PlayerPrefs.HasKey("no_limited_heart_start"))
         {
-            nl_min_start = PlayerPrefs.GetInt("no_limited_heart_start");
+            passStart = PlayerPrefs.GetInt("no_limited_heart_start");
         }
         if (PlayerPrefs.HasKey("no_limited_heart_last"))
         {
-            nl_sc_last = PlayerPrefs.GetInt("no_limited_heart_last");
+            passLength = PlayerPrefs.GetInt("no_limited_heart_last");
         }
-        int timeLeft = nl_min_start + nl_sc_last - curTime;
-        return timeLeft;
+        return passStart + passLength - curTime;
     }
 
     public void ResetNoLimitHeart()
