@@ -40,8 +40,7 @@ public class DbAccess
         }
         catch (Exception e)
         {
-            string temp = e.ToString();
-            UnityEngine.Debug.Log(temp);
+            UnityEngine.Debug.Log(e.ToString());
             throw;
         }
     }
