@@ -333,7 +333,7 @@ public class DbAccess
 
     public int TransactionInsertIntoStars(StarCollection.StarModel[] starsList)
     {
-        int temp = 0;
+        int insertedRows = 0;
         // If any insert fails, everything rolls back and nothing is written, so the count is 0.
         using (DbTransaction trans = dbConnection.BeginTransaction())
         using (DbCommand command = dbConnection.CreateCommand())
@@ -346,18 +346,18 @@ public class DbAccess
                     // OR IGNORE skips existing records, so existing star rows are never
                     // overwritten here; only new rows add to the count.
                     command.CommandText = "insert or ignore into stars (userid,level,star,xp) values(@p0,@p1,@p2,@p3)";
-                    temp+=command.ExecuteNonQuery(); 
+                    insertedRows+=command.ExecuteNonQuery(); 
                 }
                 trans.Commit();
             }
             catch
             {
                 trans.Rollback();
-                temp = 0;
+                insertedRows = 0;
             }
 
         }
-        return temp;//返回影响行数
+        return insertedRows;//返回影响行数
     }
 
     /////////////////////////////////////////////////////////////////////////////////////////////////////
