@@ -170,7 +170,7 @@ public class Level
             // 99 or more always takes the trash branch.
             int percent = Random.Range (1, 100);
             if (percent > this.trashChipChance) {
-                type = (ChipType)chipSets[(int)Random.Range (0, chipSets.Count)];
+                type = (ChipType)chipSets[Random.Range (0, chipSets.Count)];
             }
             //只有小于垃圾Max的时候才掉垃圾
             else if (ChipTrash.PingziCounter < this.trashChipsMax || this.trashChipsMax <= 0)
@@ -178,12 +178,12 @@ public class Level
                 type = ChipType.PingZi;
             }
             else {
-                type = (ChipType)chipSets[(int)Random.Range (0, chipSets.Count)]; 
+                type = (ChipType)chipSets[Random.Range (0, chipSets.Count)]; 
             }
         }
         else
         {
-            type = (ChipType)chipSets[(int)Random.Range (0, chipSets.Count)];
+            type = (ChipType)chipSets[Random.Range (0, chipSets.Count)];
         }
         return type;
     }
@@ -193,7 +193,7 @@ public class Level
     /// </summary>
     public ChipType GetRandomChipTypeWithoutTrash(){
         // An empty chipSets list makes this index throw.
-        return  (ChipType)chipSets[(int)Random.Range (0, chipSets.Count)];
+        return  (ChipType)chipSets[Random.Range (0, chipSets.Count)];
     }
 
     /*
