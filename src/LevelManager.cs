@@ -247,9 +247,9 @@ public class Level
         {
             while (myRs.Read())
             {
-                string[] s = myRs.GetString(myRs.GetOrdinal("chipSets")).Split('|');
-                for(int i=0;i<s.Length;i++){
-                    level.chipSets.Add(int.Parse(s[i]));
+                string[] chipSetStrings = myRs.GetString(myRs.GetOrdinal("chipSets")).Split('|');
+                for(int i=0;i<chipSetStrings.Length;i++){
+                    level.chipSets.Add(int.Parse(chipSetStrings[i]));
                 }
                 level.trashChipsMax = myRs.GetInt32(myRs.GetOrdinal("TrashChips_max"));
                 level.trashChipChance = myRs.GetInt32(myRs.GetOrdinal("TrashChips_chance"));
@@ -258,8 +258,8 @@ public class Level
                 level.toLightEnough=myRs.GetInt32(myRs.GetOrdinal("TO_LIGHTNING_ENOUGH"));
                 level.jellyfishBornMovesCount=myRs.GetInt32(myRs.GetOrdinal("JellyfishOptions_born_moves_count"));
                 level.jellyfishRebornMovesCount=myRs.GetInt32(myRs.GetOrdinal("JellyfishOptions_re_born_moves_count"));
-                int s4=myRs.GetInt32(myRs.GetOrdinal("JellyfishOptions_squid_max_count"));
-                level.jellyfishMaxCount=s4==Utility.DATANULL?100:s4;
+                int maxCount=myRs.GetInt32(myRs.GetOrdinal("JellyfishOptions_squid_max_count"));
+                level.jellyfishMaxCount=maxCount==Utility.DATANULL?100:maxCount;
                 level.trashChipsLevel=myRs.GetInt32(myRs.GetOrdinal("TrashChips_level"));
                 level.trashChipsLevel=level.trashChipsLevel == Utility.DATANULL ? 0 : level.trashChipsLevel;
             }
@@ -267,16 +267,16 @@ public class Level
         //3. initialise the level object 
         using (SqliteDataReader myRs = pDba.ReadFullTable ("level_details"," where level="+level.level))
         {
-            int temp=0;
+            int columnValue=0;
             while (myRs.Read())
             {
-                int tempCelAt = myRs.GetInt32(myRs.GetOrdinal("cell"));
-                int tempLineAt = myRs.GetInt32(myRs.GetOrdinal("line"));
+                int cellAt = myRs.GetInt32(myRs.GetOrdinal("cell"));
+                int lineAt = myRs.GetInt32(myRs.GetOrdinal("line"));
                 Cell cell = new Cell();
-                temp=myRs.GetInt32(myRs.GetOrdinal("existence"));
-                cell.existence= temp == 1 ? true : false;
-                temp=myRs.GetInt32(myRs.GetOrdinal("isBornPoint"));
-                cell.isBornPoint=temp==1?true:false;
+                columnValue=myRs.GetInt32(myRs.GetOrdinal("existence"));
+                cell.existence= columnValue == 1 ? true : false;
+                columnValue=myRs.GetInt32(myRs.GetOrdinal("isBornPoint"));
+                cell.isBornPoint=columnValue==1?true:false;
                 cell.locks = myRs.GetInt32(myRs.GetOrdinal("locks"));
                 cell.ice = myRs.GetInt32(myRs.GetOrdinal("ice"));
                 cell.paints = myRs.GetInt32(myRs.GetOrdinal("paints"));
@@ -287,13 +287,13 @@ public class Level
                 cell.nestedTrash = myRs.GetInt32(myRs.GetOrdinal("nested_trash"));
                 cell.jellyFish = myRs.GetInt32(myRs.GetOrdinal("jellyfish"));
                 cell.whirlPoolDirection = (WhirlPoolDirection)myRs.GetInt32(myRs.GetOrdinal("whirlpool"));
-                temp=myRs.GetInt32(myRs.GetOrdinal("reshufflable"));
-                cell.reshufflable=temp==0?false:true;
+                columnValue=myRs.GetInt32(myRs.GetOrdinal("reshufflable"));
+                cell.reshufflable=columnValue==0?false:true;
                 cell.portal_idx=myRs.GetInt32(myRs.GetOrdinal("portal_idx"));
-                temp=myRs.GetInt32(myRs.GetOrdinal("passable"));
-                cell.passable = temp ==1 ? true : false;
+                columnValue=myRs.GetInt32(myRs.GetOrdinal("passable"));
+                cell.passable = columnValue ==1 ? true : false;
                 cell.coral = (CoralType)myRs.GetInt32(myRs.GetOrdinal("coral"));
-                level.cellMatrix[tempCelAt, tempLineAt] = cell;
+                level.cellMatrix[cellAt, lineAt] = cell;
             }
         }
     }
