@@ -300,7 +300,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		}
 		
 		if (currentLevelInfo.levelgoalrequired_shell > 0) {
-			CollectItem shellCollect = (CollectItem)GameObject.Instantiate(collectItemPrefab);
+			CollectItem shellCollect = GameObject.Instantiate(collectItemPrefab);
 			shellCollect.AsignValue(collectItemSpriteList[0], currentLevelInfo.levelgoalrequired_shell);
 			shellCollect.transform.SetParent(transform);
 			shellCollect.gameObject.SetActive(false);
@@ -312,7 +312,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		}
 		
 		if (currentLevelInfo.levelgoalrequired_diamond > 0) {
-			CollectItem diamondCollect = (CollectItem)GameObject.Instantiate(collectItemPrefab);
+			CollectItem diamondCollect = GameObject.Instantiate(collectItemPrefab);
 			diamondCollect.AsignValue(collectItemSpriteList[1], currentLevelInfo.levelgoalrequired_diamond);
 			diamondCollect.transform.SetParent(transform);
 			diamondCollect.gameObject.SetActive(false);
@@ -324,7 +324,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		}
 		
 		if (currentLevelInfo.jellyfishTargetCount > 0) {
-			CollectItem jellyfishCollect = (CollectItem)GameObject.Instantiate(collectItemPrefab);
+			CollectItem jellyfishCollect = GameObject.Instantiate(collectItemPrefab);
 			jellyfishCollect.AsignValue(collectItemSpriteList[3], currentLevelInfo.jellyfishTargetCount);
 			jellyfishCollect.transform.SetParent(transform);
 			jellyfishCollect.gameObject.SetActive(false);
@@ -337,7 +337,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		
 		// 如果这个关卡中有海星，也加入
 		if (currentLevelInfo.levelgoalrequired_haixing > 0) {
-			CollectItem haixingCollect = (CollectItem)GameObject.Instantiate(collectItemPrefab);
+			CollectItem haixingCollect = GameObject.Instantiate(collectItemPrefab);
 			haixingCollect.AsignValue(collectItemSpriteList[2], currentLevelInfo.levelgoalrequired_haixing);
 			haixingCollect.transform.SetParent(transform);
 			haixingCollect.gameObject.SetActive(false);
@@ -482,7 +482,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		levelSceneBg = stageAsset.LoadAsset<Sprite>("bg_levelscene");
 		
 		// Init the global display
-		AssetBundleRequest abr = (AssetBundleRequest)stageAsset.LoadAssetAsync<GameObject>("maproot");
+		AssetBundleRequest abr = stageAsset.LoadAssetAsync<GameObject>("maproot");
 		yield return abr;
 		if (mapRootGameObject != null) {
 			DestroyImmediate(mapRootGameObject, true);
