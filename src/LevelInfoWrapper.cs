@@ -421,7 +421,6 @@ public class LevelInfoWrapper : MonoBehaviour {
 		if (si.stageNumber != currentStage) {
 			currentStage = si.stageNumber;
 			int serverVersion = si.serverVersion;
-			int localVersion = si.localVersion;
 			int currentVersion = si.currentVersion;
 			int startLevel = si.startLevel;
 			int endLevel = si.endLevel;
