@@ -44,34 +44,34 @@ public class LevelInfoWrapper : MonoBehaviour {
 	public string[] fishName = new string[]{"Charles", "Judy", "Louis", "Lisa", "Scott", "Nancy"};
 
 	
-	private Dictionary<int, FishNoticeType> guidDictionary;
-	public Dictionary<int, FishNoticeType> GuidDictionary {
+	private Dictionary<int, FishNoticeType> guideDictionary;
+	public Dictionary<int, FishNoticeType> GuideDictionary {
 		get {
-			return guidDictionary;
+			return guideDictionary;
 		}
 	}
 	
-	public void InitGuidDictinary()
+	public void InitGuideDictionary()
 	{
-		guidDictionary = new Dictionary<int, FishNoticeType>();
+		guideDictionary = new Dictionary<int, FishNoticeType>();
 		
-		guidDictionary.Add(1, FishNoticeType.BasicMatch);
-		guidDictionary.Add(2, FishNoticeType.BombGenerate);
-		guidDictionary.Add(3, FishNoticeType.UseLightning);
+		guideDictionary.Add(1, FishNoticeType.BasicMatch);
+		guideDictionary.Add(2, FishNoticeType.BombGenerate);
+		guideDictionary.Add(3, FishNoticeType.UseLightning);
 		
-		guidDictionary.Add(4, FishNoticeType.GroundBroken);
-		guidDictionary.Add(5, FishNoticeType.Firework);
-		guidDictionary.Add(6, FishNoticeType.LockBroken);
+		guideDictionary.Add(4, FishNoticeType.GroundBroken);
+		guideDictionary.Add(5, FishNoticeType.Firework);
+		guideDictionary.Add(6, FishNoticeType.LockBroken);
 		
-		guidDictionary.Add(21, FishNoticeType.IceBroken);
-		guidDictionary.Add(22, FishNoticeType.BoxBroken);
-		guidDictionary.Add(31, FishNoticeType.GraniteBroken);
-		guidDictionary.Add(103, FishNoticeType.TrashBroken);
-		guidDictionary.Add(161, FishNoticeType.Coral1);
+		guideDictionary.Add(21, FishNoticeType.IceBroken);
+		guideDictionary.Add(22, FishNoticeType.BoxBroken);
+		guideDictionary.Add(31, FishNoticeType.GraniteBroken);
+		guideDictionary.Add(103, FishNoticeType.TrashBroken);
+		guideDictionary.Add(161, FishNoticeType.Coral1);
 		
-		guidDictionary.Add(202, FishNoticeType.Haixing);
-		guidDictionary.Add(303, FishNoticeType.Shuimu);
-		guidDictionary.Add(354, FishNoticeType.Coral2);
+		guideDictionary.Add(202, FishNoticeType.Haixing);
+		guideDictionary.Add(303, FishNoticeType.Shuimu);
+		guideDictionary.Add(354, FishNoticeType.Coral2);
 	}
 
 	void Awake()
@@ -86,7 +86,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 			AutoDownloadStage = PlayerPrefs.GetInt(AutoDownloadStageKey) == 0? false : true;
 		}
 		
-		InitGuidDictinary();
+		InitGuideDictionary();
 		
 		Umeng.Analytics.StartWithAppKeyAndChannelId("YOUR_UMENG_APP_KEY", "Google Play");
 	}

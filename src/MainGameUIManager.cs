@@ -468,8 +468,8 @@ public class MainGameUIManager : MonoBehaviour {
 			Utility.SetUIDisable (fireworkRoot.gameObject);
 		}
 
-		if (LevelInfoWrapper.Instance.GuidDictionary.ContainsKey (DataCenter.Instance.CurrentLevelNumber)) {
-			FishNoticeType noticeType = LevelInfoWrapper.Instance.GuidDictionary [DataCenter.Instance.CurrentLevelNumber];
+		if (LevelInfoWrapper.Instance.GuideDictionary.ContainsKey (DataCenter.Instance.CurrentLevelNumber)) {
+			FishNoticeType noticeType = LevelInfoWrapper.Instance.GuideDictionary [DataCenter.Instance.CurrentLevelNumber];
 			FishNoticeUIManager.CreateMainGameNotice (noticeType);
 
 		}
