@@ -633,14 +633,14 @@ public class LevelInfoWrapper : MonoBehaviour {
 	private IEnumerator CoroutineDownloadStage()
 	{
 		for (int i = 0; i < stageItemList.Count; i++) {
-			StageItem tempStageItem = stageItemList[i];
+			StageItem stageItem = stageItemList[i];
 			string stageName = "stage_" + i;
 			int serverVersion = stageVersionArray[i];
 			int localVersion = DataCenter.Instance.VersionNameToVersionCode(Application.version);
 			int currentVersion = serverVersion < 0? localVersion : serverVersion;
-			tempStageItem.serverVersion = serverVersion;
-			tempStageItem.localVersion = localVersion;
-			tempStageItem.currentVersion = currentVersion;
+			stageItem.serverVersion = serverVersion;
+			stageItem.localVersion = localVersion;
+			stageItem.currentVersion = currentVersion;
 			
 			WWW wwwAsset = null;
 			if (serverVersion < 0) {
@@ -650,45 +650,45 @@ public class LevelInfoWrapper : MonoBehaviour {
 			}
 			
 			while (!wwwAsset.isDone) {
-				if (tempStageItem.progressHandler != null) {
-					tempStageItem.progressHandler(wwwAsset.progress);
+				if (stageItem.progressHandler != null) {
+					stageItem.progressHandler(wwwAsset.progress);
 				}
 				yield return null;
 			}
 			
 			if (string.IsNullOrEmpty(wwwAsset.error)) {
 				AssetBundle assetBundle = wwwAsset.assetBundle;
-				AssetBundleRequest abr1 = assetBundle.LoadAssetAsync<Sprite>("stage_bg");
-				yield return abr1;
-				AssetBundleRequest abr2 = assetBundle.LoadAssetAsync<Sprite>("stage_front");
-				yield return abr2;
-				AssetBundleRequest abr3 = assetBundle.LoadAssetAsync<TextAsset>("info");
-				yield return abr3;
+				AssetBundleRequest bgRequest = assetBundle.LoadAssetAsync<Sprite>("stage_bg");
+				yield return bgRequest;
+				AssetBundleRequest frontRequest = assetBundle.LoadAssetAsync<Sprite>("stage_front");
+				yield return frontRequest;
+				AssetBundleRequest infoRequest = assetBundle.LoadAssetAsync<TextAsset>("info");
+				yield return infoRequest;
 				
-				tempStageItem.bgSprite = abr1.asset as Sprite;
-				tempStageItem.frontSprite = abr2.asset as Sprite;
+				stageItem.bgSprite = bgRequest.asset as Sprite;
+				stageItem.frontSprite = frontRequest.asset as Sprite;
 				
-				TextAsset infoText = abr3.asset as TextAsset;
+				TextAsset infoText = infoRequest.asset as TextAsset;
 				
-				string[] tempStrings = infoText.ToString().Split(':');
-				tempStageItem.startLevel = int.Parse(tempStrings[0]);
-				tempStageItem.endLevel = int.Parse(tempStrings[1]);
-				tempStageItem.unlockLevel = int.Parse(tempStrings[2]);
+				string[] infoParts = infoText.ToString().Split(':');
+				stageItem.startLevel = int.Parse(infoParts[0]);
+				stageItem.endLevel = int.Parse(infoParts[1]);
+				stageItem.unlockLevel = int.Parse(infoParts[2]);
 				
-				tempStageItem.loadComplete = true;
+				stageItem.loadComplete = true;
 				
-				if (tempStageItem.downloadCompleteCallback != null) {
-					tempStageItem.downloadCompleteCallback(tempStageItem.bgSprite, tempStageItem.frontSprite, 
-							tempStageItem.startLevel, tempStageItem.endLevel);
+				if (stageItem.downloadCompleteCallback != null) {
+					stageItem.downloadCompleteCallback(stageItem.bgSprite, stageItem.frontSprite, 
+							stageItem.startLevel, stageItem.endLevel);
 				}
 				
 				assetBundle.Unload(false);
 			} else {
 				// commingSoon;
-				if (tempStageItem.setCommingSoon != null) {
-					tempStageItem.setCommingSoon();
+				if (stageItem.setCommingSoon != null) {
+					stageItem.setCommingSoon();
 				}
-				tempStageItem.isCommingSoon = true;
+				stageItem.isCommingSoon = true;
 			}
 			wwwAsset.Dispose();
 		}
