@@ -71,7 +71,7 @@ public class DaojuManager {
             ud.userid = DataCenter.Instance.CurrentProfile.userid;
             // Item types start at 21, so list index i holds type i+21; every slot starts with a
             // count of zero and isGetFree false until a database row overrides it.
-            ud.type =(DaojuTypeNew)(i+21);
+            ud.type =(DaojuTypeNew)(i+(int)DaojuTypeNew.BombCombination1);
             ret.Add(ud);
         }
 
@@ -81,7 +81,7 @@ public class DaojuManager {
                 int count = reader.GetInt32(reader.GetOrdinal("count"));
                 // A stored id below 21, or at or above 21+max, gives an index outside the list and
                 // throws.
-                int index = id-21;
+                int index = id-(int)DaojuTypeNew.BombCombination1;
                 ret[index].count = count;
                 ret[index].type = (DaojuTypeNew)id;
                 int isFreeInt = reader.GetInt32(reader.GetOrdinal("getfree"));

@@ -186,7 +186,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 	
 	public DaojuInfo GetDaojuInfo(DaojuTypeNew dtn)
 	{
-		int index = (int)dtn - 21;
+		int index = (int)dtn - (int)DaojuTypeNew.BombCombination1;
 		return daojuInfoList[index];
 	}
 	
@@ -199,7 +199,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 
 	public UserDaoju GetUserDaoju(DaojuTypeNew dtn)
 	{
-		int index = (int)dtn - 21;
+		int index = (int)dtn - (int)DaojuTypeNew.BombCombination1;
 		return userDaojuList[index];
 	}
 	
@@ -251,7 +251,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 	
 	public int GetDaojuCount(DaojuTypeNew type)
 	{
-		UserDaoju ud = userDaojuList[(int)type - 21];
+		UserDaoju ud = userDaojuList[(int)type - (int)DaojuTypeNew.BombCombination1];
 		return ud.count;
 	}
 	
