@@ -48,7 +48,7 @@ public class DaojuManager {
         List<DaojuInfo> ret = new List<DaojuInfo>();
 
         // Only shop objects of type 3 are read, ordered by id.
-        using (SqliteDataReader reader = DataCenter.Instance.MapdataDbAccess.ReadFullTable("shop_object_info", " where type=" + 3 + " order by id asc")) {
+        using (SqliteDataReader reader = DataCenter.Instance.MapdataDbAccess.ReadFullTable("shop_object_info", " where type=" + (int)ShopObjectType.DaojuPack + " order by id asc")) {
             while (reader.Read()) {
                 DaojuInfo di = new DaojuInfo();
                 di.type = (DaojuTypeNew)reader.GetInt32(reader.GetOrdinal("id"));
