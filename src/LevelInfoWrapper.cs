@@ -289,7 +289,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 	{
 		collectSuccessType = 0;
 		totalCollectType = 0;
-		collectItemArray = new CollectItem[4];
+		collectItemArray = new CollectItem[(int)CollectItemType.Max];
 		missionComplete = false;
 		
 		Level currentLevelInfo;
