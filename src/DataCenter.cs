@@ -140,18 +140,18 @@ public class DataCenter : MonoBehaviour {
         string profilePath = Application.persistentDataPath + "/" + "profile.db";
         profilePicturePath = Application.persistentDataPath + "/" + "profilepic";
         //buildin.db 版本号特殊处理
-        int lastVersionCode = VersionNameToVersionCode(Application.version);
+        int appVersionCode = VersionNameToVersionCode(Application.version);
         // The bundled database is copied again whenever the stored version code is missing or
         // lower than the app's own, so updated game data replaces the old copy; the profile
         // database is copied only when the file is absent, so saves persist.
-        bool needWriteBuildin = !PlayerPrefs.HasKey(BuildInDatabaseKey) || PlayerPrefs.GetInt(BuildInDatabaseKey) < lastVersionCode;
+        bool needWriteBuildin = !PlayerPrefs.HasKey(BuildInDatabaseKey) || PlayerPrefs.GetInt(BuildInDatabaseKey) < appVersionCode;
         //从Resources目录，获取静态文件
         if (needWriteBuildin||!File.Exists(buildinPath)) {
-            TextAsset bindAsset = Resources.Load("database/buildin", typeof(TextAsset)) as TextAsset;
-            File.WriteAllBytes(buildinPath, bindAsset.bytes);
+            TextAsset buildinAsset = Resources.Load("database/buildin", typeof(TextAsset)) as TextAsset;
+            File.WriteAllBytes(buildinPath, buildinAsset.bytes);
             // The version is recorded only after the file has been written, so a failed write
             // leads to another copy attempt on the next launch.
-            PlayerPrefs.SetInt(BuildInDatabaseKey, lastVersionCode);
+            PlayerPrefs.SetInt(BuildInDatabaseKey, appVersionCode);
         }
         if (!File.Exists(profilePath)) {
             TextAsset profileAsset = Resources.Load("database/profile", typeof(TextAsset)) as TextAsset;
@@ -192,7 +192,7 @@ public class DataCenter : MonoBehaviour {
         mainCamera = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
         currentLevel = LevelInfoWrapper.Instance.GetCompleteLevelInfo(currentLevelNumber);
         //初始化锚点矩阵
-        InitElementPosiontMatrix();
+        InitElementPositionMatrix();
         //计算缩放
         CalculateScaleFactor();
     }
@@ -216,14 +216,14 @@ public class DataCenter : MonoBehaviour {
         scaleFactor = (height - leftAndRightOffset * 2) / (Utility.ChipWidthInWorldSpace * Utility.MapHeight);
         mapCenterPoint = new Vector3(Utility.ChipWidthInWorldSpace, 0, 0);
         // One cell's size in world units after scaling; AxisToIndexij divides by this value.
-        touchFractor = Utility.ChipWidthInWorldSpace * scaleFactor;
+        scaledChipWidth = Utility.ChipWidthInWorldSpace * scaleFactor;
 
 
     }
     /// <summary>
     /// 初始化偏移矩阵，即chip支持的位置
     /// </summary>
-    private void InitElementPosiontMatrix() {
+    private void InitElementPositionMatrix() {
         // Rows go up to MapHeight inclusive, one more than the board height, so the position
         // matrix has an extra row.
         chipPositionMatrix = new Vector3[Utility.MapWidth, Utility.MapHeight + 1];
@@ -241,7 +241,7 @@ public class DataCenter : MonoBehaviour {
     }
     private float centerX;
     private float centerY;
-    private float touchFractor;
+    private float scaledChipWidth;
     public Vector2Int AxisToIndexij(Vector3 tAxis) {
         tAxis.z = 10;//if not set mainCamera.ScreenToWorldPoint will never work;
 
@@ -249,8 +249,8 @@ public class DataCenter : MonoBehaviour {
 
         // Adding 0.5 and flooring rounds to the nearest cell, below zero too, so a touch just left of
         // or below cell 0 gives -1, off the board.
-        int indexJ = (int)Math.Floor((axisInWorldSpace.x - mapCenterPoint.x) / touchFractor + centerX + 0.5f);
-        int indexI = (int)Math.Floor((axisInWorldSpace.y - mapCenterPoint.y) / touchFractor + centerY + 0.5f);
+        int indexJ = (int)Math.Floor((axisInWorldSpace.x - mapCenterPoint.x) / scaledChipWidth + centerX + 0.5f);
+        int indexI = (int)Math.Floor((axisInWorldSpace.y - mapCenterPoint.y) / scaledChipWidth + centerY + 0.5f);
 
         return new Vector2Int(indexJ, indexI);
     }
