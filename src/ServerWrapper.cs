@@ -31,11 +31,9 @@ public class ServerWrapper : MonoBehaviour
     {
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers.Add("Content-Type", "application/json;charset=utf-8");
-        string str1 = Utility.Md5Sum(json + "|key=" + key);
-        headers.Add("sign", str1);
-        WWW request = new WWW(url, Encoding.UTF8.GetBytes(json.ToCharArray()), headers);
-
-        return request;
+        string sign = Utility.Md5Sum(json + "|key=" + key);
+        headers.Add("sign", sign);
+        return new WWW(url, Encoding.UTF8.GetBytes(json.ToCharArray()), headers);
     }
 
     public WWW GetUserProfile(ProfileModel pm)
