@@ -427,7 +427,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 			
 			string stageName = "stage_" + currentStage;
 			string stageKey = StageKeyPrefix + stageName;
-			StartCoroutine(LoadStageAsyn(serverVersion, currentVersion, startLevel, endLevel, stageName, stageKey));
+			StartCoroutine(LoadStageAsync(serverVersion, currentVersion, startLevel, endLevel, stageName, stageKey));
 			
 			int currentLevelNumber = DataCenter.Instance.CurrentProfile.currentLevelNumber;
 			if (currentLevelNumber >= startLevel && currentLevelNumber <= endLevel) {
@@ -438,7 +438,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		}
 	}
 	
-	private IEnumerator LoadStageAsyn(int serverVersion, int currentVersion, int startLevel, int endLevel, string stageName, string stageKey)
+	private IEnumerator LoadStageAsync(int serverVersion, int currentVersion, int startLevel, int endLevel, string stageName, string stageKey)
 	{
 		WWW wwwAsset = null;
 		if (serverVersion < 0) {
