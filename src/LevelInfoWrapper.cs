@@ -44,34 +44,34 @@ public class LevelInfoWrapper : MonoBehaviour {
 	public string[] fishName = new string[]{"Charles", "Judy", "Louis", "Lisa", "Scott", "Nancy"};
 
 	
-	private Dictionary<int, FishNoticeType> guidDictionary;
-	public Dictionary<int, FishNoticeType> GuidDictionary {
+	private Dictionary<int, FishNoticeType> guideDictionary;
+	public Dictionary<int, FishNoticeType> GuideDictionary {
 		get {
-			return guidDictionary;
+			return guideDictionary;
 		}
 	}
 	
-	public void InitGuidDictinary()
+	public void InitGuideDictionary()
 	{
-		guidDictionary = new Dictionary<int, FishNoticeType>();
+		guideDictionary = new Dictionary<int, FishNoticeType>();
 		
-		guidDictionary.Add(1, FishNoticeType.BasicMatch);
-		guidDictionary.Add(2, FishNoticeType.BombGenerate);
-		guidDictionary.Add(3, FishNoticeType.UseLightning);
+		guideDictionary.Add(1, FishNoticeType.BasicMatch);
+		guideDictionary.Add(2, FishNoticeType.BombGenerate);
+		guideDictionary.Add(3, FishNoticeType.UseLightning);
 		
-		guidDictionary.Add(4, FishNoticeType.GroundBroken);
-		guidDictionary.Add(5, FishNoticeType.Firework);
-		guidDictionary.Add(6, FishNoticeType.LockBroken);
+		guideDictionary.Add(4, FishNoticeType.GroundBroken);
+		guideDictionary.Add(5, FishNoticeType.Firework);
+		guideDictionary.Add(6, FishNoticeType.LockBroken);
 		
-		guidDictionary.Add(21, FishNoticeType.IceBroken);
-		guidDictionary.Add(22, FishNoticeType.BoxBroken);
-		guidDictionary.Add(31, FishNoticeType.GraniteBroken);
-		guidDictionary.Add(103, FishNoticeType.TrashBroken);
-		guidDictionary.Add(161, FishNoticeType.Coral1);
+		guideDictionary.Add(21, FishNoticeType.IceBroken);
+		guideDictionary.Add(22, FishNoticeType.BoxBroken);
+		guideDictionary.Add(31, FishNoticeType.GraniteBroken);
+		guideDictionary.Add(103, FishNoticeType.TrashBroken);
+		guideDictionary.Add(161, FishNoticeType.Coral1);
 		
-		guidDictionary.Add(202, FishNoticeType.Haixing);
-		guidDictionary.Add(303, FishNoticeType.Shuimu);
-		guidDictionary.Add(354, FishNoticeType.Coral2);
+		guideDictionary.Add(202, FishNoticeType.Haixing);
+		guideDictionary.Add(303, FishNoticeType.Shuimu);
+		guideDictionary.Add(354, FishNoticeType.Coral2);
 	}
 
 	void Awake()
@@ -86,7 +86,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 			AutoDownloadStage = PlayerPrefs.GetInt(AutoDownloadStageKey) == 0? false : true;
 		}
 		
-		InitGuidDictinary();
+		InitGuideDictionary();
 		
 		Umeng.Analytics.StartWithAppKeyAndChannelId("YOUR_UMENG_APP_KEY", "Google Play");
 	}
@@ -186,7 +186,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 	
 	public DaojuInfo GetDaojuInfo(DaojuTypeNew dtn)
 	{
-		int index = (int)dtn - 21;
+		int index = (int)dtn - (int)DaojuTypeNew.BombCombination1;
 		return daojuInfoList[index];
 	}
 	
@@ -199,7 +199,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 
 	public UserDaoju GetUserDaoju(DaojuTypeNew dtn)
 	{
-		int index = (int)dtn - 21;
+		int index = (int)dtn - (int)DaojuTypeNew.BombCombination1;
 		return userDaojuList[index];
 	}
 	
@@ -251,7 +251,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 	
 	public int GetDaojuCount(DaojuTypeNew type)
 	{
-		UserDaoju ud = userDaojuList[(int)type - 21];
+		UserDaoju ud = userDaojuList[(int)type - (int)DaojuTypeNew.BombCombination1];
 		return ud.count;
 	}
 	
@@ -289,7 +289,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 	{
 		collectSuccessType = 0;
 		totalCollectType = 0;
-		collectItemArray = new CollectItem[4];
+		collectItemArray = new CollectItem[(int)CollectItemType.Max];
 		missionComplete = false;
 		
 		Level currentLevelInfo;
@@ -300,7 +300,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		}
 		
 		if (currentLevelInfo.levelgoalrequired_shell > 0) {
-			CollectItem shellCollect = (CollectItem)GameObject.Instantiate(collectItemPrefab);
+			CollectItem shellCollect = GameObject.Instantiate(collectItemPrefab);
 			shellCollect.AsignValue(collectItemSpriteList[0], currentLevelInfo.levelgoalrequired_shell);
 			shellCollect.transform.SetParent(transform);
 			shellCollect.gameObject.SetActive(false);
@@ -312,7 +312,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		}
 		
 		if (currentLevelInfo.levelgoalrequired_diamond > 0) {
-			CollectItem diamondCollect = (CollectItem)GameObject.Instantiate(collectItemPrefab);
+			CollectItem diamondCollect = GameObject.Instantiate(collectItemPrefab);
 			diamondCollect.AsignValue(collectItemSpriteList[1], currentLevelInfo.levelgoalrequired_diamond);
 			diamondCollect.transform.SetParent(transform);
 			diamondCollect.gameObject.SetActive(false);
@@ -324,7 +324,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		}
 		
 		if (currentLevelInfo.jellyfishTargetCount > 0) {
-			CollectItem jellyfishCollect = (CollectItem)GameObject.Instantiate(collectItemPrefab);
+			CollectItem jellyfishCollect = GameObject.Instantiate(collectItemPrefab);
 			jellyfishCollect.AsignValue(collectItemSpriteList[3], currentLevelInfo.jellyfishTargetCount);
 			jellyfishCollect.transform.SetParent(transform);
 			jellyfishCollect.gameObject.SetActive(false);
@@ -337,7 +337,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		
 		// 如果这个关卡中有海星，也加入
 		if (currentLevelInfo.levelgoalrequired_haixing > 0) {
-			CollectItem haixingCollect = (CollectItem)GameObject.Instantiate(collectItemPrefab);
+			CollectItem haixingCollect = GameObject.Instantiate(collectItemPrefab);
 			haixingCollect.AsignValue(collectItemSpriteList[2], currentLevelInfo.levelgoalrequired_haixing);
 			haixingCollect.transform.SetParent(transform);
 			haixingCollect.gameObject.SetActive(false);
@@ -421,14 +421,13 @@ public class LevelInfoWrapper : MonoBehaviour {
 		if (si.stageNumber != currentStage) {
 			currentStage = si.stageNumber;
 			int serverVersion = si.serverVersion;
-			int localVersion = si.localVersion;
 			int currentVersion = si.currentVersion;
 			int startLevel = si.startLevel;
 			int endLevel = si.endLevel;
 			
 			string stageName = "stage_" + currentStage;
 			string stageKey = StageKeyPrefix + stageName;
-			StartCoroutine(LoadStageAsyn(serverVersion, currentVersion, startLevel, endLevel, stageName, stageKey));
+			StartCoroutine(LoadStageAsync(serverVersion, currentVersion, startLevel, endLevel, stageName, stageKey));
 			
 			int currentLevelNumber = DataCenter.Instance.CurrentProfile.currentLevelNumber;
 			if (currentLevelNumber >= startLevel && currentLevelNumber <= endLevel) {
@@ -439,7 +438,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		}
 	}
 	
-	private IEnumerator LoadStageAsyn(int serverVersion, int currentVersion, int startLevel, int endLevel, string stageName, string stageKey)
+	private IEnumerator LoadStageAsync(int serverVersion, int currentVersion, int startLevel, int endLevel, string stageName, string stageKey)
 	{
 		WWW wwwAsset = null;
 		if (serverVersion < 0) {
@@ -482,7 +481,7 @@ public class LevelInfoWrapper : MonoBehaviour {
 		levelSceneBg = stageAsset.LoadAsset<Sprite>("bg_levelscene");
 		
 		// Init the global display
-		AssetBundleRequest abr = (AssetBundleRequest)stageAsset.LoadAssetAsync<GameObject>("maproot");
+		AssetBundleRequest abr = stageAsset.LoadAssetAsync<GameObject>("maproot");
 		yield return abr;
 		if (mapRootGameObject != null) {
 			DestroyImmediate(mapRootGameObject, true);
@@ -634,14 +633,14 @@ public class LevelInfoWrapper : MonoBehaviour {
 	private IEnumerator CoroutineDownloadStage()
 	{
 		for (int i = 0; i < stageItemList.Count; i++) {
-			StageItem tempStageItem = stageItemList[i];
+			StageItem stageItem = stageItemList[i];
 			string stageName = "stage_" + i;
 			int serverVersion = stageVersionArray[i];
 			int localVersion = DataCenter.Instance.VersionNameToVersionCode(Application.version);
 			int currentVersion = serverVersion < 0? localVersion : serverVersion;
-			tempStageItem.serverVersion = serverVersion;
-			tempStageItem.localVersion = localVersion;
-			tempStageItem.currentVersion = currentVersion;
+			stageItem.serverVersion = serverVersion;
+			stageItem.localVersion = localVersion;
+			stageItem.currentVersion = currentVersion;
 			
 			WWW wwwAsset = null;
 			if (serverVersion < 0) {
@@ -651,45 +650,45 @@ public class LevelInfoWrapper : MonoBehaviour {
 			}
 			
 			while (!wwwAsset.isDone) {
-				if (tempStageItem.progressHandler != null) {
-					tempStageItem.progressHandler(wwwAsset.progress);
+				if (stageItem.progressHandler != null) {
+					stageItem.progressHandler(wwwAsset.progress);
 				}
 				yield return null;
 			}
 			
 			if (string.IsNullOrEmpty(wwwAsset.error)) {
 				AssetBundle assetBundle = wwwAsset.assetBundle;
-				AssetBundleRequest abr1 = assetBundle.LoadAssetAsync<Sprite>("stage_bg");
-				yield return abr1;
-				AssetBundleRequest abr2 = assetBundle.LoadAssetAsync<Sprite>("stage_front");
-				yield return abr2;
-				AssetBundleRequest abr3 = assetBundle.LoadAssetAsync<TextAsset>("info");
-				yield return abr3;
+				AssetBundleRequest bgRequest = assetBundle.LoadAssetAsync<Sprite>("stage_bg");
+				yield return bgRequest;
+				AssetBundleRequest frontRequest = assetBundle.LoadAssetAsync<Sprite>("stage_front");
+				yield return frontRequest;
+				AssetBundleRequest infoRequest = assetBundle.LoadAssetAsync<TextAsset>("info");
+				yield return infoRequest;
 				
-				tempStageItem.bgSprite = abr1.asset as Sprite;
-				tempStageItem.frontSprite = abr2.asset as Sprite;
+				stageItem.bgSprite = bgRequest.asset as Sprite;
+				stageItem.frontSprite = frontRequest.asset as Sprite;
 				
-				TextAsset infoText = abr3.asset as TextAsset;
+				TextAsset infoText = infoRequest.asset as TextAsset;
 				
-				string[] tempStrings = infoText.ToString().Split(':');
-				tempStageItem.startLevel = int.Parse(tempStrings[0]);
-				tempStageItem.endLevel = int.Parse(tempStrings[1]);
-				tempStageItem.unlockLevel = int.Parse(tempStrings[2]);
+				string[] infoParts = infoText.ToString().Split(':');
+				stageItem.startLevel = int.Parse(infoParts[0]);
+				stageItem.endLevel = int.Parse(infoParts[1]);
+				stageItem.unlockLevel = int.Parse(infoParts[2]);
 				
-				tempStageItem.loadComplete = true;
+				stageItem.loadComplete = true;
 				
-				if (tempStageItem.downloadCompleteCallback != null) {
-					tempStageItem.downloadCompleteCallback(tempStageItem.bgSprite, tempStageItem.frontSprite, 
-							tempStageItem.startLevel, tempStageItem.endLevel);
+				if (stageItem.downloadCompleteCallback != null) {
+					stageItem.downloadCompleteCallback(stageItem.bgSprite, stageItem.frontSprite, 
+							stageItem.startLevel, stageItem.endLevel);
 				}
 				
 				assetBundle.Unload(false);
 			} else {
 				// commingSoon;
-				if (tempStageItem.setCommingSoon != null) {
-					tempStageItem.setCommingSoon();
+				if (stageItem.setCommingSoon != null) {
+					stageItem.setCommingSoon();
 				}
-				tempStageItem.isCommingSoon = true;
+				stageItem.isCommingSoon = true;
 			}
 			wwwAsset.Dispose();
 		}

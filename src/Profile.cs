@@ -152,7 +152,7 @@ public class Profile
 
     public void SaveCurrentHeart()
     {
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "current_heart" }, new int[] { (int)currentHeart }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "current_heart" }, new int[] { currentHeart }, "userid", userid))
         {
         }
     }
@@ -164,7 +164,7 @@ public class Profile
     public void SaveRewardToCoin(int rewardCount)
     {
         currentRewardCoinCount = rewardCount;
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "gold" }, new long[] { goldCount + rewardCount }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "gold" }, new long[] { goldCount + rewardCount }, "userid", userid))
         {
 
         }
@@ -174,7 +174,7 @@ public class Profile
     {
         // Negative counts are clamped to zero before both the field and the database are updated.
         diamondCount = count >= 0 ? count : 0;
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "diamond" }, new long[] { diamondCount }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "diamond" }, new long[] { diamondCount }, "userid", userid))
         {
         }
     }
@@ -182,7 +182,7 @@ public class Profile
     public void SaveCoinCount(long count)
     {
         goldCount = count >= 0 ? count : 0;
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "gold" }, new long[] { goldCount }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "gold" }, new long[] { goldCount }, "userid", userid))
         {
         }
     }
@@ -190,7 +190,7 @@ public class Profile
     public void UpdateLevelNumber(int levelNumber)
     {
         currentLevelNumber = levelNumber;
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "level" }, new int[] { levelNumber }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "level" }, new int[] { levelNumber }, "userid", userid))
         {
         }
     }
@@ -204,28 +204,28 @@ public class Profile
 
     public void SaveFish()
     {
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "fish" }, new int[] { (int)fish }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "fish" }, new int[] { fish }, "userid", userid))
         {
         }
     }
 
     public void SaveStars()
     {
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "stars" }, new int[] { (int)stars }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "stars" }, new int[] { stars }, "userid", userid))
         {
         }
     }
 
     public void SaveXp()
     {
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "xp" }, new int[] { (int)xp }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "xp" }, new int[] { xp }, "userid", userid))
         {
         }
     }
 
     public void SaveAchievements()
     {
-        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "achievements" }, new int[] { (int)achievements }, "userid", (string)userid))
+        using (SqliteDataReader reader = DataCenter.Instance.ProfileDbAccess.UpdateInto("profile", new string[] { "achievements" }, new int[] { achievements }, "userid", userid))
         {
         }
     }
@@ -244,19 +244,19 @@ public class Profile
     public void SetNoLimitedHeart(int day)
     {
         int curTime = DataCenter.Instance.TimeStamp;
-        int nl_min_start = 0;
-        int nl_sc_last = 0;
+        int passStart = 0;
+        int passLength = 0;
         if (PlayerPrefs.HasKey("no_limited_heart_start"))
         {
-            nl_min_start = PlayerPrefs.GetInt("no_limited_heart_start");
+            passStart = PlayerPrefs.GetInt("no_limited_heart_start");
         }
         if (PlayerPrefs.HasKey("no_limited_heart_last"))
         {
-            nl_sc_last = PlayerPrefs.GetInt("no_limited_heart_last");
+            passLength = PlayerPrefs.GetInt("no_limited_heart_last");
         }
         // An expired or never-started pass gives a negative value, so it is clamped to zero and
         // expired time is not subtracted from the new pass.
-        int timeLeft = nl_min_start + nl_sc_last - curTime;
+        int timeLeft = passStart + passLength - curTime;
         timeLeft = timeLeft < 0 ? 0 : timeLeft;
         PlayerPrefs.SetInt("no_limited_heart_start", curTime);
         PlayerPrefs.SetInt("no_limited_heart_last", timeLeft + day * 24 * 60 * 60);
@@ -270,18 +270,17 @@ public class Profile
     public int GetNoLimitedHeartTimeLeft()
     {
         int curTime = DataCenter.Instance.TimeStamp;
-        int nl_min_start = 0;
-        int nl_sc_last = 0;
+        int passStart = 0;
+        int passLength = 0;
         if (PlayerPrefs.HasKey("no_limited_heart_start"))
         {
-            nl_min_start = PlayerPrefs.GetInt("no_limited_heart_start");
+            passStart = PlayerPrefs.GetInt("no_limited_heart_start");
         }
         if (PlayerPrefs.HasKey("no_limited_heart_last"))
         {
-            nl_sc_last = PlayerPrefs.GetInt("no_limited_heart_last");
+            passLength = PlayerPrefs.GetInt("no_limited_heart_last");
         }
-        int timeLeft = nl_min_start + nl_sc_last - curTime;
-        return timeLeft;
+        return passStart + passLength - curTime;
     }
 
     public void ResetNoLimitHeart()
